@@ -1,0 +1,31 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+
+
+namespace FendaVia.Influx.Monitoring.Sandre
+{
+    /// <remarks/>
+    [GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [Serializable]
+    [XmlTypeAttribute(Namespace = "http://xml.sandre.eaufrance.fr/Composants/5")]
+    public enum CodeType156
+    {
+        /// <remarks/>
+        [XmlEnum("0")]
+        Item0,
+
+        /// <remarks/>
+        [XmlEnum("1")]
+        Item1,
+
+        /// <remarks/>
+        [XmlEnum("2")]
+        Item2,
+
+        /// <remarks/>
+        [XmlEnum("3")]
+        Item3,
+    }
+}
