@@ -21,7 +21,7 @@ namespace FendaVia.Influx.Monitoring.General
 			return entity.GetAttachedScalarTimeSeries(DrainFlowTag);
 		}
 
-		public static ScalarTimeSeries? GetDrainVolumeTimeSeries(IInfluxEntity entity)
+		public static ScalarTimeSeries? GetDrainVolumeTimeSeries(this IInfluxEntity entity)
 		{
             return entity.GetAttachedScalarTimeSeries(DrainVolume1hTag);
         }

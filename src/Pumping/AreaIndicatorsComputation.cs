@@ -1,5 +1,4 @@
 using FendaVia.Influx.Monitoring.Pumping.Indicators.ComputationMethods;
-using FendaVia.Influx.Monitoring.Pumping.Indicators.HierarchyIndicators;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;

@@ -1,5 +1,4 @@
 using FendaVia.Influx.Monitoring.Pumping;
-using FendaVia.Influx.Monitoring.Pumping.Indicators.HierarchyIndicators;
 using FendaVia.Em2s;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Indicators;

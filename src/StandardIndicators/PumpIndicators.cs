@@ -61,7 +61,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             indicatorManager.Register(pumpedVolume);
         }
 
-        internal static async Task<IEnumerable<TimeSeries.DataSample<double>>> ComputePumpFunctioningTime(Pump instance, IIndicatorComputeContext context)
+        internal static async Task<IEnumerable<DataSample<double>>> ComputePumpFunctioningTime(Pump instance, IIndicatorComputeContext context)
         {
             ValidationHelper.IsNotNull(instance, null);
             ValidationHelper.IsNotNull(context, null);
@@ -72,7 +72,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             return await context.GetAggregatedData(instance, "FunctioningTime1h", AggregationFunction.Spread, TimeSpan.FromDays(1), defaultValue: 0);
         }
 
-        internal static async Task<IEnumerable<TimeSeries.DataSample<double>>> ComputeNumberOfStarts(Pump instance, IIndicatorComputeContext context)
+        internal static async Task<IEnumerable<DataSample<double>>> ComputeNumberOfStarts(Pump instance, IIndicatorComputeContext context)
         {
             ValidationHelper.IsNotNull(instance, null);
             ValidationHelper.IsNotNull(context, null);
@@ -82,7 +82,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             return await context.GetAggregatedData(instance, "NumberOfStart1h", AggregationFunction.Spread, TimeSpan.FromDays(1), defaultValue: 0);
         }
 
-        internal static async Task<IEnumerable<TimeSeries.DataSample<double>>> ComputePumpedVolume(Pump instance, IIndicatorComputeContext context)
+        internal static async Task<IEnumerable<DataSample<double>>> ComputePumpedVolume(Pump instance, IIndicatorComputeContext context)
         {
             ValidationHelper.IsNotNull(instance, null);
             ValidationHelper.IsNotNull(context, null);

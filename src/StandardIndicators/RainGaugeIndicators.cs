@@ -31,7 +31,7 @@ public class RainGaugeIndicators : IIndicatorFactory
     public static readonly string RainAccumulationIndicator = "RainGaugeAccumulation";
 
     /// <inheritdoc />
-    public void Build(IIndicatorManager indicatorManager, IServiceProvider serviceProvider)
+    public void Build(IIndicatorManager indicatorManager, FendaVia.Em2s.IServiceProvider serviceProvider)
     {
         ValidationHelper.IsNotNull(indicatorManager);
         ValidationHelper.IsNotNull(serviceProvider);

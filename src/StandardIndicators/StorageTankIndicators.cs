@@ -143,7 +143,7 @@ public class StorageTankIndicators : IIndicatorFactory
     }
 
     /// <inheritdoc />
-    public void Build(IIndicatorManager indicatorManager, IServiceProvider serviceProvider)
+    public void Build(IIndicatorManager indicatorManager, FendaVia.Em2s.IServiceProvider serviceProvider)
     {
         ValidationHelper.IsNotNull(indicatorManager);
         ValidationHelper.IsNotNull(serviceProvider);

@@ -1,0 +1,130 @@
+using FendaVia.Em2s.ServiceModel.Publication.Fluent;
+using FendaVia.Influx.Client;
+using FendaVia.Influx.PublicationService;
+
+namespace Monitoring.Host;
+
+/// <summary>The host's commands: each runs one kind of job the modules registered and prints its result.</summary>
+public static class Commands
+{
+    public static readonly string Usage = string.Join(Environment.NewLine,
+        "usage: Host CONFIG.json COMMAND [ARGS]",
+        "  modules                                  modules and what each registered",
+        "  indicators FROM TO [ENTITY] [INDICATOR]  computes each registered indicator for each entity of its type",
+        "  publication FROM TO                      evaluates each published property of each published entity");
+
+    public static async Task<int> RunAsync(PlatformHost host, string command, string[] args, TextWriter output)
+    {
+        switch (command)
+        {
+            case "modules":
+                Modules(host, output);
+                return 0;
+            case "indicators" when args.Length >= 2:
+                await IndicatorsAsync(host, ConfigurationLoader.ParseTime(args[0]), ConfigurationLoader.ParseTime(args[1]), args.ElementAtOrDefault(2), args.ElementAtOrDefault(3), output);
+                return 0;
+            case "publication" when args.Length >= 2:
+                await PublicationAsync(host, ConfigurationLoader.ParseTime(args[0]), ConfigurationLoader.ParseTime(args[1]), output);
+                return 0;
+            default:
+                output.WriteLine(Usage);
+                return 2;
+        }
+    }
+
+    public static void Modules(PlatformHost host, TextWriter output)
+    {
+        foreach (var record in host.Modules)
+        {
+            output.WriteLine(record.Module.GetType().Name);
+            foreach (var indicator in record.Indicators)
+            {
+                output.WriteLine($"  indicator {indicator.EntityType.Name}.{indicator.Name} ({indicator.GetType().Name}, {(string)indicator.Description})");
+            }
+
+            foreach (var configurator in record.Initialization.Features.PublicationOptions.Configurators)
+            {
+                output.WriteLine($"  publication {configurator.Name}");
+            }
+        }
+    }
+
+    public static async Task IndicatorsAsync(PlatformHost host, DateTime from, DateTime to, string entityName, string indicatorName, TextWriter output)
+    {
+        foreach (var entity in host.Store.Entities.OfType<InfluxEntity>().Where(e => entityName is null || e.Name == entityName))
+        {
+            foreach (var indicator in host.Indicators.For(entity, indicatorName))
+            {
+                output.WriteLine($"{entity.Name} {indicator.Name} ({indicator.GetType().Name})");
+                try
+                {
+                    WriteResult(await host.Indicators.ComputeAsync(indicator, entity, from, to), output);
+                }
+                catch (Exception e)
+                {
+                    output.WriteLine($"  error: {e.GetType().Name}: {e.Message}");
+                }
+            }
+        }
+    }
+
+    public static async Task PublicationAsync(PlatformHost host, DateTime from, DateTime to, TextWriter output)
+    {
+        var webService = new PublicationWebServiceBuilder();
+        foreach (var type in host.Modules.SelectMany(m => m.Initialization.Features.PublicationOptions.Configurators))
+        {
+            ((IPublicationWebServiceConfigurator)Activator.CreateInstance(type)).Configure(webService);
+        }
+
+        foreach (var published in webService.Types)
+        {
+            output.WriteLine(published.Name);
+            foreach (var entity in host.Store.Entities.Where(published.EntityType.IsInstanceOfType).OfType<InfluxEntity>())
+            {
+                foreach (var property in published.Properties)
+                {
+                    output.WriteLine($"  {entity.Name}.{property.Name}");
+                    if (property.Indicator is not null)
+                    {
+                        var name = property.Indicator(entity);
+                        foreach (var indicator in host.Indicators.For(entity, name))
+                        {
+                            WriteResult(await host.Indicators.ComputeAsync(indicator, entity, from, to), output);
+                        }
+                    }
+                    else
+                    {
+                        WriteResult(property.TimeSeries(entity)?.GetDataSamples(from, to), output);
+                    }
+                }
+            }
+        }
+    }
+
+    private static void WriteResult(object result, TextWriter output)
+    {
+        switch (result)
+        {
+            case IEnumerable<DataSample<double>> samples:
+                foreach (var sample in samples)
+                {
+                    output.WriteLine($"  {sample.Time:yyyy-MM-ddTHH:mm:ssZ} {(sample.IsMissing ? "missing" : PlatformHost.Format(sample.Value))}");
+                }
+
+                break;
+            case IEnumerable<DoubleNamedValue> values:
+                foreach (var value in values)
+                {
+                    output.WriteLine($"  {value}");
+                }
+
+                break;
+            case null:
+                output.WriteLine("  (none)");
+                break;
+            default:
+                output.WriteLine("  " + result.ToString().Replace(Environment.NewLine, Environment.NewLine + "  "));
+                break;
+        }
+    }
+}

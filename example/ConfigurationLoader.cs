@@ -1,0 +1,209 @@
+using System.Globalization;
+using System.Reflection;
+using System.Text.Json;
+using FendaVia.Influx.Entities;
+using FendaVia.Influx.Execution;
+
+namespace Monitoring.Host;
+
+/// <summary>
+/// Reads a JSON configuration into the stand-in entity store: entities with their type, name, parent, property values,
+/// references to other entities by name, attached properties and settings, and time series with their samples.
+/// </summary>
+public static class ConfigurationLoader
+{
+    private static readonly Assembly[] Assemblies = { typeof(InfluxEntity).Assembly, typeof(FendaVia.Influx.Monitoring.StandardIndicators.AreaIndicators).Assembly };
+
+    public static EntityStore Load(string json)
+    {
+        var store = new EntityStore();
+        using var document = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+        var items = document.RootElement.GetProperty("entities").EnumerateArray().ToList();
+
+        // First the entities, so that references and parents can name any of them.
+        var created = new List<(object Entity, JsonElement Item)>();
+        foreach (var item in items)
+        {
+            var type = ResolveType(item.GetProperty("type").GetString());
+            var entity = Activator.CreateInstance(type, nonPublic: true);
+            if (item.TryGetProperty("name", out var name))
+            {
+                SetMember(entity, "Name", name.GetString());
+            }
+
+            if (item.TryGetProperty("id", out var id))
+            {
+                SetMember(entity, "Id", Guid.Parse(id.GetString()));
+            }
+
+            store.Add(entity);
+            created.Add((entity, item));
+        }
+
+        foreach (var (entity, item) in created)
+        {
+            if (item.TryGetProperty("parent", out var parent) && entity is InfluxEntity child)
+            {
+                child.ParentEntity = store.Find(parent.GetString()) ?? throw new InvalidOperationException($"Unknown parent '{parent.GetString()}' of '{child.Name}'.");
+            }
+
+            if (item.TryGetProperty("properties", out var properties))
+            {
+                foreach (var property in properties.EnumerateObject())
+                {
+                    SetPath(entity, property.Name, target => ConvertValue(property.Value, target, store));
+                }
+            }
+
+            if (item.TryGetProperty("series", out var series))
+            {
+                foreach (var property in series.EnumerateObject())
+                {
+                    SetPath(entity, property.Name, _ => CreateSeries(property.Name, entity, property.Value));
+                }
+            }
+
+            if (item.TryGetProperty("attached", out var attached) && entity is InfluxEntity host)
+            {
+                foreach (var property in attached.EnumerateObject())
+                {
+                    host.SetAttachedScalarTimeSeries(property.Name, CreateSeries(property.Name, entity, property.Value));
+                }
+            }
+
+            if (item.TryGetProperty("attachedProperties", out var attachedProperties) && entity is InfluxEntity owner)
+            {
+                foreach (var property in attachedProperties.EnumerateObject())
+                {
+                    var value = Activator.CreateInstance(ResolveType(property.Name), nonPublic: true);
+                    foreach (var member in property.Value.EnumerateObject())
+                    {
+                        SetPath(value, member.Name, target => ConvertValue(member.Value, target, store));
+                    }
+
+                    owner.SetAttachedProperty(value);
+                }
+            }
+        }
+
+        // A pumping station's pumps are the pumps below it when the configuration does not list them.
+        foreach (var station in store.GetEntities<PumpingStation>().Where(s => s.PumpList.Count == 0))
+        {
+            station.PumpList.AddRange(store.GetEntities<Pump>().Where(p => IsBelow(p, station)));
+        }
+
+        return store;
+    }
+
+    /// <summary>Parses "2024-01-01T00:00:00Z" as a UTC time.</summary>
+    public static DateTime ParseTime(string text) => DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+
+    public static Type ResolveType(string name)
+    {
+        var matches = Assemblies.SelectMany(a => a.GetTypes()).Where(t => t.FullName == name || t.Name == name).ToList();
+        return matches.FirstOrDefault(t => t.FullName == name)
+            ?? matches.FirstOrDefault(t => t.Assembly == Assemblies[1])
+            ?? matches.FirstOrDefault()
+            ?? throw new InvalidOperationException($"Unknown type '{name}'.");
+    }
+
+    private static bool IsBelow(InfluxEntity entity, InfluxEntity ancestor)
+    {
+        for (var parent = entity.ParentEntity; parent is not null; parent = parent.ParentEntity)
+        {
+            if (parent == ancestor)
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    private static ScalarTimeSeries CreateSeries(string name, object owner, JsonElement samples)
+    {
+        var series = new ScalarTimeSeries { Name = name, Parent = owner, IsConfigured = true };
+        series.Write(samples.EnumerateArray().Select(sample =>
+        {
+            var time = ParseTime(sample[0].GetString());
+            return sample[1].ValueKind == JsonValueKind.Null
+                ? FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateMissing(time)
+                : new DataSample<double>(time, sample[1].GetDouble(), sample.GetArrayLength() < 3 || sample[2].GetBoolean(), DataSampleQuality.Normal, false);
+        }));
+        return series;
+    }
+
+    /// <summary>Sets a member given by a dotted path, creating the objects along it.</summary>
+    private static void SetPath(object target, string path, Func<Type, object> value)
+    {
+        var parts = path.Split('.');
+        for (int i = 0; i < parts.Length - 1; i++)
+        {
+            var member = FindMember(target.GetType(), parts[i]);
+            var next = GetMember(target, member);
+            if (next is null)
+            {
+                next = Activator.CreateInstance(MemberType(member), nonPublic: true);
+                SetMember(target, parts[i], next);
+            }
+
+            target = next;
+        }
+
+        SetMember(target, parts[^1], value(MemberType(FindMember(target.GetType(), parts[^1]))));
+    }
+
+    private static object ConvertValue(JsonElement value, Type target, EntityStore store)
+    {
+        if (value.ValueKind == JsonValueKind.String && !target.IsAssignableFrom(typeof(string)) && (typeof(IEntityBase).IsAssignableFrom(target) || target.IsInterface))
+        {
+            return store.Find(value.GetString()) ?? throw new InvalidOperationException($"Unknown entity '{value.GetString()}'.");
+        }
+
+        if (value.ValueKind == JsonValueKind.Array && target.IsGenericType && target.GetGenericArguments() is [var item] && (typeof(IEntityBase).IsAssignableFrom(item) || item.IsInterface))
+        {
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+            foreach (var element in value.EnumerateArray())
+            {
+                list.Add(ConvertValue(element, item, store));
+            }
+
+            return list;
+        }
+
+        if (target == typeof(DateTime))
+        {
+            return ParseTime(value.GetString());
+        }
+
+        return value.Deserialize(target, new JsonSerializerOptions { Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() } });
+    }
+
+    private static MemberInfo FindMember(Type type, string name)
+        => (MemberInfo)type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+            ?? type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+            ?? throw new InvalidOperationException($"{type.Name} has no member '{name}'.");
+
+    private static Type MemberType(MemberInfo member) => member is PropertyInfo p ? p.PropertyType : ((FieldInfo)member).FieldType;
+
+    private static object GetMember(object target, MemberInfo member) => member is PropertyInfo p ? p.GetValue(target) : ((FieldInfo)member).GetValue(target);
+
+    private static void SetMember(object target, string name, object value)
+    {
+        var member = FindMember(target.GetType(), name);
+        if (member is PropertyInfo property)
+        {
+            (property.SetMethod ?? property.DeclaringType.GetProperty(name)?.SetMethod)?.Invoke(target, new[] { value });
+            if (property.SetMethod is null)
+            {
+                var backing = property.DeclaringType.GetField($"<{name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
+                    ?? throw new InvalidOperationException($"{target.GetType().Name}.{name} cannot be set.");
+                backing.SetValue(target, value);
+            }
+        }
+        else
+        {
+            ((FieldInfo)member).SetValue(target, value);
+        }
+    }
+}

@@ -1,0 +1,101 @@
+// Stand-in for the platform (FendaVia.Influx.Execution, FendaVia.Influx.Hierarchies): the in-memory entity store
+// and the default hierarchy built from the entities' parents.
+using FendaVia.Influx.Entities;
+
+namespace FendaVia.Influx.Execution
+{
+    /// <summary>The entities of the configuration being executed.</summary>
+    public interface IExecutionEntityStore
+    {
+        IEnumerable<object> Entities { get; }
+
+        T GetSingleton<T>() where T : class;
+
+        IEnumerable<T> GetEntities<T>();
+    }
+
+    /// <summary>The stand-in store: a list of entities.</summary>
+    public class EntityStore : IExecutionEntityStore
+    {
+        private readonly List<object> entities = new();
+
+        public IEnumerable<object> Entities => this.entities;
+
+        public void Add(object entity)
+        {
+            if (!this.entities.Contains(entity))
+            {
+                this.entities.Add(entity);
+            }
+        }
+
+        public bool Remove(object entity) => this.entities.Remove(entity);
+
+        public T GetSingleton<T>() where T : class => this.entities.OfType<T>().FirstOrDefault();
+
+        public IEnumerable<T> GetEntities<T>() => this.entities.OfType<T>();
+
+        public InfluxEntity Find(string name) => this.entities.OfType<InfluxEntity>().FirstOrDefault(e => e.Name == name || e.Id.ToString() == name);
+    }
+}
+
+namespace FendaVia.Influx.Hierarchies
+{
+    using FendaVia.Influx.Execution;
+
+    public enum StandardHierarchies
+    {
+        Default,
+    }
+
+    /// <summary>A node of a hierarchy.</summary>
+    public class HierarchyNode
+    {
+        public IEntityBase Entity { get; init; }
+
+        public IEnumerable<HierarchyNode> Children { get; init; }
+    }
+
+    public interface IHierarchyService
+    {
+        IEnumerable<HierarchyNode> GetChildren(StandardHierarchies hierarchy, Guid id);
+
+        T GetFirstAncestorUsingDefaultHierarchy<T>(IEntityBase entity) where T : class;
+
+        IEnumerable<T> GetDescendantsUsingDefaultHierarchy<T>(IEntityBase entity);
+
+        IEnumerable<T> GetDescendantsUsingDefaultHierarchyAndRightsFilter<T>(Guid id);
+    }
+
+    /// <summary>The default hierarchy: each entity's parent is its <see cref="InfluxEntity.ParentEntity"/>.</summary>
+    public class HierarchyService : IHierarchyService
+    {
+        private readonly IExecutionEntityStore store;
+
+        public HierarchyService(IExecutionEntityStore store) => this.store = store;
+
+        public IEnumerable<HierarchyNode> GetChildren(StandardHierarchies hierarchy, Guid id)
+            => this.ChildrenOf(id).Select(c => new HierarchyNode { Entity = c, Children = this.GetChildren(hierarchy, c.Id) }).ToList();
+
+        public T GetFirstAncestorUsingDefaultHierarchy<T>(IEntityBase entity) where T : class
+        {
+            for (var parent = (entity as InfluxEntity)?.ParentEntity; parent is not null; parent = parent.ParentEntity)
+            {
+                if (parent is T found)
+                {
+                    return found;
+                }
+            }
+
+            return null;
+        }
+
+        public IEnumerable<T> GetDescendantsUsingDefaultHierarchy<T>(IEntityBase entity) => this.GetDescendantsUsingDefaultHierarchyAndRightsFilter<T>(entity.Id);
+
+        /// <summary>All descendants of the entity of the type, depth first (every right is granted here).</summary>
+        public IEnumerable<T> GetDescendantsUsingDefaultHierarchyAndRightsFilter<T>(Guid id)
+            => this.ChildrenOf(id).SelectMany(c => new[] { c }.Concat(this.GetDescendantsUsingDefaultHierarchyAndRightsFilter<InfluxEntity>(c.Id))).OfType<T>().ToList();
+
+        private IEnumerable<InfluxEntity> ChildrenOf(Guid id) => this.store.Entities.OfType<InfluxEntity>().Where(e => e.ParentEntity?.Id == id);
+    }
+}
