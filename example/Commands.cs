@@ -4,33 +4,65 @@ using FendaVia.Influx.PublicationService;
 
 namespace Monitoring.Host;
 
-/// <summary>The host's commands: each runs one kind of job the modules registered and prints its result.</summary>
-public static class Commands
+/// <summary>Marks a host command: a static method (PlatformHost, string[] args, TextWriter output) returning a Task.</summary>
+[AttributeUsage(AttributeTargets.Method)]
+public sealed class CommandAttribute : Attribute
 {
-    public static readonly string Usage = string.Join(Environment.NewLine,
-        "usage: Host CONFIG.json COMMAND [ARGS]",
-        "  modules                                  modules and what each registered",
-        "  indicators FROM TO [ENTITY] [INDICATOR]  computes each registered indicator for each entity of its type",
-        "  publication FROM TO                      evaluates each published property of each published entity");
+    public CommandAttribute(string name, string usage, int minimumArguments = 0)
+    {
+        this.Name = name;
+        this.Usage = usage;
+        this.MinimumArguments = minimumArguments;
+    }
+
+    public string Name { get; }
+
+    public string Usage { get; }
+
+    public int MinimumArguments { get; }
+}
+
+/// <summary>
+/// The host's commands: each runs one kind of job the modules registered and prints its result. Each command is a
+/// method marked with <see cref="CommandAttribute"/>, in this file or in another part of this class.
+/// </summary>
+public static partial class Commands
+{
+    private static IEnumerable<(CommandAttribute Command, System.Reflection.MethodInfo Method)> All
+        => typeof(Commands).GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .Select(m => (Command: m.GetCustomAttributes(typeof(CommandAttribute), false).OfType<CommandAttribute>().FirstOrDefault(), Method: m))
+            .Where(c => c.Command is not null)
+            .OrderBy(c => c.Command.Name, StringComparer.Ordinal);
+
+    public static string Usage => "usage: Host CONFIG.json COMMAND [ARGS]" + string.Concat(All.Select(c => Environment.NewLine + "  " + c.Command.Usage));
 
     public static async Task<int> RunAsync(PlatformHost host, string command, string[] args, TextWriter output)
     {
-        switch (command)
+        var found = All.FirstOrDefault(c => c.Command.Name == command);
+        if (found.Command is null || args.Length < found.Command.MinimumArguments)
         {
-            case "modules":
-                Modules(host, output);
-                return 0;
-            case "indicators" when args.Length >= 2:
-                await IndicatorsAsync(host, ConfigurationLoader.ParseTime(args[0]), ConfigurationLoader.ParseTime(args[1]), args.ElementAtOrDefault(2), args.ElementAtOrDefault(3), output);
-                return 0;
-            case "publication" when args.Length >= 2:
-                await PublicationAsync(host, ConfigurationLoader.ParseTime(args[0]), ConfigurationLoader.ParseTime(args[1]), output);
-                return 0;
-            default:
-                output.WriteLine(Usage);
-                return 2;
+            output.WriteLine(Usage);
+            return 2;
         }
+
+        await (Task)found.Method.Invoke(null, new object[] { host, args, output });
+        return 0;
     }
+
+    [Command("modules", "modules                                  modules and what each registered")]
+    private static Task ModulesCommand(PlatformHost host, string[] args, TextWriter output)
+    {
+        Modules(host, output);
+        return Task.CompletedTask;
+    }
+
+    [Command("indicators", "indicators FROM TO [ENTITY] [INDICATOR]  computes each registered indicator for each entity of its type", 2)]
+    private static Task IndicatorsCommand(PlatformHost host, string[] args, TextWriter output)
+        => IndicatorsAsync(host, ConfigurationLoader.ParseTime(args[0]), ConfigurationLoader.ParseTime(args[1]), args.ElementAtOrDefault(2), args.ElementAtOrDefault(3), output);
+
+    [Command("publication", "publication FROM TO                      evaluates each published property of each published entity", 2)]
+    private static Task PublicationCommand(PlatformHost host, string[] args, TextWriter output)
+        => PublicationAsync(host, ConfigurationLoader.ParseTime(args[0]), ConfigurationLoader.ParseTime(args[1]), output);
 
     public static void Modules(PlatformHost host, TextWriter output)
     {
@@ -101,7 +133,7 @@ public static class Commands
         }
     }
 
-    private static void WriteResult(object result, TextWriter output)
+    internal static void WriteResult(object result, TextWriter output)
     {
         switch (result)
         {

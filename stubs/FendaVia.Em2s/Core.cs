@@ -10,7 +10,7 @@ namespace FendaVia.Em2s
     }
 
     /// <summary>Argument checks.</summary>
-    public static class ValidationHelper
+    public static partial class ValidationHelper
     {
         public static T IsNotNull<T>(T value, string name = null)
         {
@@ -35,7 +35,7 @@ namespace FendaVia.Em2s
     }
 
     /// <summary>A text resolved from a resource when it is read.</summary>
-    public sealed class LocalizableString
+    public sealed partial class LocalizableString
     {
         private readonly Func<string> resolve;
 
@@ -54,7 +54,7 @@ namespace FendaVia.Em2s
     }
 
     /// <summary>Sequence helpers the modules call as extensions.</summary>
-    public static class EnumerableExtensions
+    public static partial class EnumerableExtensions
     {
         public static IEnumerable<T> AsEnumerable<T>(this T item)
         {
@@ -88,7 +88,7 @@ namespace FendaVia.Em2s
     }
 
     /// <summary>String helpers the modules call as extensions.</summary>
-    public static class StringExtensions
+    public static partial class StringExtensions
     {
         /// <summary>Creates the trace source named by the string.</summary>
         public static TraceSource Create(this string name) => new(name);

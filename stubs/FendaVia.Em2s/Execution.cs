@@ -5,7 +5,7 @@ using FendaVia.Influx.Execution;
 namespace FendaVia.Em2s.Execution
 {
     /// <summary>A lifecycle context that resolves services.</summary>
-    public abstract class ModuleContext
+    public abstract partial class ModuleContext
     {
         protected ModuleContext(IServiceProvider services) => this.Services = services;
 
@@ -36,7 +36,7 @@ namespace FendaVia.Em2s.Execution
     }
 
     /// <summary>The execution application's contexts (starting, started, closing).</summary>
-    public class ExecutionApplicationModuleContext : ModuleContext, IExecutionApplicationModuleStartingContext, IExecutionApplicationModuleStartedContext, IExecutionApplicationModuleClosingContext
+    public partial class ExecutionApplicationModuleContext : ModuleContext, IExecutionApplicationModuleStartingContext, IExecutionApplicationModuleStartedContext, IExecutionApplicationModuleClosingContext
     {
         public ExecutionApplicationModuleContext(IServiceProvider services)
             : base(services)
@@ -52,7 +52,7 @@ namespace FendaVia.Em2s.Runtime
     {
     }
 
-    public class RuntimeInitializationContext
+    public partial class RuntimeInitializationContext
     {
         public RuntimeFeatures Features { get; } = new();
     }

@@ -2,7 +2,7 @@
 namespace FendaVia.Em2s
 {
     /// <summary>Services by type, registered by the host and the modules.</summary>
-    public class PlatformServiceProvider : IServiceProvider
+    public partial class PlatformServiceProvider : IServiceProvider
     {
         private readonly Dictionary<Type, Func<object>> services = new();
 

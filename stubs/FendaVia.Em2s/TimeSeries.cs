@@ -13,7 +13,7 @@ namespace FendaVia.Em2s.TimeSeries
     }
 
     /// <summary>One value of a time series at a time.</summary>
-    public class DataSample<TValue>
+    public partial class DataSample<TValue>
     {
         public DataSample(DateTime time, TValue value)
             : this(time, value, true, DataSampleQuality.Normal, false)
@@ -51,7 +51,7 @@ namespace FendaVia.Em2s.TimeSeries
     }
 
     /// <summary>A scalar time series: its samples live in memory, ordered by time.</summary>
-    public class ScalarTimeSeries
+    public partial class ScalarTimeSeries
     {
         private readonly List<DataSample<double>> samples = new();
 
@@ -164,7 +164,7 @@ namespace FendaVia.Em2s.TimeSeries
     }
 
     /// <summary>The other spellings of the sample queries that the modules use.</summary>
-    public static class ScalarTimeSeriesQueryExtensions
+    public static partial class ScalarTimeSeriesQueryExtensions
     {
         public static Task<DataSample<double>[]> GetDataSamplesAsync(this ScalarTimeSeries series, DateTime start, DateTime end, bool includeBounds, TimeSeriesExtensionQueryFlags flags, DateTime? storeTime)
             => series.GetDataSamplesAsync(start, end, includeBounds, flags, storeTime);

@@ -4,7 +4,7 @@ using FendaVia.Influx.Entities;
 namespace FendaVia.Influx.Client
 {
     /// <summary>A row of a table: a header and its cells.</summary>
-    public class TableRow
+    public partial class TableRow
     {
         public TableRow(string header) => this.Header = header;
 
@@ -32,7 +32,7 @@ namespace FendaVia.Influx.Client
     }
 
     /// <summary>A table: column headers and rows.</summary>
-    public class TableValues
+    public partial class TableValues
     {
         public TableValues(IEnumerable<string> headers, IEnumerable<TableRow> rows)
         {

@@ -48,7 +48,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>A quantity of the configuration.</summary>
-    public class Quantity
+    public partial class Quantity
     {
         public Quantity(StandardQuantities standardQuantity) => this.StandardQuantity = standardQuantity;
 
@@ -82,7 +82,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>Base of the stand-in entities: identity, parent in the default hierarchy, attached series and properties.</summary>
-    public class InfluxEntity : IInfluxEntity
+    public partial class InfluxEntity : IInfluxEntity
     {
         private readonly Dictionary<string, ScalarTimeSeries> attachedSeries = new();
         private readonly Dictionary<Type, object> attachedProperties = new();
@@ -114,13 +114,13 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>An area.</summary>
-    public class Area : InfluxEntity, IArea
+    public partial class Area : InfluxEntity, IArea
     {
         public IArea Parent => this.ParentEntity as IArea;
     }
 
     /// <summary>An area with rain series.</summary>
-    public class RainArea : Area
+    public partial class RainArea : Area
     {
         public ScalarTimeSeries RawRainTimeSeries { get; set; }
 
@@ -132,19 +132,19 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>A collection system collects catchments.</summary>
-    public class CollectionSystemBase : CatchmentCollection
+    public partial class CollectionSystemBase : CatchmentCollection
     {
     }
 
-    public class CollectionSystem : CollectionSystemBase
+    public partial class CollectionSystem : CollectionSystemBase
     {
     }
 
-    public class CollectionSewageSystem : CollectionSystemBase
+    public partial class CollectionSewageSystem : CollectionSystemBase
     {
     }
 
-    public class Catchment : RainArea
+    public partial class Catchment : RainArea
     {
         /// <summary>Tag of the hourly drained volume series.</summary>
         public ScalarTimeSeries DrainVolume1h => this.GetAttachedScalarTimeSeries(nameof(this.DrainVolume1h));
@@ -152,17 +152,17 @@ namespace FendaVia.Influx.Entities
         public ScalarTimeSeries SteadyVolumeTimeSeries => this.GetAttachedScalarTimeSeries(nameof(this.SteadyVolumeTimeSeries));
     }
 
-    public class CatchmentCollection : RainArea
+    public partial class CatchmentCollection : RainArea
     {
     }
 
     /// <summary>Equipment placed in an area.</summary>
-    public class PlantEntity : InfluxEntity
+    public partial class PlantEntity : InfluxEntity
     {
     }
 
     /// <summary>A flow and the volumes computed from it.</summary>
-    public class FlowAndVolumesBase
+    public partial class FlowAndVolumesBase
     {
         public ScalarTimeSeries FlowTimeSeries { get; set; }
 
@@ -171,7 +171,7 @@ namespace FendaVia.Influx.Entities
         public ScalarTimeSeries DailyVolumeTimeSeries { get; set; }
     }
 
-    public class WasteWaterTreatmentPlant : PlantEntity
+    public partial class WasteWaterTreatmentPlant : PlantEntity
     {
         public ScalarTimeSeries IncommingFlowTimeSeries { get; set; }
 
@@ -191,7 +191,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>Equipment that runs.</summary>
-    public class RunableEquipment : PlantEntity
+    public partial class RunableEquipment : PlantEntity
     {
         public ScalarTimeSeries RunTimeSeries { get; set; }
     }
@@ -200,7 +200,7 @@ namespace FendaVia.Influx.Entities
     {
     }
 
-    public class Pump : RunableEquipment, IPump
+    public partial class Pump : RunableEquipment, IPump
     {
         public ScalarTimeSeries FaultTimeSeries { get; set; }
     }
@@ -215,7 +215,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>A pumping station: its pumps are the pumps below it in the default hierarchy.</summary>
-    public class PumpingStation : PlantEntity, IPumpingStation
+    public partial class PumpingStation : PlantEntity, IPumpingStation
     {
         public List<Pump> PumpList { get; set; } = new();
 
@@ -226,49 +226,49 @@ namespace FendaVia.Influx.Entities
         public ScalarTimeSeries FlowTimeSeries { get; set; }
     }
 
-    public class Sensor : PlantEntity
+    public partial class Sensor : PlantEntity
     {
     }
 
-    public class RainGauge : Sensor
+    public partial class RainGauge : Sensor
     {
         public ScalarTimeSeries PrecipitationTimeSeries { get; set; }
     }
 
-    public class FlowMeter : Sensor
+    public partial class FlowMeter : Sensor
     {
         public ScalarTimeSeries FlowTimeSeries { get; set; }
     }
 
-    public class StorageTank : PlantEntity
+    public partial class StorageTank : PlantEntity
     {
         public ScalarTimeSeries VolumeTimeSeries { get; set; }
     }
 
     /// <summary>Properties attached to a storage tank for its indicators.</summary>
-    public class StorageTankCoreIndicatorProperties
+    public partial class StorageTankCoreIndicatorProperties
     {
         public double Threshold { get; set; }
     }
 
-    public class RetentionTank : StorageTank
+    public partial class RetentionTank : StorageTank
     {
         public ScalarTimeSeries PumpedVolume1h => this.GetAttachedScalarTimeSeries(nameof(this.PumpedVolume1h));
     }
 
-    public class SewerOverflowBase : PlantEntity
+    public partial class SewerOverflowBase : PlantEntity
     {
         public FlowAndVolumesBase Flow { get; set; }
     }
 
     /// <summary>Rain gauge settings (a singleton of the configuration).</summary>
-    public class PluviometerSetting : InfluxEntity
+    public partial class PluviometerSetting : InfluxEntity
     {
         public TimeSpan ComputeWindow { get; set; } = TimeSpan.FromHours(1);
     }
 
     /// <summary>One interval of a compute period.</summary>
-    public class InfluxPeriodInterval
+    public partial class InfluxPeriodInterval
     {
         public InfluxPeriodInterval(DateTime startTime, DateTime endTime)
         {
@@ -282,7 +282,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>A period cut in intervals of one span.</summary>
-    public class ComputePeriod
+    public partial class ComputePeriod
     {
         public ComputePeriod(DateTime startTime, DateTime endTime, TimeSpan span)
         {

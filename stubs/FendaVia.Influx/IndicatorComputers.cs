@@ -35,7 +35,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>What the computers need: the series and how each step reduces.</summary>
-    public class ScalarIndicatorContext
+    public partial class ScalarIndicatorContext
     {
         internal IIndicatorComputeContext Compute { get; init; }
 
@@ -100,19 +100,19 @@ namespace FendaVia.Influx.Indicators
         private sealed record PeriodContext(DateTime StartTime, DateTime EndTime, IReadOnlyList<DataSample<double>> Samples) : IIndicatorPeriodComputationContext;
     }
 
-    public class InstantIndicatorContext : ScalarIndicatorContext
+    public partial class InstantIndicatorContext : ScalarIndicatorContext
     {
         internal AggregationFunction ResultsFunction { get; set; } = AggregationFunction.Sum;
     }
 
     /// <summary>Builds the context of a scalar indicator computation.</summary>
-    public class ScalarIndicatorContextBuilder : IndicatorContextBuilder<ScalarIndicatorContextBuilder, ScalarIndicatorContext>
+    public partial class ScalarIndicatorContextBuilder : IndicatorContextBuilder<ScalarIndicatorContextBuilder, ScalarIndicatorContext>
     {
         public static ScalarIndicatorContextBuilder Create(IIndicatorComputeContext context) => new() { Context = new ScalarIndicatorContext { Compute = context } };
     }
 
     /// <summary>Builds the context of an instant indicator computation.</summary>
-    public class InstantIndicatorContextBuilder : IndicatorContextBuilder<InstantIndicatorContextBuilder, InstantIndicatorContext>
+    public partial class InstantIndicatorContextBuilder : IndicatorContextBuilder<InstantIndicatorContextBuilder, InstantIndicatorContext>
     {
         public static InstantIndicatorContextBuilder Create(IIndicatorComputeContext context) => new() { Context = new InstantIndicatorContext { Compute = context } };
 
@@ -123,7 +123,7 @@ namespace FendaVia.Influx.Indicators
         }
     }
 
-    public abstract class IndicatorContextBuilder<TBuilder, TContext>
+    public abstract partial class IndicatorContextBuilder<TBuilder, TContext>
         where TBuilder : IndicatorContextBuilder<TBuilder, TContext>
         where TContext : ScalarIndicatorContext
     {
@@ -169,14 +169,14 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>The default scalar computer: one sample per interval.</summary>
-    public class ScalarIndicatorComputer : IScalarIndicatorComputer
+    public partial class ScalarIndicatorComputer : IScalarIndicatorComputer
     {
         public Task<IEnumerable<DataSample<double>>> ComputeAsync(ScalarIndicatorContext context, CancellationToken cancellationToken = default)
             => Task.FromResult<IEnumerable<DataSample<double>>>(context.ComputeIntervals());
     }
 
     /// <summary>The default instant computer: the interval values reduced to one sample at the end of the period.</summary>
-    public class InstantIndicatorComputer : IInstantIndicatorComputer
+    public partial class InstantIndicatorComputer : IInstantIndicatorComputer
     {
         public Task<DataSample<double>> ComputeAsync(InstantIndicatorContext context, CancellationToken cancellationToken = default)
         {

@@ -44,7 +44,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>An indicator: a named computation for the entities of one type.</summary>
-    public abstract class Indicator
+    public abstract partial class Indicator
     {
         public string Name { get; protected init; }
 
@@ -61,7 +61,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>An indicator giving one sample per aggregation interval.</summary>
-    public class ScalarIndicator : Indicator
+    public partial class ScalarIndicator : Indicator
     {
         private Func<object, IIndicatorComputeContext, Task<IEnumerable<DataSample<double>>>> compute;
 
@@ -75,7 +75,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>An indicator giving named values over the whole period.</summary>
-    public class InstantIndicator : Indicator
+    public partial class InstantIndicator : Indicator
     {
         private Func<object, IIndicatorComputeContext, Task<IEnumerable<DoubleNamedValue>>> compute;
 
@@ -89,7 +89,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>An indicator giving a table.</summary>
-    public class TableIndicator : Indicator
+    public partial class TableIndicator : Indicator
     {
         private Func<object, IIndicatorComputeContext, Task<FendaVia.Influx.Client.TableValues>> compute;
 
@@ -103,7 +103,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>A named value of an instant indicator.</summary>
-    public class DoubleNamedValue
+    public partial class DoubleNamedValue
     {
         public DoubleNamedValue(string name, double? value, StandardQuantities quantity = StandardQuantities.None)
         {
@@ -147,7 +147,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>The indicator manager: holds the registered indicators and computes them.</summary>
-    public class IndicatorManager : IIndicatorManager
+    public partial class IndicatorManager : IIndicatorManager
     {
         private readonly List<Indicator> indicators = new();
         private readonly FendaVia.Em2s.IServiceProvider services;
@@ -178,7 +178,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>The compute context the indicator manager hands to a computation.</summary>
-    public class IndicatorComputeContext : IIndicatorComputeContext
+    public partial class IndicatorComputeContext : IIndicatorComputeContext
     {
         public IndicatorComputeContext(DateTime start, DateTime end, TimeSpan aggregationPeriod, DateTime? snapshotTime, IExecutionEntityStore store, IHierarchyService hierarchy, FendaVia.Em2s.IServiceProvider services)
         {
@@ -210,7 +210,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>Context extensions: hierarchy look-ups and aggregations of attached series.</summary>
-    public static class IndicatorComputeContextExtensions
+    public static partial class IndicatorComputeContextExtensions
     {
         public static IEnumerable<T> GetDescendantsUsingDefaultHierarchy<T>(this IIndicatorComputeContext context, IEntityBase entity)
             => context.HierarchyService.GetDescendantsUsingDefaultHierarchy<T>(entity);

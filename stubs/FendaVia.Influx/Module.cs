@@ -31,7 +31,7 @@ namespace FendaVia.Influx
     }
 
     /// <summary>The platform's core module that every module depends on.</summary>
-    public class InfluxCoreModule : InfluxModule
+    public partial class InfluxCoreModule : InfluxModule
     {
     }
 }

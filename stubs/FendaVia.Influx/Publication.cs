@@ -15,7 +15,7 @@ namespace FendaVia.Influx.PublicationService
     }
 
     /// <summary>The web service being described: its published types.</summary>
-    public class PublicationWebServiceBuilder : IPublicationWebServiceBuilderContext
+    public partial class PublicationWebServiceBuilder : IPublicationWebServiceBuilderContext
     {
         public List<TypeDescription> Types { get; } = new();
 
@@ -33,7 +33,7 @@ namespace FendaVia.Influx.PublicationService
 namespace FendaVia.Em2s.ServiceModel.Publication.Fluent
 {
     /// <summary>A published property: bound to an indicator or to a time series.</summary>
-    public class PublishedProperty
+    public partial class PublishedProperty
     {
         public string Name { get; init; }
 
@@ -45,7 +45,7 @@ namespace FendaVia.Em2s.ServiceModel.Publication.Fluent
     }
 
     /// <summary>A published type: its name, entity type and properties.</summary>
-    public abstract class TypeDescription
+    public abstract partial class TypeDescription
     {
         protected TypeDescription(string name, Type entityType)
         {
@@ -60,7 +60,7 @@ namespace FendaVia.Em2s.ServiceModel.Publication.Fluent
         public List<PublishedProperty> Properties { get; } = new();
     }
 
-    public class TypeDescriptionBuilder<T> : TypeDescription
+    public partial class TypeDescriptionBuilder<T> : TypeDescription
     {
         public TypeDescriptionBuilder(string name)
             : base(name, typeof(T))
@@ -75,7 +75,7 @@ namespace FendaVia.Em2s.ServiceModel.Publication.Fluent
         }
     }
 
-    public class PropertyDescriptionBuilder<T>
+    public partial class PropertyDescriptionBuilder<T>
     {
         private readonly PublishedProperty property;
 

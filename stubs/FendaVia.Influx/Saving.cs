@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>The stand-in save context: attached series are created on the entity when missing.</summary>
-    public class InfluxEntitySaveChangesContext : IInfluxEntitySaveChangesContext
+    public partial class InfluxEntitySaveChangesContext : IInfluxEntitySaveChangesContext
     {
         public ScalarTimeSeries GetOrCreateAttachedSeries(InfluxEntity entity, string tag, string name)
         {
@@ -32,7 +32,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>Defaults an OnSave composer gives an attached series, unless the configuration set them.</summary>
-    public static class AttachedSeriesExtensions
+    public static partial class AttachedSeriesExtensions
     {
         public static ScalarTimeSeries AssignStandardQuantityIfNotConfigured(this ScalarTimeSeries series, Func<Quantity> quantity)
         {
@@ -71,7 +71,7 @@ namespace FendaVia.Influx.TimeSeries
     }
 
     /// <summary>A computed series: the input series aggregated over each compute period.</summary>
-    public class PeriodicAggregation : IComputedSeries
+    public partial class PeriodicAggregation : IComputedSeries
     {
         public PeriodicAggregationFunction AggregationFunction { get; set; }
 

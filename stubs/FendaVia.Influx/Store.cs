@@ -15,7 +15,7 @@ namespace FendaVia.Influx.Execution
     }
 
     /// <summary>The stand-in store: a list of entities.</summary>
-    public class EntityStore : IExecutionEntityStore
+    public partial class EntityStore : IExecutionEntityStore
     {
         private readonly List<object> entities = new();
 
@@ -49,7 +49,7 @@ namespace FendaVia.Influx.Hierarchies
     }
 
     /// <summary>A node of a hierarchy.</summary>
-    public class HierarchyNode
+    public partial class HierarchyNode
     {
         public IEntityBase Entity { get; init; }
 
@@ -68,7 +68,7 @@ namespace FendaVia.Influx.Hierarchies
     }
 
     /// <summary>The default hierarchy: each entity's parent is its <see cref="InfluxEntity.ParentEntity"/>.</summary>
-    public class HierarchyService : IHierarchyService
+    public partial class HierarchyService : IHierarchyService
     {
         private readonly IExecutionEntityStore store;
 

@@ -18,7 +18,7 @@ namespace FendaVia.Influx.TimeSeries
     }
 
     /// <summary>Creation and aggregation of samples.</summary>
-    public static class InfluxDataSampleHelper
+    public static partial class InfluxDataSampleHelper
     {
         public static DataSample<T> CreateRaw<T>(DateTime time, T value, bool isValid = true, DataSampleQuality quality = DataSampleQuality.Normal) => new(time, value, isValid, quality, false);
 
@@ -118,7 +118,7 @@ namespace FendaVia.Influx.TimeSeries
     }
 
     /// <summary>Sample extensions.</summary>
-    public static class DataSampleExtensions
+    public static partial class DataSampleExtensions
     {
         public static double? AggregateDataSamples(this IEnumerable<DataSample<double>> samples, AggregationFunction function) => InfluxDataSampleHelper.AggregateDataSamples(function, samples);
 
@@ -133,7 +133,7 @@ namespace FendaVia.Influx.TimeSeries
     }
 
     /// <summary>Rain computations.</summary>
-    public static class RainHelper
+    public static partial class RainHelper
     {
         /// <summary>Rain intensity (rain per hour) of each window of [start, end): the rain of the window over its length in hours.</summary>
         public static DataSample<double>[] RainIntensity(DateTime start, DateTime end, TimeSpan window, IEnumerable<DataSample<double>> samples)
@@ -148,7 +148,7 @@ namespace FendaVia.Influx.TimeSeries
     }
 
     /// <summary>Time-series maths. Rates are per hour: the integral of a flow in m3/h over hours is a volume in m3.</summary>
-    public static class ScalarMathMethods
+    public static partial class ScalarMathMethods
     {
         /// <summary>
         /// Trapezoidal integral over [start, end] (time in hours). With <paramref name="truncated"/> the signal is
@@ -218,7 +218,7 @@ namespace FendaVia.Influx.TimeSeries
 namespace FendaVia.Influx.TimeSeries
 {
     /// <summary>Date rounding helpers.</summary>
-    public static class DateTimeExtensions
+    public static partial class DateTimeExtensions
     {
         public static DateTime RoundToSeconds(this DateTime time) => new(time.Ticks - (time.Ticks % TimeSpan.TicksPerSecond), time.Kind);
 

@@ -6,7 +6,7 @@ namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity
 {
     /// <summary>The module is loaded after the given one.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class ModuleDependencyAttribute : Attribute
+    public sealed partial class ModuleDependencyAttribute : Attribute
     {
         public ModuleDependencyAttribute(Type dependency) => this.Dependency = dependency;
 
@@ -17,7 +17,7 @@ namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity
 namespace Lordetro.Em2s.Application.Publication
 {
     /// <summary>What a module registers for the publication web services.</summary>
-    public class PublicationOptions
+    public partial class PublicationOptions
     {
         public List<Type> Configurators { get; } = new();
 
@@ -28,7 +28,7 @@ namespace Lordetro.Em2s.Application.Publication
         }
     }
 
-    public static class PublicationFeatureExtensions
+    public static partial class PublicationFeatureExtensions
     {
         public static RuntimeFeatures Publication(this RuntimeFeatures features, Action<PublicationOptions> configure)
         {
