@@ -74,6 +74,11 @@ public static partial class Commands
                 output.WriteLine($"  indicator {indicator.EntityType.Name}.{indicator.Name} ({indicator.GetType().Name}, {(string)indicator.Description})");
             }
 
+            record.Registrations.ForEach(r => output.WriteLine("  " + r));
+            var options = record.Initialization.Features.ConfiguratorOptions;
+            options.AutoConfigurators.Concat(record.ConfigurationSetup.AutoConfigurators).ToList().ForEach(a => output.WriteLine($"  auto-configurator {a.Name}"));
+            record.ConfigurationSetup.Validators.ForEach(v => output.WriteLine($"  validator {v.Name}"));
+            options.FormBuilders.Concat(options.TreeBuilders).ToList().ForEach(b => output.WriteLine($"  configurator builder {b.Name}"));
             foreach (var configurator in record.Initialization.Features.PublicationOptions.Configurators)
             {
                 output.WriteLine($"  publication {configurator.Name}");

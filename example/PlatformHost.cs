@@ -1,12 +1,17 @@
 using System.Globalization;
 using System.Reflection;
 using FendaVia.Em2s;
+using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.Runtime;
 using FendaVia.Influx;
+using FendaVia.Influx.Client;
+using FendaVia.Influx.Configuration;
+using FendaVia.Influx.Events;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Monitoring.Host;
 
@@ -20,7 +25,14 @@ public sealed class PlatformHost
     {
         this.Store = store;
         this.Services.Register<IExecutionEntityStore>(store);
+        this.Services.Register<IEntityStore>(store);
         this.Services.Register<IHierarchyService>(new HierarchyService(store));
+        this.Services.Register<IInfluxSettingsService>(new InfluxSettingsService(store));
+        this.Services.Register<IConfigurationComposer>(this.Composer);
+        this.Services.Register<ITaskRegistrationService>(this.TaskRegistrations);
+        this.Services.Register<ITimeSeriesTrackerManager>(this.Tracker);
+        this.Services.Register<IClientService>(this.Client);
+        this.Services.Register<IEventManagerConfiguration>(this.Events);
         this.Indicators = new IndicatorManager(this.Services);
         this.Services.Register<IIndicatorManager>(this.Indicators);
         this.Services.Register<IScalarIndicatorComputer>(new ScalarIndicatorComputer());
@@ -32,6 +44,19 @@ public sealed class PlatformHost
     public PlatformServiceProvider Services { get; } = new();
 
     public IndicatorManager Indicators { get; }
+
+    public ConfigurationComposer Composer { get; } = new();
+
+    public TaskRegistrationService TaskRegistrations { get; } = new();
+
+    public TimeSeriesTrackerManager Tracker { get; } = new();
+
+    public ClientService Client { get; } = new();
+
+    public EventManagerConfiguration Events { get; } = new();
+
+    /// <summary>What the auto-configurators added and updated when the configuration was applied.</summary>
+    public AutoConfigurationVersionContext Applied { get; private set; }
 
     /// <summary>The modules in load order, each with what it registered.</summary>
     public List<ModuleRecord> Modules { get; } = new();
@@ -83,29 +108,91 @@ public sealed class PlatformHost
         }
 
         // The configuration application.
+        var application = new ConfigurationApplication(this.Services);
         foreach (var record in this.Modules)
         {
             record.Module.Initialize(record.Initialization);
+            record.Module.Setup(record.ConfigurationSetup);
         }
 
+        foreach (var record in this.Modules)
+        {
+            this.Track(record, () => record.Module.ConfigurationApplicationReady(new ConfigurationApplicationStartedContext(application)));
+        }
+
+        foreach (var record in this.Modules)
+        {
+            record.Module.Started(new ConfigurationApplicationModuleStartedContext(application));
+        }
+
+        // The configuration is applied: the auto-configurators complete it.
+        this.Applied = new AutoConfigurationVersionContext(this.Store);
+        foreach (var type in this.Modules.SelectMany(m => m.ConfigurationSetup.AutoConfigurators.Concat(m.Initialization.Features.ConfiguratorOptions.AutoConfigurators)).Distinct())
+        {
+            ((IConfigurationVersionAutoConfigurator)this.Create(type)).Configure(this.Applied);
+        }
+
+        HostSteps.Run(this, "apply");
+
         // The execution application.
+        foreach (var record in this.Modules)
+        {
+            record.Module.Setup(record.ExecutionSetup);
+            foreach (var (service, implementation) in record.ExecutionSetup.EntityStoreServices)
+            {
+                var register = typeof(PlatformServiceProvider).GetMethods().Single(m => m.Name == nameof(PlatformServiceProvider.Register) && m.GetParameters()[0].ParameterType.IsGenericType);
+                var factory = typeof(PlatformHost).GetMethod(nameof(this.Factory), BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(service).Invoke(this, new object[] { implementation });
+                register.MakeGenericMethod(service).Invoke(this.Services, new[] { factory });
+            }
+        }
+
+        var mvc = new ServiceCollection().AddControllers();
+        foreach (var record in this.Modules)
+        {
+            record.Module.ConfigureMvc(mvc);
+        }
+
         var execution = new ExecutionApplicationModuleContext(this.Services);
         foreach (var record in this.Modules)
         {
             int before = this.Indicators.Indicators.Count;
-            record.Module.Starting(execution);
+            this.Track(record, () => record.Module.Starting(execution));
             record.Indicators.AddRange(this.Indicators.Indicators.Skip(before));
         }
 
         foreach (var record in this.Modules)
         {
-            record.Module.Started(execution);
+            this.Track(record, () => record.Module.Started(execution));
         }
     }
+
+    /// <summary>Runs a module's lifecycle step and notes what it registered with the shared services.</summary>
+    private void Track(ModuleRecord record, Action step)
+    {
+        int composers = this.Client.Composers.Count, events = this.Events.Factories.Count, tasks = this.TaskRegistrations.Tasks.Count;
+        int saves = this.Composer.Composers.Count, settings = this.Composer.AttachedSettings.Count;
+        step();
+        record.Registrations.AddRange(this.Client.Composers.Skip(composers).Select(c => $"client composer {c.Composer.GetType().FullName} for {c.EntityType.Name}"));
+        record.Registrations.AddRange(this.Events.Factories.Skip(events).Select(f => $"event factory {f.GetType().Name}"));
+        record.Registrations.AddRange(this.TaskRegistrations.Tasks.Skip(tasks).Select(t => $"task {t.Name} ({t.Task.GetType().Name})"));
+        record.Registrations.AddRange(this.Composer.Composers.Skip(saves).Select(c => $"OnSave composer for {c.EntityType.Name}"));
+        record.Registrations.AddRange(this.Composer.AttachedSettings.Skip(settings).Select(a => $"attached setting {a.SourceType.Name} on {a.EntityType.Name}"));
+    }
+
+    /// <summary>Creates an object of the type, its constructor's parameters resolved from the services.</summary>
+    public object Create(Type type)
+    {
+        var constructor = type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).OrderBy(c => c.GetParameters().Length).First();
+        var resolve = typeof(PlatformServiceProvider).GetMethod(nameof(PlatformServiceProvider.GetService));
+        return constructor.Invoke(constructor.GetParameters().Select(p => resolve.MakeGenericMethod(p.ParameterType).Invoke(this.Services, null)).ToArray());
+    }
+
+    private Func<T> Factory<T>(Type implementation) => () => (T)this.Create(implementation);
 
     /// <summary>Ends the modules as the platform does when it stops.</summary>
     public void Close()
     {
+        this.Tracker.Dispose();
         var closing = new ExecutionApplicationModuleContext(this.Services);
         foreach (var record in this.Modules)
         {
@@ -124,6 +211,13 @@ public sealed class PlatformHost
 
         public RuntimeInitializationContext Initialization { get; } = new();
 
+        public ConfigurationApplicationModuleSetup ConfigurationSetup { get; } = new();
+
+        public ExecutionApplicationModuleSetup ExecutionSetup { get; } = new();
+
         public List<Indicator> Indicators { get; } = new();
+
+        /// <summary>Other registrations: composers, event factories, tasks, attached settings.</summary>
+        public List<string> Registrations { get; } = new();
     }
 }

@@ -4,7 +4,7 @@ using System.Diagnostics;
 namespace FendaVia.Em2s
 {
     /// <summary>The platform's service provider: resolves the services the host registered.</summary>
-    public interface IServiceProvider
+    public partial interface IServiceProvider
     {
         T GetService<T>();
     }

@@ -158,7 +158,7 @@ namespace FendaVia.Em2s.TimeSeries
     }
 
     /// <summary>A compute method whose samples are computed from other series when the series is read.</summary>
-    public interface IComputedSeries
+    public partial interface IComputedSeries
     {
         IEnumerable<DataSample<double>> Compute(DateTime start, DateTime end, DateTime? snapshotTime);
     }

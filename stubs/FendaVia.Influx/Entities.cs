@@ -60,7 +60,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>Any entity of the configuration.</summary>
-    public interface IEntityBase
+    public partial interface IEntityBase
     {
         Guid Id { get; }
 
@@ -68,7 +68,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>An entity with attached series and properties.</summary>
-    public interface IInfluxEntity : IEntityBase
+    public partial interface IInfluxEntity : IEntityBase
     {
         ScalarTimeSeries GetAttachedScalarTimeSeries(string tag);
 
@@ -76,7 +76,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>An area of the area hierarchy.</summary>
-    public interface IArea : IInfluxEntity
+    public partial interface IArea : IInfluxEntity
     {
         IArea Parent { get; }
     }
@@ -196,7 +196,7 @@ namespace FendaVia.Influx.Entities
         public ScalarTimeSeries RunTimeSeries { get; set; }
     }
 
-    public interface IPump : IInfluxEntity
+    public partial interface IPump : IInfluxEntity
     {
     }
 
@@ -205,7 +205,7 @@ namespace FendaVia.Influx.Entities
         public ScalarTimeSeries FaultTimeSeries { get; set; }
     }
 
-    public interface IPumpingStation : IInfluxEntity
+    public partial interface IPumpingStation : IInfluxEntity
     {
         IEnumerable<IPump> Pumps { get; }
 

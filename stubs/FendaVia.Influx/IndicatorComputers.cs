@@ -5,13 +5,13 @@ using FendaVia.Influx.TimeSeries;
 namespace FendaVia.Influx.Indicators
 {
     /// <summary>What a samples computer is given.</summary>
-    public interface IIndicatorComputationContext
+    public partial interface IIndicatorComputationContext
     {
         IReadOnlyList<DataSample<double>> Samples { get; }
     }
 
     /// <summary>The samples of one series over one interval.</summary>
-    public interface IIndicatorPeriodComputationContext : IIndicatorComputationContext
+    public partial interface IIndicatorPeriodComputationContext : IIndicatorComputationContext
     {
         DateTime StartTime { get; }
 
@@ -19,17 +19,17 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>Reduces the samples of one series over one interval to a value.</summary>
-    public interface ISamplesComputer
+    public partial interface ISamplesComputer
     {
         double? ComputeSamples(IIndicatorComputationContext context);
     }
 
-    public interface IScalarIndicatorComputer
+    public partial interface IScalarIndicatorComputer
     {
         Task<IEnumerable<DataSample<double>>> ComputeAsync(ScalarIndicatorContext context, CancellationToken cancellationToken = default);
     }
 
-    public interface IInstantIndicatorComputer
+    public partial interface IInstantIndicatorComputer
     {
         Task<DataSample<double>> ComputeAsync(InstantIndicatorContext context, CancellationToken cancellationToken = default);
     }

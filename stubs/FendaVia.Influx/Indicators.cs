@@ -31,12 +31,12 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>Builds and registers indicators.</summary>
-    public interface IIndicatorFactory
+    public partial interface IIndicatorFactory
     {
         void Build(IIndicatorManager indicatorManager, FendaVia.Em2s.IServiceProvider serviceProvider);
     }
 
-    public interface IIndicatorManager
+    public partial interface IIndicatorManager
     {
         Indicator Register(Indicator indicator);
 
@@ -127,7 +127,7 @@ namespace FendaVia.Influx.Indicators
     }
 
     /// <summary>What an indicator computation is given.</summary>
-    public interface IIndicatorComputeContext
+    public partial interface IIndicatorComputeContext
     {
         DateTime StartTime { get; }
 

@@ -1,6 +1,7 @@
 // Stand-in for the platform (FendaVia.Influx): the module base class the host loads and its core module.
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.Runtime;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace FendaVia.Influx
 {
@@ -23,9 +24,33 @@ namespace FendaVia.Influx
         {
         }
 
+        public virtual void Setup(ConfigurationApplicationModuleSetup setup)
+        {
+        }
+
+        public virtual void Setup(ExecutionApplicationModuleSetup setup)
+        {
+        }
+
+        public virtual void Started(IConfigurationApplicationModuleStartedContext context)
+        {
+        }
+
         public void Initialize(RuntimeInitializationContext context) => this.OnInitialize(context);
 
+        public void ConfigurationApplicationReady(ConfigurationApplicationStartedContext context) => this.OnConfigurationApplicationReady(context);
+
+        public void ConfigureMvc(IMvcBuilder builder) => this.OnConfigureMvc(builder);
+
         protected virtual void OnInitialize(RuntimeInitializationContext context)
+        {
+        }
+
+        protected virtual void OnConfigurationApplicationReady(ConfigurationApplicationStartedContext context)
+        {
+        }
+
+        protected virtual void OnConfigureMvc(IMvcBuilder builder)
         {
         }
     }

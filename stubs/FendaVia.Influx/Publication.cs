@@ -4,12 +4,12 @@ using FendaVia.Em2s.ServiceModel.Publication.Fluent;
 
 namespace FendaVia.Influx.PublicationService
 {
-    public interface IPublicationWebServiceConfigurator
+    public partial interface IPublicationWebServiceConfigurator
     {
         void Configure(IPublicationWebServiceBuilderContext context);
     }
 
-    public interface IPublicationWebServiceBuilderContext
+    public partial interface IPublicationWebServiceBuilderContext
     {
         PublicationWebServiceBuilder WebService { get; }
     }

@@ -6,7 +6,7 @@ using FendaVia.Influx.Indicators;
 namespace FendaVia.Influx.Entities
 {
     /// <summary>What an entity's save hands to its composers.</summary>
-    public interface IInfluxEntitySaveChangesContext
+    public partial interface IInfluxEntitySaveChangesContext
     {
         ScalarTimeSeries GetOrCreateAttachedSeries(InfluxEntity entity, string tag, string name);
 

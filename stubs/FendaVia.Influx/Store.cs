@@ -5,13 +5,8 @@ using FendaVia.Influx.Entities;
 namespace FendaVia.Influx.Execution
 {
     /// <summary>The entities of the configuration being executed.</summary>
-    public interface IExecutionEntityStore
+    public partial interface IExecutionEntityStore : FendaVia.Em2s.Execution.IEntityStore
     {
-        IEnumerable<object> Entities { get; }
-
-        T GetSingleton<T>() where T : class;
-
-        IEnumerable<T> GetEntities<T>();
     }
 
     /// <summary>The stand-in store: a list of entities.</summary>
@@ -39,6 +34,19 @@ namespace FendaVia.Influx.Execution
     }
 }
 
+namespace FendaVia.Em2s.Execution
+{
+    /// <summary>A store of entities.</summary>
+    public partial interface IEntityStore
+    {
+        IEnumerable<object> Entities { get; }
+
+        T GetSingleton<T>() where T : class;
+
+        IEnumerable<T> GetEntities<T>();
+    }
+}
+
 namespace FendaVia.Influx.Hierarchies
 {
     using FendaVia.Influx.Execution;
@@ -56,7 +64,7 @@ namespace FendaVia.Influx.Hierarchies
         public IEnumerable<HierarchyNode> Children { get; init; }
     }
 
-    public interface IHierarchyService
+    public partial interface IHierarchyService
     {
         IEnumerable<HierarchyNode> GetChildren(StandardHierarchies hierarchy, Guid id);
 

@@ -1,0 +1,195 @@
+using FendaVia.Em2s;
+using FendaVia.Em2s.Configuration;
+using FendaVia.Influx.Execution;
+using Lordetro.Em2s.Configuration.Services;
+using Lordetro.Em2s.Configuration.Services.ConfigurationTree;
+
+namespace Monitoring.Host;
+
+/// <summary>The configurator's jobs: registrations, forms and tree, auto-configuration, validation, save, and tasks.</summary>
+public static partial class Commands
+{
+    [Command("configurator", "configurator                             registered objects and settings, forms and configurator tree")]
+    private static Task ConfiguratorCommand(PlatformHost host, string[] args, TextWriter output)
+    {
+        var forms = new FormMetadataService();
+        var tree = new ConfigurationTreeService();
+        foreach (var record in host.Modules)
+        {
+            var options = record.Initialization.Features.ConfiguratorOptions;
+            output.WriteLine(record.Module.GetType().Name);
+            options.EntityAssemblies.ForEach(a => output.WriteLine($"  entities of {a.GetName().Name}"));
+            options.Objects.ForEach(o => output.WriteLine($"  object {o.Name}"));
+            options.AttachedProperties.ForEach(p => output.WriteLine($"  attached property {p.Property.Name} on {p.Entity.Name}"));
+            options.SingletonEntities.ForEach(s => output.WriteLine($"  singleton {s.Name}"));
+            options.GlobalSettings.ForEach(s => output.WriteLine($"  global setting {s.Setting.Name} ({s.Name})"));
+            foreach (var builder in options.FormBuilders)
+            {
+                ((IFormMetadataBuilder)host.Create(builder)).Configure(forms);
+            }
+
+            foreach (var builder in options.TreeBuilders)
+            {
+                ((IConfigurationTreeServiceBuilder)host.Create(builder)).Configure(tree);
+            }
+        }
+
+        host.Composer.AttachedSettings.ForEach(s => output.WriteLine($"attached setting {s.SourceType.Name} on {s.EntityType.Name} ({s.SettingType})"));
+        forms.Forms.ForEach(f => output.WriteLine($"form {f}"));
+        void Write(ConfigurationTreeNode node, string indent)
+        {
+            output.WriteLine(indent + node);
+            node.Children.ForEach(c => Write(c, indent + "  "));
+        }
+
+        output.WriteLine("tree");
+        tree.Roots.ForEach(r => Write(r, "  "));
+        tree.Hierarchies.ForEach(h => output.WriteLine($"hierarchy {h.Type.Name} > {string.Join(", ", h.Children.Select(c => c.Name))}"));
+        return Task.CompletedTask;
+    }
+
+    [Command("autoconfigure", "autoconfigure                            what the auto-configurators added and updated when the configuration was applied")]
+    private static Task AutoConfigureCommand(PlatformHost host, string[] args, TextWriter output)
+    {
+        host.Applied.Added.ForEach(e => output.WriteLine($"added {e.GetType().Name} {Describe(e)}"));
+        host.Applied.Updated.ForEach(e => output.WriteLine($"updated {e.GetType().Name} {Describe(e)}"));
+        return Task.CompletedTask;
+    }
+
+    [Command("validate", "validate                                 validates the entities and the configuration version")]
+    private static Task ValidateCommand(PlatformHost host, string[] args, TextWriter output)
+    {
+        foreach (var line in Validate(host))
+        {
+            output.WriteLine(line);
+        }
+
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Each entity's validation, each self-validating object's (entities and attached properties), then the validators.</summary>
+    public static IEnumerable<string> Validate(PlatformHost host)
+    {
+        foreach (var entity in host.Store.Entities.ToList())
+        {
+            var context = new ValidationContext(host.Store);
+            (entity as InfluxEntity)?.RunValidation(context);
+            var objects = new[] { entity }.Concat((entity as InfluxEntity)?.AttachedProperties.Values ?? Enumerable.Empty<object>());
+            foreach (var validatable in objects.OfType<IContextualValidatableObject>())
+            {
+                validatable.Validate(context);
+            }
+
+            foreach (var error in context.Errors)
+            {
+                yield return $"{Describe(entity)}: {error}";
+            }
+        }
+
+        var version = new ValidationContext(host.Store);
+        foreach (var validator in host.Modules.SelectMany(m => m.ConfigurationSetup.Validators))
+        {
+            ((IConfigurationVersionValidator)host.Create(validator)).Validate(version);
+        }
+
+        foreach (var error in version.Errors)
+        {
+            yield return $"configuration: {error}";
+        }
+
+        foreach (var line in HostSteps.Run(host, "validate"))
+        {
+            yield return line;
+        }
+    }
+
+    [Command("save", "save [ENTITY]                            saves entities: OnSave composers and the entities' own save")]
+    private static Task SaveCommand(PlatformHost host, string[] args, TextWriter output)
+    {
+        foreach (var line in Save(host, args.ElementAtOrDefault(0)))
+        {
+            output.WriteLine(line);
+        }
+
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Saves the entities (all, or the one named) and reports the attached series each save created.</summary>
+    public static IEnumerable<string> Save(PlatformHost host, string name)
+    {
+        var context = new InfluxEntitySaveChangesContext();
+        foreach (var entity in host.Store.Entities.OfType<InfluxEntity>().Where(e => name is null || e.Name == name).ToList())
+        {
+            var before = entity.AttachedSeries.Keys.ToList();
+            foreach (var composer in host.Composer.Composers.Where(c => c.EntityType.IsInstanceOfType(entity)))
+            {
+                composer.Compose(entity, context);
+            }
+
+            entity.RunSave(context);
+            foreach (var (tag, series) in entity.AttachedSeries.Where(a => !before.Contains(a.Key)))
+            {
+                yield return $"{entity.Name}: {tag} \"{series.Name}\" {series.Quantity}{(series.ComputeMethod is null ? string.Empty : " computed by " + series.ComputeMethod.GetType().Name)}{(series.IsDisabled ? " (disabled)" : string.Empty)}";
+            }
+        }
+
+        foreach (var line in HostSteps.Run(host, "save"))
+        {
+            yield return line;
+        }
+    }
+
+    [Command("tasks", "tasks [NAME]                             runs the registered tasks and the scheduled-task entities once")]
+    private static Task TasksCommand(PlatformHost host, string[] args, TextWriter output)
+    {
+        foreach (var line in RunTasks(host, args.ElementAtOrDefault(0)))
+        {
+            output.WriteLine(line);
+        }
+
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Runs each task once on what the tracker recorded, and reports the series each run wrote.</summary>
+    public static List<string> RunTasks(PlatformHost host, string name)
+    {
+        var tasks = host.TaskRegistrations.Tasks.Select(t => (t.Name, Run: (Action<IInfluxTaskExecutionContext>)t.Task.Execute))
+            .Concat(host.Store.Entities.OfType<IScheduledTask>().Select(t => (Name: Describe(t), Run: (Action<IInfluxTaskExecutionContext>)t.Execute)))
+            .Where(t => name is null || t.Name == name)
+            .ToList();
+        var lines = new List<string>();
+        foreach (var (taskName, run) in tasks)
+        {
+            var written = new List<(ScalarTimeSeries Series, int Count)>();
+            void Record(ScalarTimeSeries series, IReadOnlyList<DataSample<double>> samples)
+            {
+                lock (written)
+                {
+                    written.Add((series, samples.Count));
+                }
+            }
+
+            ScalarTimeSeries.SamplesWritten += Record;
+            try
+            {
+                run(new InfluxTaskExecutionContext(host.Services, DateTime.UtcNow));
+            }
+            finally
+            {
+                ScalarTimeSeries.SamplesWritten -= Record;
+            }
+
+            lines.Add($"task {taskName}");
+            foreach (var group in written.GroupBy(w => w.Series))
+            {
+                var samples = group.Key.AllSamples;
+                lines.Add($"  {Describe(group.Key.Parent)}.{group.Key.Name}: {group.Sum(g => g.Count)} samples written");
+                lines.AddRange(samples.Select(s => $"    {s.Time:yyyy-MM-ddTHH:mm:ssZ} {(s.IsMissing ? "missing" : PlatformHost.Format(s.Value))}"));
+            }
+        }
+
+        return lines;
+    }
+
+    private static string Describe(object entity) => entity is IEntityBase named ? named.Name ?? named.Id.ToString() : entity?.ToString();
+}
