@@ -78,6 +78,11 @@ public static partial class Commands
             {
                 output.WriteLine($"  publication {configurator.Name}");
             }
+
+            foreach (var name in record.ClientModuleNames)
+            {
+                output.WriteLine($"  client module {name}");
+            }
         }
     }
 
@@ -121,7 +126,14 @@ public static partial class Commands
                         var name = property.Indicator(entity);
                         foreach (var indicator in host.Indicators.For(entity, name))
                         {
-                            WriteResult(await host.Indicators.ComputeAsync(indicator, entity, from, to), output);
+                            try
+                            {
+                                WriteResult(await host.Indicators.ComputeAsync(indicator, entity, from, to), output);
+                            }
+                            catch (Exception e)
+                            {
+                                output.WriteLine($"  error: {e.GetType().Name}: {e.Message}");
+                            }
                         }
                     }
                     else

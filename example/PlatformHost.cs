@@ -7,6 +7,7 @@ using FendaVia.Influx;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
+using Lordetro.Em2s.Application.Configurator;
 
 namespace Monitoring.Host;
 
@@ -92,6 +93,11 @@ public sealed class PlatformHost
         var execution = new ExecutionApplicationModuleContext(this.Services);
         foreach (var record in this.Modules)
         {
+            ModuleRegistrationMediator.CollectClientModuleNames(record.ClientModuleNames, () => record.Module.Setup(new ExecutionApplicationModuleSetup()));
+        }
+
+        foreach (var record in this.Modules)
+        {
             int before = this.Indicators.Indicators.Count;
             record.Module.Starting(execution);
             record.Indicators.AddRange(this.Indicators.Indicators.Skip(before));
@@ -125,5 +131,7 @@ public sealed class PlatformHost
         public RuntimeInitializationContext Initialization { get; } = new();
 
         public List<Indicator> Indicators { get; } = new();
+
+        public List<string> ClientModuleNames { get; } = new();
     }
 }

@@ -5,6 +5,7 @@ using FendaVia.Influx.Indicators;
 using FendaVia.Influx.Indicators.Components;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
+using FendaVia.Em2s;
 
 namespace FendaVia.Influx.Monitoring.ECP
 {

@@ -59,6 +59,7 @@ namespace FendaVia.Influx.Indicators
             foreach (var interval in this.Compute.ComputePeriod.Intervals)
             {
                 var values = new List<DataSample<double>>();
+                var bySeries = new Dictionary<ScalarTimeSeries, DataSample<double>>();
                 foreach (var s in series)
                 {
                     // A samples computer or an integral also gets the sample that closes the interval.
@@ -85,9 +86,11 @@ namespace FendaVia.Influx.Indicators
                     {
                         values.Add(InfluxDataSampleHelper.CreateRaw(interval.StartTime, value.Value));
                     }
+
+                    bySeries[s] = value.HasValue ? values[^1] : InfluxDataSampleHelper.CreateMissing(interval.StartTime);
                 }
 
-                double? combined = InfluxDataSampleHelper.Aggregate(Across(this.SeriesFunction), values, interval.StartTime, interval.EndTime);
+                double? combined = this.CombineSeries(interval, values, bySeries);
                 result.Add(combined.HasValue ? InfluxDataSampleHelper.CreateRaw(interval.StartTime, combined.Value) : InfluxDataSampleHelper.CreateMissing(interval.StartTime));
             }
 
@@ -181,7 +184,7 @@ namespace FendaVia.Influx.Indicators
         public Task<DataSample<double>> ComputeAsync(InstantIndicatorContext context, CancellationToken cancellationToken = default)
         {
             var intervals = context.ComputeIntervals();
-            double? value = InfluxDataSampleHelper.Aggregate(ScalarIndicatorContext.Across(context.ResultsFunction), intervals, context.Compute.StartTime, context.Compute.EndTime);
+            double? value = context.ComputeResults(intervals);
             return Task.FromResult(value.HasValue ? InfluxDataSampleHelper.CreateRaw(context.Compute.EndTime, value.Value) : InfluxDataSampleHelper.CreateMissing(context.Compute.EndTime));
         }
     }
