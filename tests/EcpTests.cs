@@ -30,6 +30,49 @@ public class EcpTests
     };
 
     [Fact]
+    public async Task IndicatorsBalanceTheAddedElementsAgainstTheSubtractedOneForADay()
+    {
+        var host = Start(Week);
+        async Task<double> Daily(string indicator) => (await Values(host, "ECP system", indicator, Rainy, Rainy.AddDays(1))).Single();
+        async Task<double?> Instant(string indicator) => (await Named(host, "ECP system", indicator, Rainy, Rainy.AddDays(1))).Values.Single();
+
+        // Minimum flows 12 + 8 - 5; steady 24 x (2 + 1.5 - 1); wastewater 144 + 96 - 72; rain 4 x (5 + 3 - 2).
+        Assert.Equal(15, await Daily("AreaMinimumFlow"));
+        Assert.Equal(60, await Daily("AreaECPVolume"));
+        Assert.Equal(168, await Daily("AreaWasteWaterVolume"));
+        Assert.Equal(24, await Daily("AreaECPMVolume"));
+        // Produced 212 + 144 - 104; total counts the added elements only; rain-over 4 x (1 + 0.5), C has none.
+        Assert.Equal(252, await Daily("AreaProducedVolume"));
+        Assert.Equal(356, await Daily("AreaTotalVolume"));
+        Assert.Equal(6, await Daily("CollectionSewageSystemHourlyRainOverVolume"));
+        Assert.Equal(1, await Daily("AreaECPVolumesValidationStatus"));
+        Assert.Equal(252, await Instant("AreaInstantProducedVolume"));
+        Assert.Equal(1, await Instant("AreaInstantECPVolumesValidationStatus"));
+
+        // Ratios are fractions of the produced volume: 60 / 252, 168 / 252, 24 / 252.
+        Assert.Equal(0.238095, await Instant("ParasiticClearWaterVolumeRatio"));
+        Assert.Equal(0.666667, await Instant("WasteWaterVolumeRatio"));
+        Assert.Equal(0.095238, await Instant("MeteoricClearWaterVolumeRatio"));
+        // 60 a day over 12 of network; 168 a day over 0.15 a head.
+        Assert.Equal(5, await Instant("CollectionSystemLinearInfiltrationFactor"));
+        Assert.Equal(1120, await Instant("TheoreticalPopulationEquivalent"));
+        Assert.Equal(1, await Instant("ValidTotalVolumeRatio"));
+    }
+
+    [Fact]
+    public async Task RatiosOverSeveralDaysDivideTheirVolumesOrAverageTheDailyRatios()
+    {
+        var host = Start(Week);
+
+        // Over the week as one period: six dry days of 228 and the rainy one of 252 give 420 / 1620 and 24 / 1620.
+        Assert.Equal(420d / 1620, (await Named(host, "ECP system", "ParasiticClearWaterVolumeRatio", Day, Day.AddDays(7))).Values.Single()!.Value, 6);
+        Assert.Equal(24d / 1620, (await Named(host, "ECP system", "MeteoricClearWaterVolumeRatio", Day, Day.AddDays(7))).Values.Single()!.Value, 6);
+        // By day over three days: the mean of 60 / 228, 60 / 252 and 60 / 228, a fraction again.
+        var byDay = (IEnumerable<DoubleNamedValue>)await Compute(host, "ECP system", "ParasiticClearWaterVolumeRatio", Day, Day.AddDays(3), TimeSpan.FromDays(1));
+        Assert.Equal(((2 * 60d / 228) + (60d / 252)) / 3, byDay.Single().Value!.Value, 6);
+    }
+
+    [Fact]
     public async Task PublicationGivesTheEcpVolumesOfTheThreeTypes()
     {
         var host = Start(Week.Append(System("CollectionSewageSystem", "Sewage system")).ToArray());
@@ -74,6 +117,21 @@ public class EcpTests
         string modules = await Run(host, "modules");
 
         Assert.Contains("  publication EcpPublicationWebServiceConfigurator" + Environment.NewLine + "  client module ECPModule", modules);
+    }
+
+    [Fact]
+    public async Task StatusFailsWhenTheSubtractedVolumeExceedsTheAddedOneOrASeriesHasNoValue()
+    {
+        var host = Start(
+            Model("Inlet A", 12, 30, 2, 5, 144),
+            Model("Inlet B", 8, 20, 1.5, 3, 96).Replace($",\"WasteWaterVolumeTimeSeries\":{Series(7, _ => 96, 24)}", $",\"WasteWaterVolumeTimeSeries\":{Series(2, _ => 96, 24)}"),
+            Model("Outlet C", 5, 15, 1, 2, 72).Replace($"\"SteadyVolumeTimeSeries\":{Series(168, _ => 1)}", $"\"SteadyVolumeTimeSeries\":{Series(168, i => i < 24 ? 4 : 1)}"),
+            System("CollectionSystem", "ECP system"));
+
+        // On the first day C's steady volume (96) exceeds A's and B's (84); B's wastewater stops after the second day.
+        Assert.Equal(new[] { 0d, 1, 0 }, await Values(host, "ECP system", "AreaECPVolumesValidationStatus", Day, Day.AddDays(3), TimeSpan.FromDays(1)));
+        // Negative net steady volume is not clipped here: only the samples are made positive.
+        Assert.Equal(new[] { -12d }, await Values(host, "ECP system", "AreaECPVolume", Day, Day.AddDays(1)));
     }
 
     [Fact]

@@ -910,8 +910,8 @@ namespace FendaVia.Influx.Monitoring.ECP
         }
 
         /// <summary>
-        /// The four series sets are registered together; the series computer produces the net part
-        /// volume and the net produced volume, and Divide forms the ratio of the two.
+        /// The four series sets are registered together; the series computer gives each period's ratio of
+        /// the net part volume to the net produced volume, and the periods' ratios are averaged.
         /// </summary>
         private static Task<DataSample<double>> ComputeProducedVolumeRatio(IIndicatorComputeContext context,
                                                                                                    IEnumerable<ScalarTimeSeries> inputVolumeTimeSeries,
@@ -926,8 +926,8 @@ namespace FendaVia.Influx.Monitoring.ECP
             timeSeriesList.AddRange(inputTotalVolumeTimeSeries);
             timeSeriesList.AddRange(outputTotalVolumeTimeSeries);
 
-            // The part volumes come first and the produced volumes second; Divide depends on this
-            // order to know which value is the numerator.
+            // The part volumes come first and the produced volumes second; the ratio computer depends
+            // on this order to know which value is the numerator.
             var computeProducedVolumes = new AreaIndicatorComputeProducedVolumeRatio(inputVolumeTimeSeries, outputVolumeTimeSeries, inputTotalVolumeTimeSeries, outputTotalVolumeTimeSeries);
 
             var indicatorContext = InstantIndicatorContextBuilder.Create(context)
@@ -935,7 +935,7 @@ namespace FendaVia.Influx.Monitoring.ECP
                                                                  .ShouldBePositive()
                                                                  .UseSamplesComputer(AggregationFunction.Sum)
                                                                  .UseSeriesComputer(computeProducedVolumes)
-                                                                 .UseResultsComputer(AggregationFunction.Divide)
+                                                                 .UseResultsComputer(AggregationFunction.Average)
                                                                  .BuildIndicatorContext();
 
             return context.ServiceProvider.GetService<IInstantIndicatorComputer>().ComputeAsync(indicatorContext);

@@ -64,9 +64,7 @@ namespace FendaVia.Influx.Monitoring.ECP
 				AreaIndicatorsComputation.ComputeAreaECPVolumesValidationStatusAsync);
 			indicatorManager.Register(areaEcpStatusIndicator);
 
-			// This instant status indicator reuses the identifier of the scalar one above, unlike
-			// the other pairs, which add "Instant" to the name.
-			InstantIndicator areaEcpInstantStatusIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaECPVolumesValidationStatus", LocalizableString.FromResource(() => IndicatorResources.ECPVolumesValidationStatus),
+			InstantIndicator areaEcpInstantStatusIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaInstantECPVolumesValidationStatus", LocalizableString.FromResource(() => IndicatorResources.ECPVolumesValidationStatus),
 				AreaIndicatorsComputation.ComputeAreaInstantECPVolumesValidationStatusAsync);
 			indicatorManager.Register(areaEcpInstantStatusIndicator);
 
