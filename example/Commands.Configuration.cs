@@ -48,11 +48,21 @@ public static partial class Commands
         return Task.CompletedTask;
     }
 
-    [Command("autoconfigure", "autoconfigure                            what the auto-configurators added and updated when the configuration was applied")]
+    [Command("autoconfigure", "autoconfigure [RUNS]                     what each auto-configurator added and updated when the configuration was applied (run 1), then runs them again up to RUNS times")]
     private static Task AutoConfigureCommand(PlatformHost host, string[] args, TextWriter output)
     {
-        host.Applied.Added.ForEach(e => output.WriteLine($"added {e.GetType().Name} {Describe(e)}"));
-        host.Applied.Updated.ForEach(e => output.WriteLine($"updated {e.GetType().Name} {Describe(e)}"));
+        int runs = args.Length > 0 ? int.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 1;
+        for (int run = 1; run <= runs; run++)
+        {
+            output.WriteLine($"run {run}");
+            foreach (var (record, type, version) in run == 1 ? host.Applied : host.AutoConfigure())
+            {
+                output.WriteLine($"  {record.Module.GetType().Name} {type.Name}: {(version.Added.Count == 0 ? "nothing added" : $"added {version.Added.Count}")}");
+                version.Added.ForEach(e => output.WriteLine($"    added {e.GetType().Name} {Describe(e)}"));
+                version.Updated.ForEach(e => output.WriteLine($"    updated {e.GetType().Name} {Describe(e)}"));
+            }
+        }
+
         return Task.CompletedTask;
     }
 

@@ -11,6 +11,7 @@ using FendaVia.Influx.Events;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
+using Lordetro.Em2s.Application.Configurator;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Monitoring.Host;
@@ -55,8 +56,8 @@ public sealed class PlatformHost
 
     public EventManagerConfiguration Events { get; } = new();
 
-    /// <summary>What the auto-configurators added and updated when the configuration was applied.</summary>
-    public AutoConfigurationVersionContext Applied { get; private set; }
+    /// <summary>What each auto-configurator added and updated when the configuration was applied.</summary>
+    public List<(ModuleRecord Module, Type AutoConfigurator, AutoConfigurationVersionContext Version)> Applied { get; } = new();
 
     /// <summary>The modules in load order, each with what it registered.</summary>
     public List<ModuleRecord> Modules { get; } = new();
@@ -126,18 +127,14 @@ public sealed class PlatformHost
         }
 
         // The configuration is applied: the auto-configurators complete it.
-        this.Applied = new AutoConfigurationVersionContext(this.Store);
-        foreach (var type in this.Modules.SelectMany(m => m.ConfigurationSetup.AutoConfigurators.Concat(m.Initialization.Features.ConfiguratorOptions.AutoConfigurators)).Distinct())
-        {
-            ((IConfigurationVersionAutoConfigurator)this.Create(type)).Configure(this.Applied);
-        }
+        this.Applied.AddRange(this.AutoConfigure());
 
         HostSteps.Run(this, "apply");
 
         // The execution application.
         foreach (var record in this.Modules)
         {
-            record.Module.Setup(record.ExecutionSetup);
+            ModuleRegistrationMediator.CollectClientModuleNames(record.ClientModuleNames, () => record.Module.Setup(record.ExecutionSetup));
             foreach (var (service, implementation) in record.ExecutionSetup.EntityStoreServices)
             {
                 var register = typeof(PlatformServiceProvider).GetMethods().Single(m => m.Name == nameof(PlatformServiceProvider.Register) && m.GetParameters()[0].ParameterType.IsGenericType);
@@ -177,6 +174,23 @@ public sealed class PlatformHost
         record.Registrations.AddRange(this.TaskRegistrations.Tasks.Skip(tasks).Select(t => $"task {t.Name} ({t.Task.GetType().Name})"));
         record.Registrations.AddRange(this.Composer.Composers.Skip(saves).Select(c => $"OnSave composer for {c.EntityType.Name}"));
         record.Registrations.AddRange(this.Composer.AttachedSettings.Skip(settings).Select(a => $"attached setting {a.SourceType.Name} on {a.EntityType.Name}"));
+    }
+
+    /// <summary>Runs the registered auto-configurators on the configuration, each with its own record of what it did.</summary>
+    public List<(ModuleRecord Module, Type AutoConfigurator, AutoConfigurationVersionContext Version)> AutoConfigure()
+    {
+        var runs = new List<(ModuleRecord, Type, AutoConfigurationVersionContext)>();
+        foreach (var record in this.Modules)
+        {
+            foreach (var type in record.ConfigurationSetup.AutoConfigurators.Concat(record.Initialization.Features.ConfiguratorOptions.AutoConfigurators).Distinct())
+            {
+                var version = new AutoConfigurationVersionContext(this.Store);
+                ((IConfigurationVersionAutoConfigurator)this.Create(type)).Configure(version);
+                runs.Add((record, type, version));
+            }
+        }
+
+        return runs;
     }
 
     /// <summary>Creates an object of the type, its constructor's parameters resolved from the services.</summary>
@@ -219,5 +233,7 @@ public sealed class PlatformHost
 
         /// <summary>Other registrations: composers, event factories, tasks, attached settings.</summary>
         public List<string> Registrations { get; } = new();
+
+        public List<string> ClientModuleNames { get; } = new();
     }
 }

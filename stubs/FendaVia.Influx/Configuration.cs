@@ -91,32 +91,11 @@ namespace Lordetro.Em2s.Application.Configurator
     /// <summary>Registrations a module makes outside its own options: global settings and the client module names.</summary>
     public static partial class ModuleRegistrationMediator
     {
-        private static readonly HashSet<string> ClientModules = new();
-
-        public static IReadOnlyCollection<string> ClientModuleNames
-        {
-            get
-            {
-                lock (ClientModules)
-                {
-                    return ClientModules.ToList();
-                }
-            }
-        }
-
         public static void RegisterGlobalSetting<T>(string name, ConfiguratorOptions options)
         {
             if (!options.GlobalSettings.Contains((name, typeof(T))))
             {
                 options.GlobalSettings.Add((name, typeof(T)));
-            }
-        }
-
-        public static void RegisterClientModuleName(string name)
-        {
-            lock (ClientModules)
-            {
-                ClientModules.Add(name);
             }
         }
     }
