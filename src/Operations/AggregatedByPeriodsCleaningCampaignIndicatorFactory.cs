@@ -20,7 +20,7 @@ namespace FendaVia.Influx.Monitoring.Operations
         /// Registers three area table indicators for cleaning operations. The string ids are the
         /// keys those tables are looked up by.
         /// </summary>
-        public void Build(IIndicatorManager indicatorManager, IServiceProvider serviceProvider)
+        public override void Build(IIndicatorManager indicatorManager, IServiceProvider serviceProvider)
         {
             // Both arguments are validated before any registration, so a null argument leaves
             // nothing half-registered.
@@ -43,7 +43,7 @@ namespace FendaVia.Influx.Monitoring.Operations
             indicatorManager.Register(TableIndicator.Create<IArea>(
                     "InterventionCleaningCampaign",
                     LocalizableString.FromString("InterventionCleaningCampaign"),
-                    AreaIndicatorsComputation.ComputeSumAggregationInterventionsByArea));
+                    AreaIndicatorsComputation.ComputeCleanSumAggregationInterventionsByArea));
         }
     }
 }

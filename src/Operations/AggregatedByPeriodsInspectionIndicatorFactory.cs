@@ -21,7 +21,7 @@ namespace FendaVia.Influx.Monitoring.Operations
         /// Registers three area table indicators for inspection operations. The string ids are the
         /// keys, so changing one breaks lookups that use it.
         /// </summary>
-        public void Build(IIndicatorManager indicatorManager, IServiceProvider serviceProvider)
+        public override void Build(IIndicatorManager indicatorManager, IServiceProvider serviceProvider)
         {
             // Validation comes first, so a null argument means no indicator is registered.
             ValidationHelper.IsNotNull(indicatorManager);

@@ -7,7 +7,7 @@ namespace FendaVia.Influx.Monitoring.Operations;
 
 internal class AggregatedByPeriodsOperationIndicatorFactory : IIndicatorFactory
 {
-	public void Build(IIndicatorManager indicatorManager, IServiceProvider serviceProvider)
+	public virtual void Build(IIndicatorManager indicatorManager, FendaVia.Em2s.IServiceProvider serviceProvider)
 	{
 		// Both arguments are checked before any registration, so a null input leaves nothing
 		// half-registered.

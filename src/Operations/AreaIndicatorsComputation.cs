@@ -67,7 +67,7 @@ public static class AreaIndicatorsComputation
 
             // The total network length has no date filter, while the other figures in this list
             // cover only the current year.
-            double totalNetworkLength = OperationIndicatorHelper.ComputeLengthOfTheNetwork(instance, context) / 1000d;
+            double totalNetworkLength = (double)OperationIndicatorHelper.ComputeLengthOfTheNetwork(instance, context) / 1000d;
             double cleanNetworkLength = OperationIndicatorHelper.ComputeLengthOfCompletedOperationsByArea(instance, context, fromDate, toDate, TaskType.Cleaning) / 1000d;
             double inspectNetworkLength = OperationIndicatorHelper.ComputeLengthOfCompletedOperationsByArea(instance, context, fromDate, toDate, TaskType.Inspection) / 1000d;
 
@@ -99,7 +99,7 @@ public static class AreaIndicatorsComputation
         instance,
         context,
         inspectionCategory: InspectionCategory.Corrective,
-        actuatorOnly: true)
+        onlyActuators: true)
     );
 
     internal static Task<IEnumerable<DataSample<double>>> ComputeNumberOfOtherActuatorOperationsThisYear(IArea instance, IIndicatorComputeContext context) =>
@@ -110,7 +110,7 @@ public static class AreaIndicatorsComputation
             instance,
             context,
             inspectionCategory: InspectionCategory.Other,
-            actuatorOnly: true)
+            onlyActuators: true)
         );
 
     internal static Task<IEnumerable<DataSample<double>>> ComputeNumberOfPreventiveActuatorOperationsThisYear(IArea instance, IIndicatorComputeContext context) =>
@@ -121,7 +121,7 @@ public static class AreaIndicatorsComputation
         instance,
         context,
         inspectionCategory: InspectionCategory.Preventive,
-        actuatorOnly: true)
+        onlyActuators: true)
     );
 
     /// <summary>
@@ -342,9 +342,9 @@ public static class AreaIndicatorsComputation
             // two rows can count different operations.
             Dictionary<string, double> plannedOperations = ComputeSumAggregationPlannedOperationsByArea(instance, context, currentDateWithoutTime, endOfRange, computationMethod, type);
 
-            // The done, corrective and preventive sums receive no task type, so they are not
-            // narrowed to the type used for the planned sum.
-            Dictionary<string, double> operationsDone = ComputeSumAggregationOperationsDoneByArea(instance, context, currentDateWithoutTime, endOfRange, computationMethod);
+            // The done, corrective and preventive sums are narrowed to the same task type as the
+            // planned sum.
+            Dictionary<string, double> operationsDone = ComputeSumAggregationOperationsDoneByArea(instance, context, currentDateWithoutTime, endOfRange, computationMethod, type: type);
             // Every key read here must be present in both dictionaries. The Dictionary indexer
             // throws KeyNotFoundException when a key is missing.
             Dictionary<string, string> completedPlannedRatio = new()
@@ -358,8 +358,8 @@ public static class AreaIndicatorsComputation
 
             // The corrective and preventive sums use the same done-date window and differ only in
             // inspection category.
-            Dictionary<string, double> correctiveOperations = ComputeSumAggregationOperationsDoneByArea(instance, context, currentDateWithoutTime, endOfRange, computationMethod, inspectionCategory: InspectionCategory.Corrective);
-            Dictionary<string, double> preventiveOperations = ComputeSumAggregationOperationsDoneByArea(instance, context, currentDateWithoutTime, endOfRange, computationMethod, inspectionCategory: InspectionCategory.Preventive);
+            Dictionary<string, double> correctiveOperations = ComputeSumAggregationOperationsDoneByArea(instance, context, currentDateWithoutTime, endOfRange, computationMethod, inspectionCategory: InspectionCategory.Corrective, type: type);
+            Dictionary<string, double> preventiveOperations = ComputeSumAggregationOperationsDoneByArea(instance, context, currentDateWithoutTime, endOfRange, computationMethod, inspectionCategory: InspectionCategory.Preventive, type: type);
 
             Dictionary<string, string> correctivePreventiveRatio = new()
         {
@@ -496,18 +496,27 @@ public static class AreaIndicatorsComputation
 
     private static Dictionary<string, double> ComputeSumAggregationOperationsLengthByArea(IIndicatorComputeContext context, OperationCriteria criteria)
     {
-        return GetLengthValuesPerPeriodByArea(new KeyValuePair<DateTime?, double>(DateTimeHelper.UtcNowInSeconds, 0).AsEnumerable(), context);
+        // Lengths are queried in metres and summed in kilometres.
+        return GetLengthValuesPerPeriodByArea(QueryOperations(context, criteria).Select(o => new KeyValuePair<DateTime?, double>(o.Key, o.Value.Length / 1000.0)), context);
     }
 
     private static Dictionary<string, double> ComputeSumAggregationOperationsByArea(IIndicatorComputeContext context, OperationCriteria criteria)
     {
-        return GetValuesPerPeriodByArea(new KeyValuePair<DateTime?, double>(DateTimeHelper.UtcNowInSeconds, 0).AsEnumerable(), context);
+        return GetValuesPerPeriodByArea(QueryOperations(context, criteria).Select(o => new KeyValuePair<DateTime?, double>(o.Key, 1)), context);
     }
 
     private static Dictionary<string, double> ComputeSumAggregationInterventionsByArea(IIndicatorComputeContext context, OperationCriteria criteria)
     {
-        return GetValuesPerPeriodByArea(new KeyValuePair<DateTime?, double>(DateTimeHelper.UtcNowInSeconds, 0).AsEnumerable(), context);
+        // One intervention is one visit: the operations on one element on one day.
+        return GetValuesPerPeriodByArea(QueryOperations(context, criteria).DistinctBy(o => (o.Value.ElementId, o.Key?.Date)).Select(o => new KeyValuePair<DateTime?, double>(o.Key, 1)), context);
     }
+
+    /// <summary>
+    /// The operations the criteria select, each keyed by the date the criteria filter on: the planning date for planned
+    /// figures, else the done date.
+    /// </summary>
+    private static IEnumerable<KeyValuePair<DateTime?, Influx.Operation.Operation>> QueryOperations(IIndicatorComputeContext context, OperationCriteria criteria)
+        => context.GetOperations(criteria).Select(o => new KeyValuePair<DateTime?, Influx.Operation.Operation>(criteria.FromPlanningDate.HasValue ? o.PlanningDate : o.DoneDate, o));
 
     /// <summary>
     /// Sums the values per period, rounded to one decimal. All ranges are half-open: the start is
@@ -610,7 +619,7 @@ public static class AreaIndicatorsComputation
             // Restricts the element criteria to inlets.
             criteria.ElementType = ElementType.Inlets;
 
-            Element[] inlets = new Element[0];
+            Element[] inlets = context.GetElements(criteria);
             var inletIds = inlets.Length;
 
             OperationCriteria operationCriteria = OperationIndicatorHelper.CreateOperationCriteria(
@@ -624,7 +633,7 @@ public static class AreaIndicatorsComputation
             operationCriteria.Status = "Finished";
 
 
-            var operations = new Influx.Operation.Operation[0];
+            var operations = context.GetOperations(operationCriteria);
             // An inlet is matched to an operation by comparing the element's ExternalId with the
             // operation's ElementId.
             var cleaningOperations = operations.Where(op => inlets.Any(e => e.ExternalId == op.ElementId)).Count();
@@ -632,7 +641,7 @@ public static class AreaIndicatorsComputation
             return new List<DoubleNamedValue>
             {
                 new DoubleNamedValue(OperationResources.TotalNumberOfInlets, inletIds),
-                new DoubleNamedValue(OperationResources.CleanedInletsRatio,  0)
+                new DoubleNamedValue(OperationResources.CleanedInletsRatio,  inletIds == 0 ? 0 : (double)cleaningOperations / inletIds)
             };
         });
     }
@@ -646,24 +655,24 @@ public static class AreaIndicatorsComputation
             DateTime toDate = fromDate.AddYears(1);
 
 
-            OperationCriteria operationCriteria = OperationIndicatorHelper.CreateOperationCriteria(instance, context, actuatorOnly: true);
+            OperationCriteria operationCriteria = OperationIndicatorHelper.CreateOperationCriteria(instance, context, onlyActuators: true);
 
             operationCriteria.FromDoneDate = fromDate;
             operationCriteria.ToDoneDate = toDate;
 
-            Influx.Operation.Operation[] operations = new Influx.Operation.Operation[0];
+            Influx.Operation.Operation[] operations = context.GetOperations(operationCriteria);
             var numberOfTotalOperations = operations.Length;
             var numberOfPreventiveOperations = operations.Count(w => w.InspectionCategory == InspectionCategory.Preventive);
             var numberOfCorrectiveOperations = operations.Count(w => w.InspectionCategory == InspectionCategory.Corrective);
 
-            OperationCriteria operationPlannedCriteria = OperationIndicatorHelper.CreateOperationCriteria(instance, context, actuatorOnly: true);
+            OperationCriteria operationPlannedCriteria = OperationIndicatorHelper.CreateOperationCriteria(instance, context, onlyActuators: true);
             // The planned figure counts only preventive actuator operations, filtered by planning
             // date rather than done date.
             operationPlannedCriteria.InspectionCategory = InspectionCategory.Preventive;
             operationPlannedCriteria.FromPlanningDate = fromDate;
             operationPlannedCriteria.ToPlaningDate = toDate;
 
-            Influx.Operation.Operation[] plannedPreventiveOperations = new Influx.Operation.Operation[0];
+            Influx.Operation.Operation[] plannedPreventiveOperations = context.GetOperations(operationPlannedCriteria);
 
             var numberOfPreventivePlannedOperations = plannedPreventiveOperations.Count();
 
@@ -673,7 +682,7 @@ public static class AreaIndicatorsComputation
                 new DoubleNamedValue(OperationResources.PreventiveWorksDone,  numberOfPreventiveOperations),
                 new DoubleNamedValue(OperationResources.CorrectiveWorksDone,  numberOfCorrectiveOperations),
                 new DoubleNamedValue(OperationResources.TotalWorksDone,  numberOfTotalOperations),
-                new DoubleNamedValue(OperationResources.CorrectivePreventiveRatio,  5)
+                new DoubleNamedValue(OperationResources.CorrectivePreventiveRatio,  numberOfPreventiveOperations == 0 ? 0 : (double)numberOfCorrectiveOperations / numberOfPreventiveOperations)
             };
         });
     }
@@ -696,7 +705,7 @@ public static class AreaIndicatorsComputation
             criteria.FromDoneDate = fromDate;
             criteria.ToDoneDate = toDate;
 
-            Influx.Operation.Operation[] operations = new Influx.Operation.Operation[0];
+            Influx.Operation.Operation[] operations = context.GetOperations(criteria);
             return GroupMonthly(operations, fromDate);
         });
     }
@@ -736,7 +745,7 @@ public static class AreaIndicatorsComputation
         operationCriteria.ToDoneDate = toDate;
         operationCriteria.Status = "Finished";
 
-        return 0;
+        return context.GetOperations(operationCriteria).Length;
     }
 
     /* Statics */

@@ -225,8 +225,8 @@ namespace FendaVia.Influx.Monitoring.Operations
 
             indicatorManager.Register(detailsInterventionOthers);
 
-            // The cleaned-inlet ratio is returned as formatted text, which CalculateRatio
-            // produces; when either side is zero it reads as "a/b" instead of a number.
+            // The cleaned-inlet ratio is the number of cleaning operations on inlets over the
+            // number of inlets, 0 when there are no inlets.
             var cleanedInletsRatio = InstantIndicator.Create(
                 AreaIndicatorsComputation.CleanedInletsStatsName,
                 LocalizableString.FromResource(() => IndicatorsResources.CleanedInletsRatio),    

@@ -10,7 +10,6 @@ using FendaVia.Influx.Client;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Extensions;
 using FendaVia.Influx.Indicators;
-using FendaVia.Influx.Monitoring.Extensions;
 using FendaVia.Influx.Queries.TimeSeries;
 using FendaVia.Influx.Queries.TimeSeries.SubQueries;
 using FendaVia.Influx.Operation;
@@ -64,7 +63,7 @@ namespace FendaVia.Influx.Monitoring.Operations
             criteria.ElementType = ElementType.Link;
             areas.ForEach(criteria.Areas.Add);
 
-            var links = new FendaVia.Influx.Operation.Element[0].OfType<Link>();
+            var links = context.GetElements(criteria).OfType<Link>();
 
             // With no links the sum is 0.
             return links.Sum(x => x.Length);
@@ -85,7 +84,7 @@ namespace FendaVia.Influx.Monitoring.Operations
             criteria.ElementType = ElementType.Inlet;
             areas.ForEach(criteria.Areas.Add);
 
-            return  new FendaVia.Influx.Operation.Element[0].Length;
+            return  context.GetElements(criteria).Length;
         }              
 
         /// <summary>
@@ -99,7 +98,7 @@ namespace FendaVia.Influx.Monitoring.Operations
             criteria.ToPlaningDate = toDate;
             criteria.Status = PerformanceStatus.Finished.ToString();
 
-            return 0;
+            return context.GetOperations(criteria).Sum(o => o.Length);
         }
 
         /// <summary>
@@ -114,7 +113,7 @@ namespace FendaVia.Influx.Monitoring.Operations
             criteria.InspectionCategory = inspectionCategory;
             criteria.Status = PerformanceStatus.Finished.ToString();
 
-            return 0;
+            return context.GetOperations(criteria).Sum(o => o.Length);
         }
 
         #endregion
