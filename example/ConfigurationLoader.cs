@@ -10,7 +10,7 @@ namespace Monitoring.Host;
 /// Reads a JSON configuration into the stand-in entity store: entities with their type, name, parent, property values,
 /// references to other entities by name, attached properties and settings, and time series with their samples.
 /// </summary>
-public static class ConfigurationLoader
+public static partial class ConfigurationLoader
 {
     private static readonly Assembly[] Assemblies = { typeof(InfluxEntity).Assembly, typeof(FendaVia.Influx.Monitoring.StandardIndicators.AreaIndicators).Assembly };
 
@@ -83,6 +83,11 @@ public static class ConfigurationLoader
 
                     owner.SetAttachedProperty(value);
                 }
+            }
+
+            if (item.TryGetProperty("forecasts", out var forecasts))
+            {
+                LoadForecasts(entity, forecasts);
             }
         }
 

@@ -37,6 +37,8 @@ public sealed class PlatformHost
         this.Services.Register<IIndicatorManager>(this.Indicators);
         this.Services.Register<IScalarIndicatorComputer>(new ScalarIndicatorComputer());
         this.Services.Register<IInstantIndicatorComputer>(new InstantIndicatorComputer());
+        this.Services.Register<ITimeService>(new TimeService());
+        store.Services = this.Services;
     }
 
     public EntityStore Store { get; }
@@ -109,6 +111,7 @@ public sealed class PlatformHost
 
         // The configuration application.
         var application = new ConfigurationApplication(this.Services);
+        application.CreateSingletonEntityIfNeeded<GuiSettings>();
         foreach (var record in this.Modules)
         {
             record.Module.Initialize(record.Initialization);

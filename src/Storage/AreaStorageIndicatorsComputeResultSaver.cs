@@ -1,6 +1,7 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.ForecastData;
+using FendaVia.Influx.Execution;
 
 using Lordetro.Em2s.Application.TimeSeries;
 

@@ -4,6 +4,7 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Core.Common;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Configuration;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;

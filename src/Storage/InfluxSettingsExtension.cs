@@ -1,4 +1,5 @@
 using FendaVia.Influx.Monitoring;
+using FendaVia.Influx.Configuration;
 
 namespace FendaVia.Influx.Monitoring.Storage;
 
