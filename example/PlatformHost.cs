@@ -38,6 +38,8 @@ public sealed class PlatformHost
         this.Services.Register<IIndicatorManager>(this.Indicators);
         this.Services.Register<IScalarIndicatorComputer>(new ScalarIndicatorComputer());
         this.Services.Register<IInstantIndicatorComputer>(new InstantIndicatorComputer());
+        this.Services.Register<ITimeService>(new TimeService());
+        store.Services = this.Services;
     }
 
     public EntityStore Store { get; }
@@ -110,6 +112,7 @@ public sealed class PlatformHost
 
         // The configuration application.
         var application = new ConfigurationApplication(this.Services);
+        application.CreateSingletonEntityIfNeeded<GuiSettings>();
         foreach (var record in this.Modules)
         {
             record.Module.Initialize(record.Initialization);
