@@ -86,6 +86,35 @@ public static class ConfigurationLoader
             }
         }
 
+        // Computed series: a series of an entity (property path or attached tag) whose data source is a compute
+        // method, with the method's values and its input series ("ENTITY/SERIES", or a list of them).
+        if (document.RootElement.TryGetProperty("computed", out var computedSeries))
+        {
+            foreach (var item in computedSeries.EnumerateArray())
+            {
+                var method = Activator.CreateInstance(ResolveType(item.GetProperty("method").GetString()), nonPublic: true);
+                foreach (var member in item.TryGetProperty("properties", out var values) ? values.EnumerateObject() : Enumerable.Empty<JsonProperty>())
+                {
+                    SetPath(method, member.Name, target => ConvertValue(member.Value, target, store));
+                }
+
+                foreach (var input in item.TryGetProperty("inputs", out var inputs) ? inputs.EnumerateObject() : Enumerable.Empty<JsonProperty>())
+                {
+                    var target = GetMember(method, FindMember(method.GetType(), input.Name));
+                    if (input.Value.ValueKind == JsonValueKind.Array && target is IList<ScalarTimeSeries> list)
+                    {
+                        input.Value.EnumerateArray().ToList().ForEach(i => list.Add(FindSeries(store, i.GetString(), false)));
+                    }
+                    else
+                    {
+                        SetMember(method, input.Name, FindSeries(store, input.Value.GetString(), false));
+                    }
+                }
+
+                FindSeries(store, item.GetProperty("series").GetString(), true).ComputeMethod = method;
+            }
+        }
+
         // A pumping station's pumps are the pumps below it when the configuration does not list them.
         foreach (var station in store.GetEntities<PumpingStation>().Where(s => s.PumpList.Count == 0))
         {
@@ -105,6 +134,32 @@ public static class ConfigurationLoader
             ?? matches.FirstOrDefault(t => t.Assembly == Assemblies[1])
             ?? matches.FirstOrDefault()
             ?? throw new InvalidOperationException($"Unknown type '{name}'.");
+    }
+
+    /// <summary>"ENTITY/SERIES": the entity's series property (dotted path) or attached series (created when asked).</summary>
+    private static ScalarTimeSeries FindSeries(EntityStore store, string reference, bool create)
+    {
+        var (name, path) = (reference[..reference.IndexOf('/')], reference[(reference.IndexOf('/') + 1)..]);
+        var entity = store.Find(name) ?? throw new InvalidOperationException($"Unknown entity '{name}'.");
+        object owner = entity;
+        foreach (var part in path.Split('.'))
+        {
+            var property = owner?.GetType().GetProperty(part);
+            owner = property is null ? null : property.GetValue(owner);
+            if (property is null)
+            {
+                break;
+            }
+        }
+
+        var series = owner as ScalarTimeSeries ?? entity.GetAttachedScalarTimeSeries(path);
+        if (series is null && create)
+        {
+            series = new ScalarTimeSeries { Name = path, Parent = entity, IsConfigured = true };
+            entity.SetAttachedScalarTimeSeries(path, series);
+        }
+
+        return series ?? throw new InvalidOperationException($"Unknown series '{reference}'.");
     }
 
     private static bool IsBelow(InfluxEntity entity, InfluxEntity ancestor)

@@ -65,7 +65,7 @@ namespace FendaVia.Influx.Monitoring.Coyote
 
             // The pump indicator is declared as a volume, while the station indicator of the same
             // name is declared as a flow rate.
-            var estimatedFlow = ScalarIndicator.Create<Pump>(EstimatedFlowName, LocalizableString.FromResource(() => IndicatorsResources.EstimatedFlow), StandardQuantities.Volume,
+            var estimatedFlow = ScalarIndicator.Create<Pump>(EstimatedFlowName, LocalizableString.FromResource(() => General.GeneralResources.EstimatedFlow), StandardQuantities.Volume,
             async (instance, context) =>
             {
                 return await PumpIndicators.ComputeEstimatedFlow(instance, context);

@@ -30,7 +30,7 @@ internal class PumpingStationExtensions : IClientEntityDetailsContent, IClientEn
         RainArea rainArea = context.HierarchyService.GetFirstAncestorUsingDefaultHierarchy<RainArea>(pumpingStation);
 
         // 40 is the section order value passed to CreateNewSection.
-        Chart? chart = details.CreateNewSection(40, Coyote.CoyoteEstimatedFlowSection, type: 0).CreateChart();
+        Chart? chart = details.CreateNewSection(40, General.GeneralResources.EstimatedFlow, type: 0).CreateChart();
 
         ChartGroup estimatedFlowGroup = chart.CreateGroup().SetSmallHeight();
         estimatedFlowGroup.VerticalAxis.Clear();

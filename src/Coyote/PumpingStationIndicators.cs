@@ -34,7 +34,7 @@ namespace FendaVia.Influx.Monitoring.Coyote
             ValidationHelper.IsNotNull(indicatorManager, null);
             ValidationHelper.IsNotNull(serviceProvider, null);
 
-            var estimatedFlow = ScalarIndicator.Create<IPumpingStation>(EstimatedFlowName, LocalizableString.FromResource(() => IndicatorsResources.EstimatedFlow), StandardQuantities.FlowRate,
+            var estimatedFlow = ScalarIndicator.Create<IPumpingStation>(EstimatedFlowName, LocalizableString.FromResource(() => General.GeneralResources.EstimatedFlow), StandardQuantities.FlowRate,
             async (instance, context) =>
             {
                 return await PumpingStationIndicators.ComputeEstimatedFlow(instance, context);
@@ -43,7 +43,7 @@ namespace FendaVia.Influx.Monitoring.Coyote
             estimatedFlow.DefaultAggregationPeriod = TimeSpan.FromDays(1);
             indicatorManager.Register(estimatedFlow);
 
-            var estimatedPumpedVolume24H = ScalarIndicator.Create<IPumpingStation>(EstimatedPumpedVolume24HName, LocalizableString.FromResource(() => IndicatorsResources.EstimatedPumpedVolume24H), StandardQuantities.Volume,
+            var estimatedPumpedVolume24H = ScalarIndicator.Create<IPumpingStation>(EstimatedPumpedVolume24HName, LocalizableString.FromResource(() => General.GeneralResources.EstimatedPumpedVolume24H), StandardQuantities.Volume,
                 async (instance, context) =>
                 {
                     return await PumpingStationIndicators.ComputeEstimatedPumpedVolume(instance, context);

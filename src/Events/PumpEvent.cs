@@ -8,8 +8,8 @@ using FendaVia.Influx.Client;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Entities.Models;
 using FendaVia.Influx.Events;
+using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
-using FendaVia.Influx.Monitoring.Exploitation.DryWeather;
 using FendaVia.Influx.Monitoring.StandardIndicators;
 using FendaVia.Influx.TimeSeries;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
@@ -247,7 +247,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			{
 				// The expectation is in hours and the indicator is plotted in seconds, so bounds
 				// are scaled by 3600; for example, 2.5 h gives 9000.
-				settingBetween.AddRangeAnnotationWithLinesToChartGroup(group, min => 3600 * min, max => 3600 * max, label: entity.Name);
+				settingBetween.AddRangeAnnotationWithLinesToChartGroup(group, min => 3600 * min, max => 3600 * max, lineName: entity.Name);
 			}
 			if (pumpEventSettings.ExpectedDailyFunctioningTimeInHours is PumpEventDynamicConditionBetween settingBetweenDynamic)
 			{

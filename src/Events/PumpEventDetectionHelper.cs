@@ -2,7 +2,6 @@ using Influx.AspNetCore.Runtime;
 
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Events;
-using FendaVia.Influx.Monitoring.Pumps.Events;
 using FendaVia.Influx.TimeSeries;
 
 using System;

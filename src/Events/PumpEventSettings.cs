@@ -1,7 +1,6 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.Entities;
-using FendaVia.Influx.Monitoring.Pumps.Events;
 
 using System.Runtime.Serialization;
 
