@@ -1,0 +1,115 @@
+using FendaVia.Influx.Monitoring.Events;
+using Monitoring.Host;
+using static Monitoring.Tests.TestPlatform;
+
+namespace Monitoring.Tests;
+
+/// <summary>
+/// MonitoringModule's alarm factories, compute methods and pump event settings import. MonitoringModule itself is not
+/// in the build yet (it waits for the RegulatoryReport and Sandre parts it registers and reads), so these tests hand
+/// the stand-in event manager the factories its Starting registers.
+/// </summary>
+public class MonitoringTests
+{
+    private static readonly string Weather = "[[\"2024-01-01T00:00:00Z\",0],[\"2024-01-01T06:00:00Z\",1],[\"2024-01-01T12:00:00Z\",0]]";
+
+    private static PlatformHost StartWithAlarms(params string[] entities)
+    {
+        var host = Start(entities);
+        host.Events.RegisterEntityEventFactory(new SewerOverflowEvents());
+        host.Events.RegisterEntityEventFactory(new PumpEvent());
+        host.Events.RegisterEntityEventFactory(new PumpingStationEvent());
+        host.Events.RegisterEntityEventFactory(new SensorEvent());
+        host.Events.RegisterEntityEventFactory(new FloodingEvent());
+        return host;
+    }
+
+    private static async Task<string[]> Events(PlatformHost host, string from = "2024-01-01T00:00:00Z", string to = "2024-01-02T00:00:00Z")
+        => (await Run(host, "events", from, to)).Replace("\r", string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries);
+
+    private static string Overflow(string settings = "{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"Overflow alarms\",\"properties\":{\"EnableEventComputation\":true}}")
+        => settings;
+
+    private static readonly string[] Weir =
+    {
+        $"{{\"type\":\"RainArea\",\"name\":\"Area\",\"attached\":{{\"WetWeather\":{Weather}}}}}",
+        "{\"type\":\"Weir\",\"name\":\"W1\",\"parent\":\"Area\",\"series\":{\"OverflowTimeSeries\":[[\"2024-01-01T02:00:00Z\",1],[\"2024-01-01T04:00:00Z\",0],[\"2024-01-01T08:00:00Z\",1],[\"2024-01-01T10:00:00Z\",0]],"
+            + "\"FlowTimeSeries\":[[\"2024-01-01T02:00:00Z\",30],[\"2024-01-01T03:00:00Z\",60],[\"2024-01-01T08:00:00Z\",10]]}}",
+    };
+
+    [Fact]
+    public async Task SewerOverflowEventsSplitDryAndWetWeatherOverflowsAndIntegrateTheirFlow()
+    {
+        var host = StartWithAlarms(Weir.Append(Overflow()).ToArray());
+
+        var events = await Events(host);
+
+        // Dry: 30 m3/h for an hour, then 60 m3/h for an hour; wet: 10 m3/h for two hours.
+        Assert.Equal("2024-01-01T02:00:00Z 2024-01-01T04:00:00Z W1 Overflow in Dry Weather Critical 90", events[0]);
+        Assert.Equal("2024-01-01T08:00:00Z 2024-01-01T10:00:00Z W1 Overflow in Wet Weather Warning 20", events[1]);
+        Assert.Equal("2 event(s)", events[2]);
+    }
+
+    [Fact]
+    public async Task NoAlarmWhenTheSettingDisablesItOrTheOverflowIsOutsideARainArea()
+    {
+        var disabled = StartWithAlarms(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"Off\",\"properties\":{\"EnableEventComputation\":false}}")).ToArray());
+        var outside = StartWithAlarms(Weir[1].Replace(",\"parent\":\"Area\"", string.Empty), Overflow());
+
+        Assert.Equal(new[] { "0 event(s)" }, await Events(disabled));
+        Assert.Equal(new[] { "0 event(s)" }, await Events(outside));
+    }
+
+    [Fact]
+    public async Task MinimalDetectionAndAutoCloseDurationsShapeTheEvents()
+    {
+        var longOnly = StartWithAlarms(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"S\",\"properties\":{\"EnableEventComputation\":true,\"MinimalDetectionDuration\":\"02:30:00\"}}")).ToArray());
+        var merged = StartWithAlarms(
+            Weir[0],
+            "{\"type\":\"Weir\",\"name\":\"W2\",\"parent\":\"Area\",\"series\":{\"OverflowTimeSeries\":[[\"2024-01-01T01:00:00Z\",1],[\"2024-01-01T02:00:00Z\",0],[\"2024-01-01T03:00:00Z\",1],[\"2024-01-01T04:00:00Z\",0]]}}",
+            "{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"S\",\"properties\":{\"EnableEventComputation\":true,\"AutoCloseDuration\":\"01:30:00\"}}");
+
+        // Both overflows of W1 last two hours: shorter than 2 h 30 min.
+        Assert.Equal(new[] { "0 event(s)" }, await Events(longOnly));
+        // W2's two one-hour overflows are an hour apart, less than the auto-close duration: one event of two occurrences.
+        Assert.Equal("2024-01-01T01:00:00Z 2024-01-01T04:00:00Z W2 Overflow in Dry Weather Critical 0", (await Events(merged))[0]);
+    }
+
+    [Fact]
+    public async Task FloodingEventIsRaisedWhileTheSpilloverSpills()
+    {
+        var host = StartWithAlarms(
+            "{\"type\":\"Spillover\",\"name\":\"Street\",\"series\":{\"SpilloverTimeSeries\":[[\"2024-01-01T05:00:00Z\",1],[\"2024-01-01T05:30:00Z\",1],[\"2024-01-01T07:00:00Z\",0]]}}",
+            "{\"type\":\"FloodingEventSettings\",\"name\":\"Flooding\",\"properties\":{\"EnableEventComputation\":true}}");
+
+        Assert.Equal("2024-01-01T05:00:00Z 2024-01-01T07:00:00Z Street Flooding Critical 1", (await Events(host))[0]);
+    }
+
+    [Fact]
+    public async Task SensorThresholdsRateTheEventByTheFirstLevelCrossed()
+    {
+        const string thresholds = "[{\"Level\":\"Warning\",\"GenerateEvent\":true,\"Conditions\":[{\"$type\":\"Greater\",\"Threshold\":50}]},{\"Level\":\"Alert\",\"GenerateEvent\":true,\"Conditions\":[{\"$type\":\"Greater\",\"Threshold\":80}]}]";
+        var host = StartWithAlarms(
+            "{\"type\":\"Area\",\"name\":\"Zone\",\"attachedProperties\":{\"SensorEventGlobalSettings\":{\"EnableEventComputation\":true}}}",
+            $"{{\"type\":\"FlowMeter\",\"name\":\"FM\",\"parent\":\"Zone\",\"properties\":{{\"FlowThresholds\":{thresholds}}},\"series\":{{\"FlowTimeSeries\":[[\"2024-01-01T01:00:00Z\",40],[\"2024-01-01T02:00:00Z\",90],[\"2024-01-01T03:00:00Z\",60],[\"2024-01-01T04:00:00Z\",10]]}}}}",
+            $"{{\"type\":\"FlowMeter\",\"name\":\"Elsewhere\",\"properties\":{{\"FlowThresholds\":{thresholds}}},\"series\":{{\"FlowTimeSeries\":[[\"2024-01-01T01:00:00Z\",90]]}}}}");
+
+        // 90 crosses the warning threshold first (the list order wins); the value is the maximum. The flow meter outside
+        // the zone has no setting enabling its alarms.
+        Assert.Equal(new[] { "2024-01-01T02:00:00Z 2024-01-01T04:00:00Z FM Flow threshold. If not defined, the critical flow specified on component parametrization will be used Warning 90", "1 event(s)" }, await Events(host));
+    }
+
+    [Fact]
+    public async Task PumpingStationIsUnavailableWhileTooFewPumpsAreAvailable()
+    {
+        var host = StartWithAlarms(
+            $"{{\"type\":\"RainArea\",\"name\":\"Area\"}}",
+            "{\"type\":\"PumpingStationEventGlobalSettings\",\"name\":\"Stations\",\"properties\":{\"EnableEventComputation\":true}}",
+            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"attachedProperties\":{\"PumpingStationEventSettings\":{\"MinimumAvailablePumps.Threshold\":1}}}",
+            "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"series\":{\"AvailabilityTimeSeries\":[[\"2024-01-01T00:00:00Z\",1],[\"2024-01-01T10:00:00Z\",0],[\"2024-01-01T12:00:00Z\",1]]}}",
+            "{\"type\":\"Pump\",\"name\":\"P2\",\"parent\":\"PS\",\"series\":{\"AvailabilityTimeSeries\":[[\"2024-01-01T00:00:00Z\",1]]}}");
+
+        // Only P2 is available from 10:00 to 12:00: one pump, not more than the threshold of 1.
+        Assert.Equal(new[] { "2024-01-01T10:00:00Z 2024-01-01T12:00:00Z PS Pumping station or some devices are unavailable. It is not able to compute every event requiring data from these assets. Critical 1", "1 event(s)" }, await Events(host));
+    }
+}
