@@ -1,3 +1,4 @@
+using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Monitoring.Events;
 using Monitoring.Host;
 using static Monitoring.Tests.TestPlatform;
@@ -111,5 +112,91 @@ public class MonitoringTests
 
         // Only P2 is available from 10:00 to 12:00: one pump, not more than the threshold of 1.
         Assert.Equal(new[] { "2024-01-01T10:00:00Z 2024-01-01T12:00:00Z PS Pumping station or some devices are unavailable. It is not able to compute every event requiring data from these assets. Critical 1", "1 event(s)" }, await Events(host));
+    }
+}
+
+/// <summary>Pump alarms, the pump event settings import, and the series the OnSave composers and compute methods give.</summary>
+public class MonitoringPumpTests
+{
+    private const string P1 = "11111111-1111-1111-1111-111111111111";
+
+    private static readonly string[] Station =
+    {
+        "{\"type\":\"RainArea\",\"name\":\"Area\",\"attached\":{\"WetWeather\":[[\"2024-01-01T00:00:00Z\",0]]}}",
+        "{\"type\":\"PumpEventGlobalSettings\",\"name\":\"Pumps\",\"properties\":{\"EnableEventComputation\":true}}",
+        "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\"}",
+        // Day 1: a start at 0, 6, 12 and 18 h (4); day 2: one start (1). Expected: 2 to 6 starts a day.
+        $"{{\"type\":\"Pump\",\"name\":\"P1\",\"id\":\"{P1}\",\"parent\":\"PS\",\"series\":{{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1],[\"2024-01-01T01:30:00Z\",0],[\"2024-01-01T06:00:00Z\",1],[\"2024-01-01T07:00:00Z\",0]]}},"
+            + $"\"attached\":{{\"NumberOfStart1h\":{Series(48, i => i is 0 or 6 or 12 or 18 or 30 ? 1 : 0)},\"NumberOfStart24h\":[[\"2024-01-01T00:00:00Z\",4]]}},"
+            + "\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,\"NominalFlowRange\":null}}}",
+        "{\"type\":\"PumpEventDynamicConditionImport\",\"name\":\"Import\"}",
+    };
+
+    private static PlatformHost StartStation(params string[] more)
+    {
+        var host = Start(Station.Concat(more).ToArray());
+        host.Events.RegisterEntityEventFactory(new PumpEvent());
+        return host;
+    }
+
+    [Fact]
+    public async Task PumpStartAlarmComparesTheDailyTotalOfStartsWithTheExpectedRange()
+    {
+        var host = StartStation();
+
+        string events = await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-03T00:00:00Z");
+
+        // Four starts on day 1 are within 2..6; the single start of day 2 is not.
+        Assert.Equal("2024-01-02T00:00:00Z open P1 Start in Dry Weather Critical 1\n1 event(s)\n", events.Replace("\r", string.Empty));
+    }
+
+    [Fact]
+    public async Task NoPumpAlarmOnAWetDay()
+    {
+        var host = StartStation();
+        var area = host.Store.Find("Area");
+        area.GetAttachedScalarTimeSeries("WetWeather").Write(new[] { new DataSample<double>(Day.AddDays(1).AddHours(3), 1) });
+
+        Assert.Equal("0 event(s)\n", (await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-03T00:00:00Z")).Replace("\r", string.Empty));
+    }
+
+    [Fact]
+    public async Task ImportCreatesDynamicConditionsForTheRangesAPumpLacks()
+    {
+        var host = StartStation();
+
+        var lines = await Commands.SynchronizeAsync(host, "Import", System.Text.Encoding.UTF8.GetBytes($"{P1}\r\n\r\n{Guid.NewGuid()}\n"));
+
+        Assert.Equal(new[] { "added series \"Nominal Flow range minimum\" of P1 (FlowRate, ModelScalarDataSource)", "added series \"Nominal Flow range maximum\" of P1 (FlowRate, ModelScalarDataSource)", "updated P1" }, lines);
+        var settings = host.Store.Find("P1").GetAttachedProperty<PumpEventSettings>();
+        Assert.IsType<PumpEventDynamicConditionBetween>(settings.NominalFlowRange);
+        Assert.IsType<PumpEventStaticConditionBetween>(settings.ExpectedDailyStart);
+    }
+
+    [Fact]
+    public async Task ImportRefusesAMalformedLineBeforeTouchingAnyPump()
+    {
+        var host = StartStation();
+
+        var lines = await Commands.SynchronizeAsync(host, "Import", System.Text.Encoding.UTF8.GetBytes($"{P1}\n\nnot-a-guid\n"));
+
+        Assert.Equal(new[] { "refused: Unable to parse GUID on line 2: 'not-a-guid'" }, lines);
+        Assert.Null(host.Store.Find("P1").GetAttachedProperty<PumpEventSettings>().NominalFlowRange);
+    }
+
+    [Fact]
+    public async Task RunableEquipmentSaveCreatesStartCountsAndFunctioningTimesComputedFromTheRun()
+    {
+        var host = StartStation();
+        // The OnSave composer MonitoringModule registers for runable equipment (its class is internal).
+        var onSave = typeof(PumpEvent).Assembly.GetType("FendaVia.Influx.Monitoring.General.RunableEquipementExtensions").GetMethod("OnSave");
+        host.Composer.RegisterEntityComposer(new[] { new FendaVia.Influx.Configuration.EntityComposerConfiguration(typeof(FendaVia.Influx.Entities.RunableEquipment), (e, c) => onSave.Invoke(null, new[] { e, c })) });
+
+        string starts = await Run(host, "series", "P1", "NumberOfStart24h", "2024-01-01T00:00:00Z", "2024-01-02T00:00:00Z");
+        string time = await Run(host, "series", "P1", "FunctioningTime1h", "2024-01-01T00:00:00Z", "2024-01-01T03:00:00Z");
+
+        Assert.Contains("computed by SignalCount\n  2024-01-01T00:00:00Z 2", starts.Replace("\r", string.Empty));
+        // Running from 0:00 to 1:30: a full first hour, half the second, none of the third.
+        Assert.Equal("P1.FunctioningTime1h \"Functioning time  1h UTC\" computed by SignalDuration\n  2024-01-01T00:00:00Z 3600\n  2024-01-01T01:00:00Z 1800\n  2024-01-01T02:00:00Z 0\n", time.Replace("\r", string.Empty));
     }
 }

@@ -35,8 +35,8 @@ namespace FendaVia.Influx.Monitoring.Events {
         return new List<EventData>(0);
       }
 
-      // Daily maximum of the counter series, giving one sample per day in the window.
-      var dataSamples1day = GetAggregatedData(startTime, endTime, inputTimeSerie, AggregationFunction.Maximum, TimeSpan.FromDays(1));
+      // Daily total of the hourly counter series, giving one sample per day in the window.
+      var dataSamples1day = GetAggregatedData(startTime, endTime, inputTimeSerie, AggregationFunction.Sum, TimeSpan.FromDays(1));
       var weatherData = weatherSerie.GetValidDataSamples(startTime, endTime);
       return ComputeAbnormalPumpNumberOfStartsEventsPerDay(condition, wetWeather, dataSamples1day, weatherData);
     }
@@ -52,7 +52,7 @@ namespace FendaVia.Influx.Monitoring.Events {
       // instead of moving the start.
       var startTime = GetStartTime(context);
       var endTime = GetEndTime(context);
-      var dataSamples1day = GetAggregatedData(startTime, endTime, inputTimeSerie, AggregationFunction.Maximum, TimeSpan.FromDays(1));
+      var dataSamples1day = GetAggregatedData(startTime, endTime, inputTimeSerie, AggregationFunction.Sum, TimeSpan.FromDays(1));
       var weatherData = weatherSerie.GetValidDataSamples(startTime, endTime).ToList();
       return ComputeAbnormalPumpFunctionningPerDay(condition, wetWeather, dataSamples1day, weatherData);
     }
