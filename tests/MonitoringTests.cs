@@ -200,3 +200,47 @@ public class MonitoringPumpTests
         Assert.Equal("P1.FunctioningTime1h \"Functioning time  1h UTC\" computed by SignalDuration\n  2024-01-01T00:00:00Z 3600\n  2024-01-01T01:00:00Z 1800\n  2024-01-01T02:00:00Z 0\n", time.Replace("\r", string.Empty));
     }
 }
+
+/// <summary>The compute methods: a series whose data source uses them is computed by them when read.</summary>
+public class ComputeMethodTests
+{
+    private const string Meters =
+        "{\"type\":\"FlowMeter\",\"name\":\"A\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",2],[\"2024-01-01T00:30:00Z\",4],[\"2024-01-01T01:00:00Z\",6],[\"2024-01-01T02:00:00Z\",0]]}},"
+        + "{\"type\":\"FlowMeter\",\"name\":\"B\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",4]]}},"
+        + "{\"type\":\"FlowMeter\",\"name\":\"C\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:30:00Z\",3]]}}";
+
+    private static PlatformHost StartComputed(string computed) => PlatformHost.Start($"{{\"entities\":[{Meters}],\"computed\":[{computed}]}}");
+
+    [Fact]
+    public async Task FlowToVolumeSumsEachFlowTimesItsDurationOverEachPeriod()
+    {
+        var host = StartComputed("{\"series\":\"A/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"TimeUnit\":\"Minutes\",\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"A/FlowTimeSeries\"}}");
+
+        string volume = await Run(host, "series", "A", "Volume", "2024-01-01T01:00:00Z", "2024-01-01T03:00:00Z");
+
+        // 2/min for 30 min and 4/min for 30 min in the first hour; 6/min for the second; stamped at each period's end.
+        Assert.Equal("A.Volume \"Volume\" computed by FlowToVolume\n  2024-01-01T01:00:00Z 180\n  2024-01-01T02:00:00Z 360\n", volume.Replace("\r", string.Empty));
+    }
+
+    [Fact]
+    public async Task FlowToVolumeValidationReportsItObsoleteAndTheMissingTimeUnit()
+    {
+        var host = StartComputed("{\"series\":\"A/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"A/FlowTimeSeries\"}}");
+
+        string errors = await Run(host, "validate");
+
+        Assert.Contains("A.Volume (FlowToVolume): Error: Obsolete method 'Flow To Volume'", errors);
+        Assert.Contains("A.Volume (FlowToVolume): Error: Please select a time unit", errors);
+    }
+
+    [Fact]
+    public async Task SteadyFlowIsTheAddedInputsLessTheSubtractedOnesAndMissingWhileOneIsMissing()
+    {
+        var host = StartComputed("{\"series\":\"B/Steady\",\"method\":\"SteadyFlowComputeMethod\",\"inputs\":{\"InputTimeSeriesToAdd\":[\"A/FlowTimeSeries\",\"B/FlowTimeSeries\"],\"InputTimeSeriesToSubstract\":[\"C/FlowTimeSeries\"]}}");
+
+        string steady = await Run(host, "series", "B", "Steady", "2024-01-01T00:00:00Z", "2024-01-01T01:30:00Z");
+
+        // C has no value before 00:30; then 4 + 4 - 3 and 6 + 4 - 3.
+        Assert.Equal("B.Steady \"Steady\" computed by SteadyFlowComputeMethod\n  2024-01-01T00:00:00Z missing\n  2024-01-01T00:30:00Z 5\n  2024-01-01T01:00:00Z 7\n", steady.Replace("\r", string.Empty));
+    }
+}

@@ -79,7 +79,7 @@ public class FlowToVolume : PeriodicComputeMethodBase<double>
     /// Always reports an error marking this method obsolete, then checks the input reference and
     /// that a time unit is set.
     /// </summary>
-    protected void OnValidate(IObjectValidationContext context)
+    protected override void OnValidate(IObjectValidationContext context)
     {
         context.AddError(new ObjectValidationError(ObjectValidationErrorType.Error, Invariant($"Obsolete method '{GeneralResources.FlowToVolume}'")));
         context.CheckEntityReferenceIsNotNull(this, this.InputTimeSeriesReference);
