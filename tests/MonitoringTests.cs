@@ -244,3 +244,26 @@ public class ComputeMethodTests
         Assert.Equal("B.Steady \"Steady\" computed by SteadyFlowComputeMethod\n  2024-01-01T00:00:00Z missing\n  2024-01-01T00:30:00Z 5\n  2024-01-01T01:00:00Z 7\n", steady.Replace("\r", string.Empty));
     }
 }
+
+/// <summary>The General client composers (their classes are internal: created as MonitoringModule.Starting does).</summary>
+public class GeneralComposerTests
+{
+    [Fact]
+    public async Task PumpingStationComposerGivesTooltipStartsFunctioningTimeAndVolumes()
+    {
+        var host = Start(
+            "{\"type\":\"RainArea\",\"name\":\"Area\",\"series\":{\"RawRainTimeSeries\":[[\"2024-01-01T03:00:00Z\",2]]}}",
+            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"series\":{\"ReferenceFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]],\"MeasuredOutcomingFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]]}}",
+            "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"series\":{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1]]},\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,\"ExpectedDailyFunctioningTimeInHours.Minimum\":1,\"ExpectedDailyFunctioningTimeInHours.Maximum\":2}}}");
+        var composer = Activator.CreateInstance(typeof(PumpEvent).Assembly.GetType("FendaVia.Influx.Monitoring.General.PumpingStationExtensions"), nonPublic: true);
+        host.Client.RegisterComposer<FendaVia.Influx.Entities.PumpingStation>(composer);
+
+        string client = (await Run(host, "client", "PS", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
+
+        Assert.Contains("tooltip Pumped Volume: 240", client);
+        Assert.Contains("range 2..6 with lines P1", client);
+        // Expected hours are drawn in seconds.
+        Assert.Contains("range 3600..7200 with lines P1", client);
+        Assert.Contains("series Measured. D.O.F.V [Area]: 240 at 2024-01-01T00:00:00Z", client);
+    }
+}
