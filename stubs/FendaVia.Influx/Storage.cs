@@ -5,26 +5,8 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.TimeSeries;
 
-namespace FendaVia.Em2s
-{
-    /// <summary>The display name of a type or member, read from a resource class.</summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Enum)]
-    public sealed partial class LocalizableDisplayNameAttribute : Attribute
-    {
-        public LocalizableDisplayNameAttribute(Type resourceType, string key) => this.DisplayName = LocalizableString.FromResource(resourceType, key);
-
-        public LocalizableString DisplayName { get; }
-    }
-}
-
 namespace FendaVia.Em2s.Configuration
 {
-    /// <summary>Marks a member saved with the configuration.</summary>
-    [AttributeUsage(AttributeTargets.Property)]
-    public sealed partial class ConfigurationPersistableAttribute : Attribute
-    {
-    }
-
     public enum PeriodSpanUnit
     {
         Hour,
@@ -133,17 +115,6 @@ namespace FendaVia.Em2s.TimeSeries
         public DateTime End { get; }
     }
 
-    /// <summary>The platform's clock and time zone.</summary>
-    public partial interface ITimeService
-    {
-        TimeZoneInfo TimeZone { get; }
-    }
-
-    public partial class TimeService : ITimeService
-    {
-        public TimeZoneInfo TimeZone { get; init; } = TimeZoneInfo.Utc;
-    }
-
     public partial class ScalarTimeSeries
     {
         /// <summary>The samples of [start, end), preceded by the last valid sample before start.</summary>
@@ -198,15 +169,6 @@ namespace FendaVia.Influx.Entities
     public partial class StorageTank
     {
         public ScalarTimeSeries ModelVolumeTimeSeries { get; set; }
-    }
-
-    /// <summary>A quantity of the configuration's units, as the auto-configurators get it.</summary>
-    public partial class StandardQuantity : Quantity
-    {
-        public StandardQuantity(StandardQuantities standardQuantity)
-            : base(standardQuantity)
-        {
-        }
     }
 
     public partial class ComputePeriod
@@ -292,14 +254,6 @@ namespace FendaVia.Influx.Execution
     public partial class InfluxTaskExecutionContext
     {
         public IInfluxTaskProgress Progress { get; } = new InfluxTaskProgress();
-    }
-
-    public partial class EntityStore
-    {
-        /// <summary>The services of the application that holds the store.</summary>
-        public FendaVia.Em2s.IServiceProvider Services { get; set; }
-
-        public T GetService<T>() => this.Services is null ? default : this.Services.GetService<T>();
     }
 
     public partial interface IComputeDispatcher
