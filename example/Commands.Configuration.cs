@@ -53,6 +53,8 @@ public static partial class Commands
     {
         host.Applied.Added.ForEach(e => output.WriteLine($"added {e.GetType().Name} {Describe(e)}"));
         host.Applied.Updated.ForEach(e => output.WriteLine($"updated {e.GetType().Name} {Describe(e)}"));
+        host.Applied.Deleted.ForEach(e => output.WriteLine($"deleted {e.GetType().Name} {Describe(e)}"));
+        host.Applied.Failures.ToList().ForEach(f => output.WriteLine($"failed {f.Key.Name}: {f.Value.Message}"));
         return Task.CompletedTask;
     }
 
@@ -183,7 +185,7 @@ public static partial class Commands
             foreach (var group in written.GroupBy(w => w.Series))
             {
                 var samples = group.Key.AllSamples;
-                lines.Add($"  {Describe(group.Key.Parent)}.{group.Key.Name}: {group.Sum(g => g.Count)} samples written");
+                lines.Add($"  {Describe(group.Key)}: {group.Sum(g => g.Count)} samples written");
                 lines.AddRange(samples.Select(s => $"    {s.Time:yyyy-MM-ddTHH:mm:ssZ} {(s.IsMissing ? "missing" : PlatformHost.Format(s.Value))}"));
             }
         }
@@ -191,5 +193,6 @@ public static partial class Commands
         return lines;
     }
 
-    private static string Describe(object entity) => entity is IEntityBase named ? named.Name ?? named.Id.ToString() : entity?.ToString();
+    private static string Describe(object entity) => entity is IEntityBase named ? named.Name ?? named.Id.ToString()
+        : entity is ScalarTimeSeries { Parent: InfluxEntity owner } series ? $"{Describe(owner)}.{owner.AttachedSeries.FirstOrDefault(a => a.Value == series).Key ?? series.Name}" : entity?.ToString();
 }

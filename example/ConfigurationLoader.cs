@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
+using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;
 
@@ -71,6 +72,18 @@ public static class ConfigurationLoader
                 }
             }
 
+            if (item.TryGetProperty("forecasts", out var forecasts))
+            {
+                foreach (var property in forecasts.EnumerateObject())
+                {
+                    var forecastSeries = FindSeries(entity, property.Name) ?? throw new InvalidOperationException($"'{(entity as InfluxEntity)?.Name}' has no series '{property.Name}' for forecasts.");
+                    foreach (var run in property.Value.EnumerateObject())
+                    {
+                        forecastSeries.SaveForecastDataSamplesAsync(new ForecastDataSamples<double>(new Forecast(ParseTime(run.Name)), ReadSamples(run.Value))).GetAwaiter().GetResult();
+                    }
+                }
+            }
+
             if (item.TryGetProperty("attachedProperties", out var attachedProperties) && entity is InfluxEntity owner)
             {
                 foreach (var property in attachedProperties.EnumerateObject())
@@ -123,14 +136,29 @@ public static class ConfigurationLoader
     private static ScalarTimeSeries CreateSeries(string name, object owner, JsonElement samples)
     {
         var series = new ScalarTimeSeries { Name = name, Parent = owner, IsConfigured = true };
-        series.Write(samples.EnumerateArray().Select(sample =>
-        {
-            var time = ParseTime(sample[0].GetString());
-            return sample[1].ValueKind == JsonValueKind.Null
-                ? FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateMissing(time)
-                : new DataSample<double>(time, sample[1].GetDouble(), sample.GetArrayLength() < 3 || sample[2].GetBoolean(), DataSampleQuality.Normal, false);
-        }));
+        series.Write(ReadSamples(samples));
         return series;
+    }
+
+    private static IEnumerable<DataSample<double>> ReadSamples(JsonElement samples) => samples.EnumerateArray().Select(sample =>
+    {
+        var time = ParseTime(sample[0].GetString());
+        return sample[1].ValueKind == JsonValueKind.Null
+            ? FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateMissing(time)
+            : new DataSample<double>(time, sample[1].GetDouble(), sample.GetArrayLength() < 3 || sample[2].GetBoolean(), DataSampleQuality.Normal, false);
+    }).ToList();
+
+    /// <summary>A series of the entity: a series property by (dotted) path, else an attached series by tag.</summary>
+    private static ScalarTimeSeries FindSeries(object entity, string path)
+    {
+        object target = entity;
+        foreach (var part in path.Split('.'))
+        {
+            var member = target is null ? null : (MemberInfo)target.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) ?? target.GetType().GetField(part, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            target = member is null ? null : GetMember(target, member);
+        }
+
+        return target as ScalarTimeSeries ?? (entity as InfluxEntity)?.GetAttachedScalarTimeSeries(path);
     }
 
     /// <summary>Sets a member given by a dotted path, creating the objects along it.</summary>

@@ -10,8 +10,11 @@ using FendaVia.Influx.Configuration;
 using FendaVia.Influx.Events;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
+using FendaVia.Influx.Monitoring.SewageDischarge.Entities;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Monitoring.Host;
 
@@ -24,6 +27,7 @@ public sealed class PlatformHost
     private PlatformHost(EntityStore store)
     {
         this.Store = store;
+        store.Services = this.Services;
         this.Services.Register<IExecutionEntityStore>(store);
         this.Services.Register<IEntityStore>(store);
         this.Services.Register<IHierarchyService>(new HierarchyService(store));
@@ -37,6 +41,7 @@ public sealed class PlatformHost
         this.Services.Register<IIndicatorManager>(this.Indicators);
         this.Services.Register<IScalarIndicatorComputer>(new ScalarIndicatorComputer());
         this.Services.Register<IInstantIndicatorComputer>(new InstantIndicatorComputer());
+        this.Services.Register<ILogger<AreaSpilloverModel>>(NullLogger<AreaSpilloverModel>.Instance);
     }
 
     public EntityStore Store { get; }
@@ -125,11 +130,26 @@ public sealed class PlatformHost
             record.Module.Started(new ConfigurationApplicationModuleStartedContext(application));
         }
 
-        // The configuration is applied: the auto-configurators complete it.
+        // The configuration is applied: the auto-configurators complete it (with the platform's own GUI settings), pass
+        // after pass while one adds entities, since one may create what another needs. One that fails is recorded and
+        // leaves the others to run.
+        application.CreateSingletonEntityIfNeeded<GuiSettings>();
         this.Applied = new AutoConfigurationVersionContext(this.Store);
-        foreach (var type in this.Modules.SelectMany(m => m.ConfigurationSetup.AutoConfigurators.Concat(m.Initialization.Features.ConfiguratorOptions.AutoConfigurators)).Distinct())
+        var autoConfigurators = this.Modules.SelectMany(m => m.ConfigurationSetup.AutoConfigurators.Concat(m.Initialization.Features.ConfiguratorOptions.AutoConfigurators)).Distinct().ToList();
+        for (int pass = 0, added = -1; pass < 3 && added != this.Applied.Added.Count; pass++)
         {
-            ((IConfigurationVersionAutoConfigurator)this.Create(type)).Configure(this.Applied);
+            added = this.Applied.Added.Count;
+            foreach (var type in autoConfigurators)
+            {
+                try
+                {
+                    ((IConfigurationVersionAutoConfigurator)this.Create(type)).Configure(this.Applied);
+                }
+                catch (Exception e)
+                {
+                    this.Applied.Failures.TryAdd(type, e);
+                }
+            }
         }
 
         HostSteps.Run(this, "apply");

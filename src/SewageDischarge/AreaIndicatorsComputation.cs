@@ -313,6 +313,21 @@ public static class AreaIndicatorsComputation
     // Public field for the name of the area discharged volume.
     public static readonly string AreaDischargedVolumeName = "AreaDischargedVolume";
 
+    // Registers the area discharged volume for the area type: scalar (hourly by default) and instant.
+    internal static void RegisterAreaDischargedVolumeIndicators<TArea>(IIndicatorManager indicatorManager) where TArea : IArea
+    {
+        var dischargedVolumeIndicator = ScalarIndicator.Create<TArea>(AreaDischargedVolumeName
+            , LocalizableString.FromResource(() => IndicatorsResources.AreaDischargedVolume)
+            , StandardQuantities.Volume
+            , (instance, context) => ComputeDischargedVolume(instance, context));
+        dischargedVolumeIndicator.DefaultAggregationPeriod = TimeSpan.FromHours(1);
+        indicatorManager.Register(dischargedVolumeIndicator);
+        indicatorManager.Register(InstantIndicator.Create<TArea>(AreaDischargedVolumeName
+            , LocalizableString.FromResource(() => IndicatorsResources.AreaDischargedVolume)
+            , StandardQuantities.Volume
+            , (instance, context) => ComputeInstantDischargedVolume(instance, context)));
+    }
+
     // Public field for the name of the overflow week.
     public static readonly string OverflowWeekName = "OverflowWeek";
 

@@ -75,7 +75,7 @@ internal class AreaSpilloverComputeResultSaver
     public async Task CleanObservedAttachedTimeSeriesAsync(AreaSpilloverComputeResultBase result,CancellationToken cancellationToken)
     {
         ValidationHelper.IsNotNull(result);
-        var entity = entityStore.GetEntity<Influx.InfluxEntity>(result.AreaId);
+        var entity = entityStore.GetEntity<InfluxEntity>(result.AreaId);
         // Returns null when the area has no series for this tag, so the deletion below is skipped
         // instead of failing.
         var timeSeries = entity.GetAttachedScalarTimeSeries(TagForComputationType[result.Type]);
@@ -95,7 +95,7 @@ internal class AreaSpilloverComputeResultSaver
     public async Task CleanObservedAttachedTimeSeries(AreaSpilloverComputeQuery computeQuery, CancellationToken cancellationToken)
     {
         ValidationHelper.IsNotNull(computeQuery);
-        var entity = entityStore.GetEntity<Influx.InfluxEntity>(computeQuery.AreaId);
+        var entity = entityStore.GetEntity<InfluxEntity>(computeQuery.AreaId);
         var timeSeries = entity.GetAttachedScalarTimeSeries(TagForComputationType[computeQuery.Type]);
         if (timeSeries != null)
         {
@@ -113,7 +113,7 @@ internal class AreaSpilloverComputeResultSaver
     {
         ValidationHelper.IsNotNull(result);
         ValidationHelper.IsNotNull(dispatcher);
-        var entity = this.entityStore.GetEntity<Influx.InfluxEntity>(result.AreaId);
+        var entity = this.entityStore.GetEntity<InfluxEntity>(result.AreaId);
         // May be null when the area has no series for this tag. The observed path tolerates that,
         // because GetObsSamplesToSave then returns no samples.
         var timeSeries = entity.GetAttachedScalarTimeSeries(TagForComputationType[result.Type]);

@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx.TimeSeries;

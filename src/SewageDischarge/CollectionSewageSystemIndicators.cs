@@ -107,6 +107,9 @@ namespace FendaVia.Influx.Monitoring.SewageDischarge
             spilledVolumeIndicator.DefaultAggregationPeriod = TimeSpan.FromHours(1);
             indicatorManager.Register(spilledVolumeIndicator);
 
+            // Area discharged volume: the flows of the overflows below the area, integrated.
+            AreaIndicatorsComputation.RegisterAreaDischargedVolumeIndicators<CollectionSewageSystem>(indicatorManager);
+
 
 
         }

@@ -94,6 +94,9 @@ namespace FendaVia.Influx.Monitoring.SewageDischarge
             // One hour by default, like the other scalar indicators here.
             spilledVolumeIndicator.DefaultAggregationPeriod = TimeSpan.FromHours(1);
             indicatorManager.Register(spilledVolumeIndicator);
+
+            // Area discharged volume: the flows of the overflows below the area, integrated.
+            AreaIndicatorsComputation.RegisterAreaDischargedVolumeIndicators<CollectionSystem>(indicatorManager);
         }
     }
 }

@@ -74,7 +74,7 @@ namespace FendaVia.Influx.Monitoring.SewageDischarge
             // samples.
             var samplesComputer = new AreaIndicatorComputeDischargedVolume(context);
             var dischargedVolumeContext = InstantIndicatorContextBuilder.Create(context)
-                .RegisterTimeSeries(instance.Flow?.HourlyVolumeTimeSeries)
+                .RegisterTimeSeries(instance.FlowTimeSeries)
                 .ShouldBePositive()
                 .IncludePreviousSample()
                 .UseSamplesComputer(samplesComputer)

@@ -5,6 +5,8 @@ using FendaVia.Influx.Indicators;
 
 namespace FendaVia.Influx.Monitoring.StandardIndicators
 {
+	using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
+
 	/// <summary>
 	/// Provides standard indicators for Lorlebex Influx applications
 	/// </summary>

@@ -68,8 +68,7 @@ namespace FendaVia.Influx.Monitoring.WasteWaterTreatmentPlant
         internal static Task<IEnumerable<DoubleNamedValue>> ComputeIncomingVolumeOverPeriodAsync(
             WasteWaterTreatmentPlant instance, IIndicatorComputeContext context)
         {
-            // The display name passed here is the spilled volume resource, not an incoming one.
-            return ComputeVolumeNamedIndicator(context, IndicatorsResources.SpilledVolumeOverPeriod, 
+            return ComputeVolumeNamedIndicator(context, IndicatorsResources.IncomingVolumeOverPeriod, 
                 instance.IncommingFlowTimeSeries);
         }
 
@@ -82,8 +81,7 @@ namespace FendaVia.Influx.Monitoring.WasteWaterTreatmentPlant
         internal static Task<IEnumerable<DoubleNamedValue>> ComputeExternalInflowVolumeOverPeriodAsync(
             WasteWaterTreatmentPlant instance, IIndicatorComputeContext context)
         {
-            // The display name passed here is also the spilled volume resource.
-            return ComputeVolumeNamedIndicator(context, IndicatorsResources.SpilledVolumeOverPeriod, instance.ExternalInflowsTimeSeries);
+            return ComputeVolumeNamedIndicator(context, IndicatorsResources.ExternalInflowVolumeOverPeriod, instance.ExternalInflowsTimeSeries);
         }
         
         internal static Task<IEnumerable<DoubleNamedValue>> ComputeTreatedVolumeOverPeriodAsync(

@@ -268,7 +268,7 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>One interval of a compute period.</summary>
-    public partial class InfluxPeriodInterval
+    public partial struct InfluxPeriodInterval
     {
         public InfluxPeriodInterval(DateTime startTime, DateTime endTime)
         {
@@ -297,13 +297,13 @@ namespace FendaVia.Influx.Entities
                 }
             }
 
-            this.Intervals = intervals;
+            this.Intervals = intervals.ToArray();
         }
 
         public DateTime StartTime { get; }
 
         public DateTime EndTime { get; }
 
-        public IReadOnlyList<InfluxPeriodInterval> Intervals { get; }
+        public InfluxPeriodInterval[] Intervals { get; }
     }
 }

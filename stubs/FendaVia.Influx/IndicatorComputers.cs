@@ -64,7 +64,8 @@ namespace FendaVia.Influx.Indicators
                     // A samples computer or an integral also gets the sample that closes the interval.
                     var valid = s.GetDataSamples(interval.StartTime, interval.EndTime, true, TimeSeriesExtensionQueryFlags.None, this.Compute.SnapshotTime).Where(x => x.IsValid && !x.IsMissing).ToList();
                     var samples = InfluxDataSampleHelper.InInterval(valid, interval.StartTime, interval.EndTime, this.SamplesComputer is not null || InfluxDataSampleHelper.IsIntegral(this.SamplesFunction));
-                    if (this.PreviousSample)
+                    // The previous sample gives the value at the interval's start: it serves integrals, not sums.
+                    if (this.PreviousSample && (this.SamplesComputer is not null || InfluxDataSampleHelper.IsIntegral(this.SamplesFunction)))
                     {
                         var previous = s.GetDataSamples(DateTime.MinValue, interval.StartTime, false, TimeSeriesExtensionQueryFlags.None, this.Compute.SnapshotTime).LastOrDefault(x => x.IsValid && !x.IsMissing);
                         if (previous is not null)

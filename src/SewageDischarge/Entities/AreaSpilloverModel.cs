@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Execution;
-using FendaVia.Influx.CollectionSystem.Domain.ScalarTimeSeries;
+using FendaVia.Influx.Entities.Models;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;

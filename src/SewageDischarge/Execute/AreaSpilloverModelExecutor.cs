@@ -218,7 +218,7 @@ public class AreaSpilloverModelExecutor
                                                                       .Where(weir => weir.IncludeInOverflowCalculation);
         bool useVirtualWeir = influxSettingsService.UseVirtualWeirForAreaIndicatorsInSettings(area);
 
-        dependencies.AddRange(GetSpilloverComputationDependenciesForWeirType(allDescendantsWeirForArea, area.Id, WeirType.Hydraulic, useVirtualWeir, model.SewerNetworkFlowAndVolumeComputationEnabled, model.SewerNetworkModelOnlyFlowAndVolumeComputationEnabled));
+        dependencies.AddRange(GetSpilloverComputationDependenciesForWeirType(allDescendantsWeirForArea, area.Id, WeirType.Collector, useVirtualWeir, model.SewerNetworkFlowAndVolumeComputationEnabled, model.SewerNetworkModelOnlyFlowAndVolumeComputationEnabled));
         dependencies.AddRange(GetSpilloverComputationDependenciesForWeirType(allDescendantsWeirForArea, area.Id, WeirType.StormWater, useVirtualWeir, model.StormWaterFlowAndVolumeComputationEnabled, model.StormWaterModelOnlyFlowAndVolumeComputationEnabled));
         dependencies.AddRange(GetSpilloverComputationDependenciesForWeirType(allDescendantsWeirForArea, area.Id, WeirType.WaterResource, useVirtualWeir, model.WaterResourceFlowAndVolumeComputationEnabled, model.WaterResourceModelOnlyFlowAndVolumeComputationEnabled));
 
