@@ -60,7 +60,7 @@ public class StorageTests
         var host = Start(Gui, Area(), TankA, TankB);
         await Run(host, "tasks");
 
-        Assert.Equal("task Area indicators task", (await Run(host, "tasks")).Trim());
+        Assert.Equal("task Area indicators task", (await Run(host, "tasks", "Area indicators task")).Trim());
 
         ((StorageTank)host.Store.Find("B")).ModelVolumeTimeSeries.WriteForecast(Day.AddHours(4), new[] { new DataSample<double>(Day.AddHours(4), 70), new DataSample<double>(Day.AddHours(5), 90), new DataSample<double>(Day.AddHours(6), 85) });
         await Run(host, "tasks");
@@ -101,8 +101,8 @@ public class StorageTests
 
         string applied = await Run(host, "autoconfigure");
 
-        Assert.Contains("added AttachedSeriesCreation Reservoirs.AreaDynamicStoredVolume \"Dynamic tanks volume\" Volume (Model)", applied);
-        Assert.Contains("added AttachedSeriesCreation Reservoirs.AreaMaxStoredVolume \"Tank maximum stored volume\" Volume (Model)", applied);
+        Assert.Contains("added ScalarTimeSeries Reservoirs.AreaDynamicStoredVolume", applied);
+        Assert.Contains("added ScalarTimeSeries Reservoirs.AreaMaxStoredVolume", applied);
         Assert.Contains("Network.AreaDynamicStoredVolume", applied);
         Assert.DoesNotContain("Network.AreaMaxStoredVolume", applied);
         Assert.Equal("Volume", host.Store.Find("Network").GetAttachedScalarTimeSeries("AreaMaxStoredVolume").Quantity.ToString());

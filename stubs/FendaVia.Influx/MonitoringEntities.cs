@@ -148,11 +148,6 @@ namespace FendaVia.Influx.Entities
     /// <summary>A weir: a measured flow and the flows models give.</summary>
     public partial class Weir : SewerOverflowBase
     {
-        public ScalarTimeSeries ModelFlowTimeSeries { get; set; }
-
-        public FlowAndVolumesBase ModelFlow { get; set; }
-
-        public FlowAndVolumesBase ModelFlowEmbeddedTimeSeries { get; set; }
     }
 
     /// <summary>A place where the network floods: 1 while it spills over.</summary>
