@@ -37,6 +37,12 @@ public sealed class PlatformHost
         this.Services.Register<IIndicatorManager>(this.Indicators);
         this.Services.Register<IScalarIndicatorComputer>(new ScalarIndicatorComputer());
         this.Services.Register<IInstantIndicatorComputer>(new InstantIndicatorComputer());
+        store.Services = this.Services;
+        this.Services.Register<FendaVia.Em2s.Metadata.IModelMetadata>(new FendaVia.Em2s.Metadata.ModelMetadata());
+        this.Services.Register<ITimeService>(new TimeService(TimeZoneInfo.Utc));
+        this.Services.Register<ITimeSeriesDataContainerManager>(new TimeSeriesDataContainerManager());
+        this.Services.Register<IDataSamplesCommentManager>(new DataSamplesCommentManager());
+        this.Services.Register<global::Influx.AspNetCore.IAsyncFileProcessor>(new global::Influx.AspNetCore.AsyncFileProcessor());
     }
 
     public EntityStore Store { get; }

@@ -69,7 +69,7 @@ namespace FendaVia.Influx.Monitoring
                         // (overflows, treatment plants, flow meters) rather than defined as
                         // entities of their own.
                         options.RegisterAttachedProperty<SewerOverflowBase, SandreOverflowProperties>();
-                        options.RegisterAttachedProperty<WasteWaterTreatmentPlant, SandreTreatmentPlantProperties>();
+                        options.RegisterAttachedProperty<Entities.WasteWaterTreatmentPlant, SandreTreatmentPlantProperties>();
                         options.RegisterAttachedProperty<FlowMeter, SandreFlowmeterProperties>();
 
                         // SandreSettings is registered as a singleton entity, so there is one

@@ -36,7 +36,7 @@ namespace FendaVia.Influx.Monitoring.General
         /// Keeps the structure events series name in line with the overflow name, or creates the
         /// series if it does not exist yet.
         /// </summary>
-        public static void CreateOrUpdateStructureEventsTimeSeries(SewerOverflowBase entity)
+        public static void CreateOrUpdateStructureEventsTimeSeries(this SewerOverflowBase entity)
         {
             var sandreOverflowProperties = entity.GetAttachedProperty<SandreOverflowProperties>();
             // The name is built before the null check, so it is formatted even when there are no

@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Monitoring.Sandre;
 /// while CityName is optional and capped at 50; both are persisted in configuration and serialized
 /// as data members.
 /// </summary>
-[DataContract(Namespace = Constants.Namespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(SandreResource), nameof(SandreResource.CollectStructure))]
 public class CollectStructure : Structure
 {

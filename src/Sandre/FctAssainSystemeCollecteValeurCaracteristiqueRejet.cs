@@ -10,7 +10,7 @@ namespace FendaVia.Influx.Monitoring.Sandre
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
 	public class FctAssainSystemeCollecteValeurCaracteristiqueRejet
 	{
-		private DateFinPeriodeReference dateDebutPeriodeReferenceField;
+		private DateDebutPeriodeReference dateDebutPeriodeReferenceField;
 
 		private DateFinPeriodeReference dateFinPeriodeReferenceField;
 
@@ -29,7 +29,7 @@ namespace FendaVia.Influx.Monitoring.Sandre
 		private ComValeurCaracteristique comValeurCaracteristiqueField;
 
 		/// <remarks/>
-		public DateFinPeriodeReference DateDebutPeriodeReference
+		public DateDebutPeriodeReference DateDebutPeriodeReference
 		{
 			get
 			{

@@ -13,7 +13,7 @@ namespace FendaVia.Influx.Monitoring.Sandre;
 /// Laboratory identified by a required code of at most 17 characters, shown under the Siret code
 /// label.
 /// </summary>
-[DataContract(Namespace = Constants.Namespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(SandreResource), nameof(SandreResource.Lab))]
 public class Lab : InfluxEntity
 {

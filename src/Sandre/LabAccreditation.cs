@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Monitoring.Sandre;
 /// not data members; serialization goes through the private reference and collection under the same
 /// names.
 /// </summary>
-[DataContract(Namespace = Constants.Namespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(SandreResource), nameof(SandreResource.Accreditations))]
 public class LabAccreditation
 {

@@ -257,7 +257,7 @@ namespace FendaVia.Influx.Monitoring.Sandre
             // The series id must be present before the lock is applied.
             WebServiceValidationHelper.IsNotNull(request.SeriesId, nameof(request.SeriesId));
 
-            await this.sandreManager.LockSeriesAsync(request);
+            await this.sandreManager.LockSeriesAsync(request, HttpContext.RequestAborted);
 
             return Ok();
         }
@@ -269,7 +269,7 @@ namespace FendaVia.Influx.Monitoring.Sandre
         public Task<LockInformation> GetLockSeries(Guid scenarioId)
         {
             // Returns the lock state for the scenario's series.
-            return this.sandreManager.GetLockSeriesAsync(scenarioId);
+            return this.sandreManager.GetLockSeriesAsync(scenarioId, HttpContext.RequestAborted);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace FendaVia.Influx.Monitoring.Sandre;
 /// Export settings for a flowmeter, choosing whether daily rain from the parent rain area and daily
 /// volumes are included.
 /// </summary>
-[DataContract(Namespace = Constants.Namespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(SandreResource), nameof(SandreResource.SandreProperties))]
 public class SandreFlowmeterProperties : SandreProperties
 {

@@ -25,7 +25,7 @@ namespace FendaVia.Influx.Monitoring.Sandre;
 /// Export settings for an overflow point, with separate flags for overflow duration, volume and
 /// rain.
 /// </summary>
-[DataContract(Namespace = Constants.Namespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(SandreResource), nameof(SandreResource.SandreProperties))]
 public class SandreOverflowProperties : SandreProperties
 {

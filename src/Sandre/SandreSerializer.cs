@@ -329,7 +329,7 @@ public class SandreSerializer
                 }
             },
             ValeurCaracteristique = new ValeurCaracteristique { Value = DoubleToString(rejet.Value) },
-            DateDebutPeriodeReference = new DateFinPeriodeReference { Value = DateToLocalTimeToString(rejet.Time) },
+            DateDebutPeriodeReference = new DateDebutPeriodeReference { Value = DateToLocalTimeToString(rejet.Time) },
             DateFinPeriodeReference = new DateFinPeriodeReference { Value = DateToLocalTimeToString(rejet.Time.AddDays(1)) },
             PeriodeCalcul = new FctAssainSystemeCollecteValeurCaracteristiqueRejetPeriodeCalcul { Value = ParseEnum<CodeType248>(rejet.ComputePeriod.ToString()) },
         };

@@ -108,7 +108,7 @@ namespace FendaVia.Influx.Entities
 
         public T GetAttachedProperty<T>() where T : class => this.attachedProperties.TryGetValue(typeof(T), out var value) ? (T)value : this.attachedProperties.Values.OfType<T>().FirstOrDefault();
 
-        public void SetAttachedProperty(object property) => this.attachedProperties[property.GetType()] = property;
+        public void SetAttachedProperty(object property) => this.attachedProperties[property.GetType()] = AttachedPropertyOwner.Attach(property, this);
 
         public override string ToString() => this.Name;
     }

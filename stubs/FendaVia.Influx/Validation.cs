@@ -18,6 +18,7 @@ namespace FendaVia.Em2s.Configuration
     {
         Error,
         Warning,
+        Content,
     }
 
     public partial class ObjectValidationError

@@ -23,7 +23,7 @@ namespace FendaVia.Influx.Monitoring.Sandre.Entities
         /// Day boundaries follow local midnight and are then converted back to UTC. Days around a
         /// clock change can therefore be 23 or 25 hours long.
         /// </summary>
-        public static ComputePeriod CreateFullDailyUTCIntervalsBasedOnLocalTime(DateTime startUTC, DateTime endUTC, ITimeService timeService)
+        public static ComputePeriod CreateFullDailyUTCIntervalsBasedOnLocalTime(this DateTime startUTC, DateTime endUTC, ITimeService timeService)
         {
             ValidationHelper.IsUtcDateTime(startUTC);
             ValidationHelper.IsUtcDateTime(endUTC);

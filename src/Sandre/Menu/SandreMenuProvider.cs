@@ -1,7 +1,7 @@
 namespace FendaVia.Influx.Monitoring.Sandre.Menu
 {
 	using Microsoft.Extensions.DependencyInjection;
-	using FendaVia.Em2s.LocalizableString;
+	using LocalizableString = FendaVia.Em2s.LocalizableString;
 	using FendaVia.Influx.Client;
 	using FendaVia.Influx.Execution;
 	using FendaVia.Influx.Security;
