@@ -78,7 +78,7 @@ public static class ConfigurationLoader
                     var value = Activator.CreateInstance(ResolveType(property.Name), nonPublic: true);
                     foreach (var member in property.Value.EnumerateObject())
                     {
-                        SetPath(value, member.Name, target => ConvertValue(member.Value, target, store));
+                        SetPath(value, member.Name, target => ConvertValue(member.Value, target, store, member.Name, owner));
                     }
 
                     owner.SetAttachedProperty(value);
@@ -153,19 +153,37 @@ public static class ConfigurationLoader
         SetMember(target, parts[^1], value(MemberType(FindMember(target.GetType(), parts[^1]))));
     }
 
-    private static object ConvertValue(JsonElement value, Type target, EntityStore store)
+    private static object ConvertValue(JsonElement value, Type target, EntityStore store, string name = null, object owner = null)
     {
+        // A series held by an object (an attached property, an object in a list): its samples.
+        if (value.ValueKind == JsonValueKind.Array && target == typeof(ScalarTimeSeries))
+        {
+            return CreateSeries(name, owner, value);
+        }
+
+        // An object held by another (in a list of an attached property, say): its members, which may name entities.
+        if (value.ValueKind == JsonValueKind.Object && target.IsClass && !typeof(System.Collections.IEnumerable).IsAssignableFrom(target))
+        {
+            var created = Activator.CreateInstance(target, nonPublic: true);
+            foreach (var member in value.EnumerateObject())
+            {
+                SetPath(created, member.Name, type => ConvertValue(member.Value, type, store, member.Name, owner));
+            }
+
+            return created;
+        }
+
         if (value.ValueKind == JsonValueKind.String && !target.IsAssignableFrom(typeof(string)) && (typeof(IEntityBase).IsAssignableFrom(target) || target.IsInterface))
         {
             return store.Find(value.GetString()) ?? throw new InvalidOperationException($"Unknown entity '{value.GetString()}'.");
         }
 
-        if (value.ValueKind == JsonValueKind.Array && target.IsGenericType && target.GetGenericArguments() is [var item] && (typeof(IEntityBase).IsAssignableFrom(item) || item.IsInterface))
+        if (value.ValueKind == JsonValueKind.Array && target.IsGenericType && target.GetGenericArguments() is [var item] && (typeof(IEntityBase).IsAssignableFrom(item) || item.IsInterface || value.EnumerateArray().Any(e => e.ValueKind == JsonValueKind.Object)))
         {
             var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
             foreach (var element in value.EnumerateArray())
             {
-                list.Add(ConvertValue(element, item, store));
+                list.Add(ConvertValue(element, item, store, null, owner));
             }
 
             return list;
@@ -196,9 +214,20 @@ public static class ConfigurationLoader
             (property.SetMethod ?? property.DeclaringType.GetProperty(name)?.SetMethod)?.Invoke(target, new[] { value });
             if (property.SetMethod is null)
             {
-                var backing = property.DeclaringType.GetField($"<{name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
-                    ?? throw new InvalidOperationException($"{target.GetType().Name}.{name} cannot be set.");
-                backing.SetValue(target, value);
+                var backing = property.DeclaringType.GetField($"<{name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (backing is null && property.GetValue(target) is System.Collections.IList list && value is System.Collections.IEnumerable items)
+                {
+                    // A list the object only exposes (over a collection it keeps): it is filled.
+                    list.Clear();
+                    foreach (var item in items)
+                    {
+                        list.Add(item);
+                    }
+
+                    return;
+                }
+
+                (backing ?? throw new InvalidOperationException($"{target.GetType().Name}.{name} cannot be set.")).SetValue(target, value);
             }
         }
         else

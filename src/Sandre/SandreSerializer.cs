@@ -290,8 +290,8 @@ public class SandreSerializer
                 }
             },
             DateDebutPeriodeReference = new DateDebutPeriodeReference { Value = DateToLocalTimeToString(rejet.Time) },
-            DateFinPeriodeReference = new DateFinPeriodeReference { Value = DateToLocalTimeToString(rejet.Time.AddDays(1)) },
-            PeriodeCalcul = new PeriodeCalculValeurCaracteristique { Value = ParseEnum<CodeType248>(rejet.ComputePeriod.ToString()) }
+            DateFinPeriodeReference = new DateFinPeriodeReference { Value = DateToLocalTimeToString(rejet.Time.AddDays(rejet.ComputePeriod)) },
+            PeriodeCalcul = new PeriodeCalculValeurCaracteristique { Value = ToPeriodeCalcul(rejet.ComputePeriod) }
         };
 
         if (!string.IsNullOrWhiteSpace(rejet.Unit))
@@ -325,13 +325,13 @@ public class SandreSerializer
             {
                 TypeOuvrageAval = new TypeOuvrageAval
                 {
-                    Value = (CodeType37)rejet.DestinationType
+                    Value = rejet.DestinationType.ToSandreFormat()
                 }
             },
             ValeurCaracteristique = new ValeurCaracteristique { Value = DoubleToString(rejet.Value) },
             DateDebutPeriodeReference = new DateDebutPeriodeReference { Value = DateToLocalTimeToString(rejet.Time) },
-            DateFinPeriodeReference = new DateFinPeriodeReference { Value = DateToLocalTimeToString(rejet.Time.AddDays(1)) },
-            PeriodeCalcul = new FctAssainSystemeCollecteValeurCaracteristiqueRejetPeriodeCalcul { Value = ParseEnum<CodeType248>(rejet.ComputePeriod.ToString()) },
+            DateFinPeriodeReference = new DateFinPeriodeReference { Value = DateToLocalTimeToString(rejet.Time.AddDays(rejet.ComputePeriod)) },
+            PeriodeCalcul = new FctAssainSystemeCollecteValeurCaracteristiqueRejetPeriodeCalcul { Value = ToPeriodeCalcul(rejet.ComputePeriod) },
         };
 
         if (!string.IsNullOrWhiteSpace(rejet.Unit))
@@ -791,10 +791,19 @@ public class SandreSerializer
 
     private T ParseEnum<T>(string value)
     {
-        // Case-insensitive parse of a code or enum name. It throws when the value is null, empty
-        // or not a member, which aborts the whole export. Numeric strings are also accepted and
-        // mapped to the underlying value, even if no member has that number.
-        return (T)Enum.Parse(typeof(T), value, true);
+        // A code of the list is the member's XmlEnum name ("0" is Item0 wherever Item0 stands);
+        // other text is parsed case-insensitively as a member name. It throws when the value is
+        // null, empty or not a member, which aborts the whole export. A numeric string that is no
+        // code of the list is still mapped to the underlying value.
+        var code = typeof(T).GetFields().FirstOrDefault(f => f.GetCustomAttributes(typeof(XmlEnumAttribute), false).OfType<XmlEnumAttribute>().Any(a => a.Name == value));
+        return code != null ? (T)code.GetValue(null)! : (T)Enum.Parse(typeof(T), value, true);
+    }
+
+    private CodeType248 ToPeriodeCalcul(int days)
+    {
+        // List 248 codes 0, 1, 7, 15, 30, 60, 90, 180, 360 and 365 days only: a period is given
+        // the nearest code, so a month of 28 to 31 days is coded 30 and a leap year 365.
+        return Enum.GetValues<CodeType248>().OrderBy(code => Math.Abs(int.Parse(code.ToString().Substring("Item".Length)) - days)).First();
     }
 
     private List<DataSampleComment> GetDataSampleWithComment(DataSamplesComments samplesComments, List<DataSample<double>> samples)

@@ -167,7 +167,7 @@ public class SandreWaste
                 {
                     DestinationCode = this.WasteDestination.DownstreamCode,
                     DestinationType = this.WasteDestination.Type,
-                    Time = fullScalarTimeSeriesInterval.EndTime, // we use the last time of the period
+                    Time = fullScalarTimeSeriesInterval.StartTime, // the period runs ComputePeriod days from its first time
                     ComputePeriod = computePeriod,
                     Parameter = this.Parameter.Code.ToString(),
                     Support = this.Support,

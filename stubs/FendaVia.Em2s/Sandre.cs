@@ -290,3 +290,14 @@ namespace FendaVia.Em2s.Metadata
     {
     }
 }
+
+namespace FendaVia.Em2s
+{
+    public partial class PlatformServiceProvider
+    {
+        /// <summary>The types the services are registered under.</summary>
+        public IReadOnlyList<Type> ServiceTypes => this.services.Keys.ToList();
+
+        public object Resolve(Type type) => this.services.TryGetValue(type, out var factory) ? factory() : null;
+    }
+}

@@ -269,7 +269,7 @@ namespace FendaVia.Influx.Execution
             var found = new List<T>();
             void Visit(object item, bool root)
             {
-                if (item is null || item is string || item is Type || item is Delegate || item is MemberInfo || (item.GetType().IsValueType && !item.GetType().IsGenericType) || !seen.Add(item))
+                if (item is null || item is string || item is Type || item is Delegate || item is MemberInfo || (item.GetType().IsValueType && !item.GetType().IsGenericType) || (!root && item is IEntityBase) || !seen.Add(item))
                 {
                     return;
                 }
@@ -279,7 +279,7 @@ namespace FendaVia.Influx.Execution
                     found.Add(match);
                 }
 
-                if ((!root && item is IEntityBase) || item is ScalarTimeSeries || item.GetType().IsGenericType && item.GetType().GetGenericTypeDefinition() == typeof(DataSample<>))
+                if (item is ScalarTimeSeries || item.GetType().IsGenericType && item.GetType().GetGenericTypeDefinition() == typeof(DataSample<>))
                 {
                     return;
                 }
