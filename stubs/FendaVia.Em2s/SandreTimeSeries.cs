@@ -33,7 +33,7 @@ namespace FendaVia.Em2s.TimeSeries
         {
             lock (this.samples)
             {
-                this.samples.RemoveAll(s => s.Time >= criteria.Start && s.Time <= criteria.End);
+                this.samples.RemoveAll(s => criteria.Contains(s.Time));
             }
         }
 
@@ -93,17 +93,12 @@ namespace FendaVia.Em2s.TimeSeries
     }
 
     /// <summary>The samples of [Start, End] of a series to delete.</summary>
-    public partial class DataSamplesDeletionCriteria
+    public partial class DataSamplesDeletionCriteria : IntervalTime
     {
         public DataSamplesDeletionCriteria(DateTime start, DateTime end)
+            : base(start, end)
         {
-            this.Start = start;
-            this.End = end;
         }
-
-        public DateTime Start { get; }
-
-        public DateTime End { get; }
     }
 
     /// <summary>A time interval, both bounds included.</summary>
