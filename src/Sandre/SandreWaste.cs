@@ -18,7 +18,7 @@ namespace FendaVia.Influx.Monitoring.Sandre;
 /// </summary>
 [DataContract(Namespace = "http://schemas.fendavia.com/influx/1.0.0/monitoring")]
 [LocalizableDisplayName(typeof(SandreResource), nameof(SandreResource.Waste))]
-public class SandreWaste : IValidatableObject
+public class SandreWaste
 {
     // ReSharper disable once InconsistentNaming
     private static readonly TraceSource TraceSource = Consts.CreateTraceSource();
@@ -167,7 +167,7 @@ public class SandreWaste : IValidatableObject
                 {
                     DestinationCode = this.WasteDestination.DownstreamCode,
                     DestinationType = this.WasteDestination.Type,
-                    Time = fullScalarTimeSeriesInterval.EndTime, // we use the last time of the period
+                    Time = fullScalarTimeSeriesInterval.StartTime, // the period runs ComputePeriod days from its first time
                     ComputePeriod = computePeriod,
                     Parameter = this.Parameter.Code.ToString(),
                     Support = this.Support,
@@ -204,7 +204,7 @@ public class SandreWaste : IValidatableObject
 
 
 
-    #region IValidatableObject implementation
+    #region Validation
 
     /// <summary>
     /// Rejects a None aggregation function as an error, matching the empty result in GetRejets.

@@ -1,6 +1,6 @@
 // Stand-in for the platform (FendaVia.Em2s.Configuration, FendaVia.Em2s.Metadata, FendaVia.Influx.Entities): asset
-// synchronisation with an input file, the configuration repository of the current version it reads, and the
-// standard quantities of the configuration.
+// synchronisation with an input file, the configuration repository of the current version (read, add, update, save),
+// and the standard quantities of the configuration.
 using FendaVia.Em2s.Metadata;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;
@@ -63,10 +63,16 @@ namespace FendaVia.Em2s.Configuration
         Task<AssetProviderSynchronizationResult> SynchronizeAsync(AssetConnectorContext context);
     }
 
-    /// <summary>The entities of a configuration version.</summary>
+    /// <summary>Reads and changes a configuration version; the changes are kept only if saved before disposal.</summary>
     public partial interface IConfigurationRepository : IDisposable
     {
         IEnumerable<T> GetEntities<T>(IModelMetadata metadata);
+
+        void Add(object entity);
+
+        void Update(object entity);
+
+        void SaveChanges();
     }
 
     public partial interface IConfigurationRepositoriesFactory
@@ -81,22 +87,45 @@ namespace FendaVia.Em2s.Configuration
 
         public ConfigurationRepositoriesFactory(IExecutionEntityStore store) => this.store = store;
 
-        public IConfigurationRepository CreateConfigurationRepositoryFromCurrentVersion() => new Repository(this.store);
+        public IConfigurationRepository CreateConfigurationRepositoryFromCurrentVersion() => new ConfigurationRepository(this.store);
+    }
 
-        private sealed class Repository : IConfigurationRepository
+    /// <summary>The repository over the entity store: added entities join the store on SaveChanges.</summary>
+    public partial class ConfigurationRepository : IConfigurationRepository
+    {
+        private readonly IExecutionEntityStore store;
+        private readonly List<object> added = new();
+        private readonly List<object> updated = new();
+
+        public ConfigurationRepository(IExecutionEntityStore store) => this.store = store;
+
+        public IEnumerable<T> GetEntities<T>(IModelMetadata metadata)
+            => typeof(T) == typeof(StandardQuantity)
+                ? Enum.GetValues<StandardQuantities>().Where(q => q != StandardQuantities.None).Select(q => new StandardQuantity(q)).Cast<T>().ToList()
+                : this.store.Entities.OfType<T>().ToList();
+
+        public void Add(object entity) => this.added.Add(entity);
+
+        public void Update(object entity)
         {
-            private readonly IExecutionEntityStore store;
-
-            public Repository(IExecutionEntityStore store) => this.store = store;
-
-            public IEnumerable<T> GetEntities<T>(IModelMetadata metadata)
-                => typeof(T) == typeof(StandardQuantity)
-                    ? Enum.GetValues<StandardQuantities>().Where(q => q != StandardQuantities.None).Select(q => new StandardQuantity(q)).Cast<T>().ToList()
-                    : this.store.Entities.OfType<T>().ToList();
-
-            public void Dispose()
+            if (!this.updated.Contains(entity))
             {
+                this.updated.Add(entity);
             }
+        }
+
+        public void SaveChanges()
+        {
+            this.added.ForEach(((EntityStore)this.store).Add);
+            this.added.Clear();
+            this.updated.Clear();
+        }
+
+        /// <summary>Drops what was not saved.</summary>
+        public void Dispose()
+        {
+            this.added.Clear();
+            this.updated.Clear();
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the platform (FendaVia.Em2s, FendaVia.Em2s.Configuration, FendaVia.Em2s.TimeSeries): the metadata
-// attributes, entity references and collections, series references and data sources, and the sample and string
-// helpers the monitoring module's alarms, composers and compute methods call.
+// attributes, entity references and collections, series references and data sources, and the sample, date, string and
+// validation helpers the modules' alarms, composers, compute methods and entities call.
 using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.Entities;
 
@@ -78,6 +78,9 @@ namespace FendaVia.Em2s
     public static partial class DateTimeHelper
     {
         public static readonly DateTime UtcMinValue = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
+
+        /// <summary>Now (UTC), to the second.</summary>
+        public static DateTime UtcNowInSeconds => FendaVia.Influx.TimeSeries.DateTimeExtensions.RoundToSeconds(DateTime.UtcNow);
     }
 
     /// <summary>String formatting helpers.</summary>
@@ -141,7 +144,7 @@ namespace FendaVia.Em2s.Configuration
         {
             if (reference?.Instance is null)
             {
-                this.AddError(new ObjectValidationError(ObjectValidationErrorType.Error, $"{(owner as IEntityBase)?.Name ?? owner?.GetType().Name}: a required reference is empty."));
+                this.AddError(new ObjectValidationError(ObjectValidationErrorType.Error, $"{(owner as IEntityBase)?.Name ?? owner?.GetType().Name}: a required reference to a {typeof(T).Name} is not set."));
             }
         }
     }

@@ -81,15 +81,11 @@ namespace FendaVia.Influx.Entities
         IArea Parent { get; }
     }
 
-    /// <summary>Base of the stand-in entities: identity, parent in the default hierarchy, attached series and properties.</summary>
+    /// <summary>Base of the stand-in entities: identity (from EntityBase), parent in the default hierarchy, attached series and properties.</summary>
     public partial class InfluxEntity : IInfluxEntity
     {
         private readonly Dictionary<string, ScalarTimeSeries> attachedSeries = new();
         private readonly Dictionary<Type, object> attachedProperties = new();
-
-        public Guid Id { get; set; } = Guid.NewGuid();
-
-        public string Name { get; set; }
 
         /// <summary>The parent entity in the default hierarchy.</summary>
         public InfluxEntity ParentEntity { get; set; }
@@ -108,7 +104,7 @@ namespace FendaVia.Influx.Entities
 
         public T GetAttachedProperty<T>() where T : class => this.attachedProperties.TryGetValue(typeof(T), out var value) ? (T)value : this.attachedProperties.Values.OfType<T>().FirstOrDefault();
 
-        public void SetAttachedProperty(object property) => this.attachedProperties[property.GetType()] = property;
+        public void SetAttachedProperty(object property) => this.attachedProperties[property.GetType()] = AttachedPropertyOwner.Attach(property, this);
 
         public override string ToString() => this.Name;
     }

@@ -1,7 +1,7 @@
 // Stand-in for the platform (FendaVia.Influx.*, FendaVia.Em2s.Configuration, Lordetro.Em2s.Configuration.Services): the
 // members the sewage discharge and treatment plant modules call: weirs and overflow series, periods in local time,
-// time-series maths, the model task's progress, dispatcher and wrapper, the auto-configuration context's series and
-// quantities, hierarchy look-ups by id and the indicator context interfaces.
+// time-series maths and sample builders, the model task's progress, dispatcher and wrapper, the auto-configuration
+// context's series and quantities, hierarchy look-ups by id and the indicator context interfaces.
 using System.Diagnostics;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
@@ -77,11 +77,6 @@ namespace FendaVia.Influx.Entities
         public int Count { get; }
 
         public InfluxPeriodSpanUnit Unit { get; }
-    }
-
-    public partial class ComputePeriod
-    {
-        public static ComputePeriod Create(DateTime startTime, DateTime endTime, TimeSpan span) => new(startTime, endTime, span);
     }
 
     public static partial class AttachedSeriesExtensions
@@ -186,19 +181,27 @@ namespace FendaVia.Influx.TimeSeries
         public static DataSampleBuilder<double> CreateRawBuilder(DateTime time, double value, bool isNormalized) => new(time, value);
     }
 
-    /// <summary>Builds a sample whose status is given.</summary>
+    /// <summary>Builds a sample whose status is given, or a sample from another one with a new value.</summary>
     public partial class DataSampleBuilder<TValue>
     {
         private readonly DateTime time;
-        private readonly TValue value;
+        private readonly DataSample<TValue> sample;
 
         public DataSampleBuilder(DateTime time, TValue value)
         {
             this.time = time;
-            this.value = value;
+            this.Value = value;
         }
 
-        public DataSample<TValue> WithStatus(DataSampleStatus status) => DataSample<TValue>.WithStatus(this.time, this.value, status);
+        public DataSampleBuilder(DataSample<TValue> sample)
+            : this(sample.Time, sample.Value) => this.sample = sample;
+
+        public TValue Value { get; set; }
+
+        public DataSample<TValue> WithStatus(DataSampleStatus status) => DataSample<TValue>.WithStatus(this.time, this.Value, status);
+
+        /// <summary>The sample built from keeps its flags and takes the value; a sample built from a time is normal.</summary>
+        public DataSample<TValue> Build() => this.sample is null ? this.WithStatus(DataSampleStatus.Normal) : this.sample.DuplicateWithValue(this.Value);
     }
 }
 
@@ -388,8 +391,6 @@ namespace FendaVia.Influx.Hierarchies
     /// <summary>Look-ups of the default hierarchy by entity id.</summary>
     public static partial class HierarchyServiceIdExtensions
     {
-        public static IEnumerable<T> GetDescendantsUsingDefaultHierarchy<T>(this IHierarchyService service, Guid id) => service.GetDescendantsUsingDefaultHierarchyAndRightsFilter<T>(id);
-
         public static IEnumerable<EntityBase> GetDescendantsUsingDefaultHierarchyAndRightsFilter(this IHierarchyService service, Guid id) => service.GetDescendantsUsingDefaultHierarchyAndRightsFilter<EntityBase>(id);
     }
 }
