@@ -124,22 +124,22 @@ public static partial class Commands
         return Task.CompletedTask;
     }
 
-    /// <summary>Saves the entities (all, or the one named) and reports the attached series each save created.</summary>
+    /// <summary>Saves the entities (all, or the one named) and reports the attached series each save created (on the entity or another).</summary>
     public static IEnumerable<string> Save(PlatformHost host, string name)
     {
-        var context = new InfluxEntitySaveChangesContext();
+        var context = new InfluxEntitySaveChangesContext { Repository = new ConfigurationRepository(host.Store) };
         foreach (var entity in host.Store.Entities.OfType<InfluxEntity>().Where(e => name is null || e.Name == name).ToList())
         {
-            var before = entity.AttachedSeries.Keys.ToList();
+            var before = host.Store.Entities.OfType<InfluxEntity>().SelectMany(e => e.AttachedSeries.Values).ToList();
             foreach (var composer in host.Composer.Composers.Where(c => c.EntityType.IsInstanceOfType(entity)))
             {
                 composer.Compose(entity, context);
             }
 
             entity.RunSave(context);
-            foreach (var (tag, series) in entity.AttachedSeries.Where(a => !before.Contains(a.Key)))
+            foreach (var (owner, tag, series) in host.Store.Entities.OfType<InfluxEntity>().SelectMany(e => e.AttachedSeries.Select(a => (e, a.Key, a.Value))).Where(a => !before.Contains(a.Value)))
             {
-                yield return $"{entity.Name}: {tag} \"{series.Name}\" {series.Quantity}{(series.ComputeMethod is null ? string.Empty : " computed by " + series.ComputeMethod.GetType().Name)}{(series.IsDisabled ? " (disabled)" : string.Empty)}";
+                yield return $"{owner.Name}: {tag} \"{series.Name}\" {series.Quantity}{(series.ComputeMethod is null ? string.Empty : " computed by " + series.ComputeMethod.GetType().Name)}{(series.IsDisabled ? " (disabled)" : string.Empty)}";
             }
         }
 
@@ -149,10 +149,10 @@ public static partial class Commands
         }
     }
 
-    [Command("tasks", "tasks [NAME]                             runs the registered tasks and the scheduled-task entities once")]
+    [Command("tasks", "tasks [NAME] [--OPTION VALUE ...]         runs the registered tasks and the scheduled-task entities once (with options: a user run, e.g. --start FROM --end TO --models M1,M2)")]
     private static Task TasksCommand(PlatformHost host, string[] args, TextWriter output)
     {
-        foreach (var line in RunTasks(host, args.ElementAtOrDefault(0)))
+        foreach (var line in RunTasks(host, args.TakeWhile(a => !a.StartsWith("--", StringComparison.Ordinal)).FirstOrDefault(), args.SkipWhile(a => !a.StartsWith("--", StringComparison.Ordinal)).ToArray()))
         {
             output.WriteLine(line);
         }
@@ -160,10 +160,10 @@ public static partial class Commands
         return Task.CompletedTask;
     }
 
-    /// <summary>Runs each task once on what the tracker recorded, and reports the series each run wrote.</summary>
-    public static List<string> RunTasks(PlatformHost host, string name)
+    /// <summary>Runs each task once on what the tracker recorded (or, given options, as a user run), and reports the series each run wrote.</summary>
+    public static List<string> RunTasks(PlatformHost host, string name, string[] options = null)
     {
-        var tasks = host.TaskRegistrations.Tasks.Select(t => (t.Name, Run: (Action<IInfluxTaskExecutionContext>)t.Task.Execute))
+        var tasks = host.TaskRegistrations.Tasks.Select(t => (t.Name, Run: (Action<IInfluxTaskExecutionContext>)(context => t.Task.Execute(WithUserOptions(context, t.Task, options)))))
             .Concat(host.Store.Entities.OfType<IScheduledTask>().Select(t => (Name: Describe(t), Run: (Action<IInfluxTaskExecutionContext>)t.Execute)))
             .Where(t => name is null || t.Name == name)
             .ToList();

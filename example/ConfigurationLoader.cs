@@ -123,6 +123,13 @@ public static class ConfigurationLoader
     private static ScalarTimeSeries CreateSeries(string name, object owner, JsonElement samples)
     {
         var series = new ScalarTimeSeries { Name = name, Parent = owner, IsConfigured = true };
+        if (samples.ValueKind == JsonValueKind.Object)
+        {
+            // {"source": "ModelScalarDataSource", "samples": [...]}: a series with its data source.
+            series.Source = (ScalarDataSource)Activator.CreateInstance(ResolveType(samples.GetProperty("source").GetString()), nonPublic: true);
+            samples = samples.TryGetProperty("samples", out var given) ? given : JsonDocument.Parse("[]").RootElement;
+        }
+
         series.Write(samples.EnumerateArray().Select(sample =>
         {
             var time = ParseTime(sample[0].GetString());

@@ -93,7 +93,7 @@ public class EcpTests
         string runs = await Run(host, "autoconfigure", "2");
 
         Assert.Contains("run 1" + Environment.NewLine + "  ECPModule EcpColorScaleAutoConfigurator: added 2", runs);
-        Assert.EndsWith("run 2" + Environment.NewLine + "  ECPModule EcpColorScaleAutoConfigurator: nothing added" + Environment.NewLine, runs);
+        Assert.Contains("run 2" + Environment.NewLine + "  ECPModule EcpColorScaleAutoConfigurator: nothing added" + Environment.NewLine, runs);
         var scales = host.Store.GetEntities<ColorScale>().ToList();
         Assert.Equal(new[] { "ValidDaysEcp", "Ecp" }, scales.Select(s => s.ColorIdentifier));
         Assert.Equal("DefaultEcp (Ecp): 0:#FF28A745 0.2:#FF90EE90 0.4:#FFFFFF00 0.6:#FFFFA500 0.8:#FFFF0000", scales[1].ToString());

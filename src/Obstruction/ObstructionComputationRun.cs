@@ -165,23 +165,23 @@ public class ObstructionComputationRun
                 }
             }
 
-            // On sauvegarde nos bases de données inputs à la fin des calculs uniquement.
-            drySamplesResult.Source.SaveDataSamples(hourlyDryWeatherLevelList, DateTimeHelper.UtcNowInSeconds);
-            dataSamplesResult.Source.SaveDataSamples(hourlyMeanWaterLevelList, DateTimeHelper.UtcNowInSeconds);
-            obstructionStateResult.Source.SaveDataSamples(hourlyObstructionStateList, DateTimeHelper.UtcNowInSeconds);
-            overloadStateResult.Source.SaveDataSamples(hourlyOverloadStateList, DateTimeHelper.UtcNowInSeconds);
-
-            // Append les resultats dans la base de données time serie
-            dispatcher.AppendObservedCompute(hourlyDryWeatherLevelList, drySamplesResult);
-            dispatcher.AppendObservedCompute(hourlyMeanWaterLevelList, dataSamplesResult);
-            dispatcher.AppendObservedCompute(hourlyObstructionStateList, obstructionStateResult);
-            dispatcher.AppendObservedCompute(hourlyOverloadStateList, overloadStateResult);
-
             // Each processed day adds an equal share, e.g. with 4 days progress goes 25, 50, 75,
             // 100.
             percentProgress += 100d / intervals.Count();
             task.ReportProgress(percentProgress, ObstructionResourcesUI.BlockageModelComputingDay.FormatCurrentUICulture(day));
         }
+
+        // On sauvegarde nos bases de données inputs à la fin des calculs uniquement.
+        drySamplesResult.Source.SaveDataSamples(hourlyDryWeatherLevelList, DateTimeHelper.UtcNowInSeconds);
+        dataSamplesResult.Source.SaveDataSamples(hourlyMeanWaterLevelList, DateTimeHelper.UtcNowInSeconds);
+        obstructionStateResult.Source.SaveDataSamples(hourlyObstructionStateList, DateTimeHelper.UtcNowInSeconds);
+        overloadStateResult.Source.SaveDataSamples(hourlyOverloadStateList, DateTimeHelper.UtcNowInSeconds);
+
+        // Append les resultats dans la base de données time serie
+        dispatcher.AppendObservedCompute(hourlyDryWeatherLevelList, drySamplesResult);
+        dispatcher.AppendObservedCompute(hourlyMeanWaterLevelList, dataSamplesResult);
+        dispatcher.AppendObservedCompute(hourlyObstructionStateList, obstructionStateResult);
+        dispatcher.AppendObservedCompute(hourlyOverloadStateList, overloadStateResult);
     }
 
     /// <summary>Check if the data of the day are valid</summary>

@@ -11,7 +11,7 @@ using System.Runtime.Serialization;
 namespace FendaVia.Influx.Monitoring.Obstruction;
 
 /// <summary>Contains all the setup settings required to run obstruction ratio computation.</summary>
-[DataContract(Namespace = Consts.SchemaNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(ObstructionResourcesUI), nameof(ObstructionResourcesUI.BlockageComputationSettings))]
 public class ObstructionComputationSettings : InfluxSettingsEntity, IPerformanceModel
 {

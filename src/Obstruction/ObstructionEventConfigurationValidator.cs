@@ -23,7 +23,7 @@ namespace FendaVia.Influx.Monitoring.Obstruction
 			{
 				// Each missing type adds its own error, so a configuration missing both reports
 				// two errors.
-				context.AddError(StringHelper.FormatCurrentUICulture(ObstructionResourcesUI.MissingEventType, eventTypeName));
+				context.AddError(StringHelper.FormatCurrentUICulture(ObstructionResourcesUI.MissingEventType, ObstructionResourcesUI.BlockageModel, eventTypeName));
 
 			}
 		}

@@ -161,14 +161,13 @@ namespace FendaVia.Influx.Monitoring.Obstruction
 				if (daySamples.Any())
 				{
 					// Each obstruction sample is treated as the fraction of an hour spent blocked.
-					// For example, samples 1, 0.5 and 0 give (1 + 0.5) × 3600 = 5400 seconds.
+					// For example, samples 1, 0.5 and 0 give 1 + 0.5 = 1.5 hours.
 					// Overload instead measures the time the signal equals 1.0 across the
 					// interval.
 					var psd = ofObstruction
-						? daySamples.Sum(d => d.Value*3600)
+						? daySamples.Sum(d => d.Value)
 						: GetOverloadDuration(interval.StartTime, interval.EndTime, daySamples);
-					// The value is in seconds even though the indicator declares the hour
-					// quantity, so any conversion happens downstream.
+					// The value is in hours, the quantity the indicator declares.
 					result.Add(DataSampleHelper.CreateRaw(interval.StartTime, psd));
 				}
 			}
@@ -179,7 +178,7 @@ namespace FendaVia.Influx.Monitoring.Obstruction
 		{
 			// Takes the time within the interval during which the overload state equals 1.0.
 			var duration =
-				Influx.TimeSeries.ScalarMathMethods.DurationOfSignal(startTime, endTime, overloadDataSamples.ToArray(), 1.0).TotalSeconds;
+				Influx.TimeSeries.ScalarMathMethods.DurationOfSignal(startTime, endTime, overloadDataSamples.ToArray(), 1.0).TotalHours;
 			return duration;
 		}
 	}

@@ -54,6 +54,7 @@ namespace FendaVia.Em2s.TimeSeries
     public partial class ScalarTimeSeries
     {
         private readonly List<DataSample<double>> samples = new();
+        private ScalarDataSource source;
 
         public Guid Id { get; set; } = Guid.NewGuid();
 
@@ -66,7 +67,19 @@ namespace FendaVia.Em2s.TimeSeries
 
         public bool IsDisabled { get; set; }
 
-        public object Source { get; set; }
+        /// <summary>Where the samples come from; saving samples through it stores them in this series.</summary>
+        public ScalarDataSource Source
+        {
+            get => this.source;
+            set
+            {
+                this.source = value;
+                if (value is not null)
+                {
+                    value.Series = this;
+                }
+            }
+        }
 
         /// <summary>The compute method that produces the series, when it is computed.</summary>
         public object ComputeMethod { get; set; }

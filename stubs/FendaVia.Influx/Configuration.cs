@@ -364,7 +364,7 @@ namespace FendaVia.Em2s.Configuration
 
     public partial interface IAutoConfigurationVersionContext
     {
-        IEnumerable<object> Entities { get; }
+        IEnumerable<IEntityBase> Entities { get; }
 
         void AddEntity(object entity);
 
@@ -378,7 +378,7 @@ namespace FendaVia.Em2s.Configuration
 
         public AutoConfigurationVersionContext(EntityStore store) => this.store = store;
 
-        public IEnumerable<object> Entities => this.store.Entities.ToList();
+        public IEnumerable<IEntityBase> Entities => this.store.Entities.OfType<IEntityBase>().ToList();
 
         public List<object> Added { get; } = new();
 

@@ -114,9 +114,9 @@ namespace FendaVia.Influx.TimeSeries
 
     public static partial class DateTimeExtensions
     {
-        /// <summary>The start of each step of [start, end).</summary>
-        public static IReadOnlyList<DateTime> GetIntervals(DateTime start, DateTime end, TimeSpan step)
-            => new ComputePeriod(start, end, step).Intervals.Select(i => i.StartTime).ToList();
+        /// <summary>The end of each step of [start, end) (the last one ends at end).</summary>
+        public static IReadOnlyList<DateTime> GetIntervals(this DateTime start, DateTime end, TimeSpan step)
+            => new ComputePeriod(start, end, step).Intervals.Select(i => i.EndTime).ToList();
     }
 
     public static partial class DataSampleExtensions

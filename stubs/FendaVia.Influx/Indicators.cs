@@ -40,7 +40,7 @@ namespace FendaVia.Influx.Indicators
     {
         Indicator Register(Indicator indicator);
 
-        void RegisterFactory(IIndicatorFactory factory);
+        IIndicatorManager RegisterFactory(IIndicatorFactory factory);
     }
 
     /// <summary>An indicator: a named computation for the entities of one type.</summary>
@@ -162,7 +162,11 @@ namespace FendaVia.Influx.Indicators
             return indicator;
         }
 
-        public void RegisterFactory(IIndicatorFactory factory) => ValidationHelper.IsNotNull(factory).Build(this, this.services);
+        public IIndicatorManager RegisterFactory(IIndicatorFactory factory)
+        {
+            ValidationHelper.IsNotNull(factory).Build(this, this.services);
+            return this;
+        }
 
         /// <summary>The indicators that apply to the entity, optionally of one name.</summary>
         public IEnumerable<Indicator> For(object entity, string name = null)

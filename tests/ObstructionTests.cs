@@ -1,0 +1,212 @@
+using FendaVia.Influx.Monitoring.Obstruction;
+using static Monitoring.Tests.TestPlatform;
+
+namespace Monitoring.Tests;
+
+/// <summary>ObstructionModule: the blockage task, its indicators, auto-configurator, validator, entities and forms.</summary>
+public class ObstructionTests
+{
+    private static readonly string[] Outputs = { "HourlyDryWeatherLevelTimeSeries", "HourlyMeanLevelTimeSeries", "HourlyObstructionStateTimeSeries", "HourlyOverloadStateTimeSeries" };
+
+    /// <summary>
+    /// Five days of hourly levels from 2024-01-01: 0.2 at night (before 6:00), 0.3 by day; it rains on 2 January
+    /// (0.35 at night, 0.6 by day); the pipe is blocked on 4 January from 10:00 to 15:00 (0.6).
+    /// </summary>
+    private static double Level(int hour) => (hour / 24, hour % 24) switch
+    {
+        (1, < 6) => 0.35,
+        (1, _) => 0.6,
+        (3, >= 10 and <= 15) => 0.6,
+        (_, < 6) => 0.2,
+        _ => 0.3,
+    };
+
+    private static string Area(string weather = ",\"series\":{\"WeatherTimeSeries\":WEATHER}")
+        => "{\"type\":\"RainArea\",\"name\":\"East\"" + weather.Replace("WEATHER", Series(6, d => d == 1 ? 1 : 0, 24)) + "}";
+
+    private static string Sensor(string name = "Level L1", string levels = null, bool outputs = true)
+        => $"{{\"type\":\"SensorWithLevel\",\"name\":\"{name}\",\"parent\":\"East\",\"series\":{{\"HeightTimeSeries\":{levels ?? Series(121, Level)}}}"
+            + (outputs ? ",\"attached\":{" + string.Join(",", Outputs.Select(o => $"\"{o}\":{{\"source\":\"ModelScalarDataSource\"}}")) + "}" : string.Empty) + "}";
+
+    /// <summary>A pipe of 0.5: blocked at 1.8 times the dry-weather level (2.2 in wet weather), overloaded from 0.45.</summary>
+    private static string Model(string name = "Blockage L1", string sensor = "Level L1", string extra = "")
+        => $"{{\"type\":\"ObstructionModel\",\"name\":\"{name}\",\"properties\":{{\"LevelMeter\":\"{sensor}\",\"PipeDiameter\":0.5,\"HistoricComputeDepthDays\":7,\"Occurences\":{{\"Minimum\":1,\"Maximum\":2}}{extra}}}}}";
+
+    private static double[] Written(FendaVia.Influx.Execution.EntityStore store, string output, int day, string sensor = "Level L1")
+        => store.Find(sensor).GetAttachedScalarTimeSeries(output).GetDataSamples(Day.AddDays(day - 1), Day.AddDays(day)).Select(s => s.IsMissing ? double.NaN : Math.Round(s.Value, 6)).ToArray();
+
+    private static double[] Hours(double value, params (int From, int To, double Value)[] stretches)
+        => Enumerable.Range(0, 24).Select(h => stretches.Where(s => h >= s.From && h <= s.To).Select(s => s.Value).DefaultIfEmpty(value).First()).ToArray();
+
+    [Fact]
+    public async Task AUserRunWritesTheFourHourlySeriesWithTheBlockedHoursMarked()
+    {
+        var host = Start(Area(), Sensor(), Model());
+
+        string run = await Run(host, "tasks", "Blockage model", "--start", "2024-01-04T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+
+        // The run also does the day before the start: 3 and 4 January.
+        Assert.Contains("Level L1.HourlyObstructionStateTimeSeries", run);
+        Assert.Equal(48, host.Store.Find("Level L1").GetAttachedScalarTimeSeries(Outputs[2]).AllSamples.Count);
+        // The profile of 4 January averages 1 and 3 January (2 January is rainy): 0.2 at night, 0.3 by day.
+        Assert.Equal(Hours(0.3, (0, 5, 0.2)), Written(host.Store, Outputs[0], 4));
+        Assert.Equal(Hours(0.3, (0, 5, 0.2), (10, 15, 0.6)), Written(host.Store, Outputs[1], 4));
+        // 0.6 is at least 1.8 x 0.3 and at least 0.9 x 0.5.
+        Assert.Equal(Hours(0, (10, 15, 1)), Written(host.Store, Outputs[2], 4));
+        Assert.Equal(Hours(0, (10, 15, 1)), Written(host.Store, Outputs[3], 4));
+        Assert.Equal(Hours(0), Written(host.Store, Outputs[2], 3));
+    }
+
+    [Fact]
+    public async Task TheTaskRunsOnTheDataThatArrivedAndThenOnNothingMore()
+    {
+        var host = Start(Area(), Sensor(), Model());
+
+        Assert.Equal("task Blockage model" + Environment.NewLine, await Run(host, "tasks"));
+        string arrived = await Run(host, "arrive", "2024-01-04T00:00:00Z", "then", "tasks");
+
+        // Levels from 4 January to 6 January 00:00 arrived: the days ending on 4, 5 and 6 January are computed once.
+        Assert.Contains("Level L1.HourlyObstructionStateTimeSeries: 144 samples written", arrived);
+        Assert.EndsWith("task Blockage model" + Environment.NewLine, arrived);
+        Assert.Equal(Hours(0, (10, 15, 1)), Written(host.Store, Outputs[2], 4));
+        Assert.Equal(Hours(0), Written(host.Store, Outputs[2], 5));
+    }
+
+    [Fact]
+    public async Task IndicatorsGiveTheBlockedAndOverloadedHoursPerDayAndTheThresholds()
+    {
+        var host = Start(Area(), Sensor(), Model());
+        await Run(host, "tasks", "--start", "2024-01-02T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+
+        Assert.Equal(new[] { 0d, 0, 6 }, await Values(host, "Level L1", "ObstructionHoursPerDay", Day.AddDays(1), Day.AddDays(4)));
+        // The rainy day is overloaded from 6:00 (0.6), but not blocked: 0.6 is below 2.2 x 0.3.
+        Assert.Equal(new[] { 18d, 0, 6 }, await Values(host, "Level L1", "OverloadHoursPerDay", Day.AddDays(1), Day.AddDays(4)));
+        Assert.Equal(new[] { 0.54 }, await Values(host, "Level L1", "DryWeatherThreshold", Day.AddDays(3).AddHours(10), Day.AddDays(3).AddHours(11)));
+        Assert.Equal(new[] { 0.66 }, await Values(host, "Level L1", "WetWeatherThreshold", Day.AddDays(3).AddHours(10), Day.AddDays(3).AddHours(11)));
+    }
+
+    [Fact]
+    public async Task TheProfileLeavesOutRainyDaysAndTakesTheMedianOfAnHourOutsideTheLevelLimits()
+    {
+        var host = Start(Area(), Sensor(), Model(), Sensor("Level L2"), Model("Blockage L2", "Level L2", ",\"LevelLimits\":{\"Minimum\":0,\"Maximum\":0.5}"));
+
+        await Run(host, "tasks", "--start", "2024-01-03T00:00:00Z", "--end", "2024-01-06T00:00:00Z");
+
+        // 3 January: only 1 January is a reference day, the rainy 2 January is left out.
+        Assert.Equal(Hours(0.3, (0, 5, 0.2)), Written(host.Store, Outputs[0], 3));
+        // 5 January: 3 and 4 January are the reference days; the blocked hours average 0.3 and 0.6.
+        Assert.Equal(Hours(0.3, (0, 5, 0.2), (10, 15, 0.45)), Written(host.Store, Outputs[0], 5));
+        // Above the limit of 0.5 the blocked hours of 4 January are not valid: the median of 3 January's alone.
+        Assert.Equal(Hours(0.3, (0, 5, 0.2)), Written(host.Store, Outputs[0], 5, "Level L2"));
+    }
+
+    [Fact]
+    public async Task ADayWithAGapIsNeitherComputedNorAReferenceAndTooFewReferencesLeaveTheProfileMissing()
+    {
+        // No level from 3 January 8:00 to 10:00: a gap of three hours.
+        string levels = Series(121, i => i is >= 56 and <= 57 ? -1 : Level(i)).Replace(",-1]", ",null]");
+        var host = Start(Area(), Sensor(levels: levels), Model(extra: ",\"Occurences\":{\"Minimum\":2,\"Maximum\":2}"));
+
+        await Run(host, "tasks", "--start", "2024-01-03T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+
+        Assert.Empty(Written(host.Store, Outputs[1], 3));
+        // 4 January has one reference day (1 January) where two are needed: levels are written, states are not.
+        Assert.All(Written(host.Store, Outputs[0], 4), v => Assert.True(double.IsNaN(v)));
+        Assert.All(Written(host.Store, Outputs[2], 4), v => Assert.True(double.IsNaN(v)));
+        Assert.Equal(Hours(0.3, (0, 5, 0.2), (10, 15, 0.6)), Written(host.Store, Outputs[1], 4));
+    }
+
+    [Fact]
+    public async Task AUserRunComputesTheNamedEnabledModelsOnlyAndNothingWithoutWeather()
+    {
+        var host = Start(Area(), Sensor(), Model(), Sensor("Level L2"), Model("Blockage L2", "Level L2"), Sensor("Level L3"), Model("Blockage L3", "Level L3", ",\"Enable\":false"));
+
+        await Run(host, "tasks", "--start", "2024-01-04T00:00:00Z", "--end", "2024-01-05T00:00:00Z", "--models", "Blockage L2,Blockage L3");
+
+        Assert.Empty(Written(host.Store, Outputs[2], 4));
+        Assert.Equal(Hours(0, (10, 15, 1)), Written(host.Store, Outputs[2], 4, "Level L2"));
+        Assert.Empty(Written(host.Store, Outputs[2], 4, "Level L3"));
+
+        var dry = Start(Area(string.Empty), Sensor(), Model());
+        await Run(dry, "tasks", "--start", "2024-01-04T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+        Assert.Empty(Written(dry.Store, Outputs[1], 4));
+    }
+
+    [Fact]
+    public async Task TheTaskIsRegisteredOnlyWithAnEnabledModel()
+    {
+        var host = Start(Area(), Sensor(), Model(extra: ",\"Enable\":false"));
+
+        Assert.DoesNotContain("task Blockage model", await Run(host, "modules"));
+    }
+
+    [Fact]
+    public async Task AutoConfigurationCreatesTheEventTypesOnceAndGivesTheLevelSeriesTheirQuantity()
+    {
+        var host = Start(Area(), Sensor(), Model());
+
+        string runs = await Run(host, "autoconfigure", "2");
+
+        Assert.Contains("ObstructionAutoConfigurator: added 2" + Environment.NewLine + "    added StandardEventType Probable pipe diameter blockage" + Environment.NewLine + "    added StandardEventType Probable pipe overloading", runs);
+        Assert.Contains("ObstructionAutoConfigurator: nothing added", runs.Split("run 2")[1]);
+        var sensor = host.Store.Find("Level L1");
+        Assert.Equal("WaterColumnHeight", sensor.GetAttachedScalarTimeSeries(Outputs[1]).Quantity.Type);
+        Assert.Null(sensor.GetAttachedScalarTimeSeries(Outputs[2]).Quantity);
+    }
+
+    [Fact]
+    public async Task AMissingEventTypeIsReported()
+    {
+        var host = Start(Area(), Sensor(), Model());
+
+        Assert.Equal(string.Empty, await Run(host, "validate"));
+        string deleted = await Run(host, "delete", "Probable pipe overloading");
+
+        Assert.Equal("deleted StandardEventType Probable pipe overloading" + Environment.NewLine + "configuration: Error: Blockage model is missing event type Probable pipe overloading" + Environment.NewLine, deleted);
+    }
+
+    [Fact]
+    public async Task SavingTheModelCreatesTheSensorSeriesAndDeletingItRemovesThreeOfThem()
+    {
+        var host = Start(Area(), Sensor(outputs: false), Model());
+
+        string saved = await Run(host, "save", "Blockage L1");
+
+        Assert.Equal(
+            new[] { "Level L1: HourlyDryWeatherLevelTimeSeries \"Level meter dry weather level trend\" LiquidOrDischargeLevel", "Level L1: HourlyMeanLevelTimeSeries \"Level meter mean level trend\" LiquidOrDischargeLevel", "Level L1: HourlyObstructionStateTimeSeries \"Pipe blockage probability\" Score10", "Level L1: HourlyOverloadStateTimeSeries \"Pipe overloading\" Score10" },
+            saved.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+        string deleted = await Run(host, "delete", "Blockage L1");
+        Assert.StartsWith("deleted Level L1.HourlyDryWeatherLevelTimeSeries", deleted);
+        Assert.Contains("deleted ObstructionModel Blockage L1", deleted);
+        // The overload state series is left on the sensor.
+        Assert.Equal(new[] { Outputs[3] }, host.Store.Find("Level L1").AttachedSeries.Keys);
+    }
+
+    [Fact]
+    public async Task ValidationReportsASensorWithoutHeightSeriesAndSettingsWithoutFaultSeries()
+    {
+        var host = Start(Area(), "{\"type\":\"SensorWithLevel\",\"name\":\"Level L1\",\"parent\":\"East\"}", Model(extra: ",\"Enable\":false"), "{\"type\":\"ObstructionComputationSettings\",\"name\":\"Blockage settings\"}");
+        var settings = host.Store.GetSingleton<ObstructionComputationSettings>();
+
+        await Run(host, "save", "Blockage settings");
+        Assert.Equal("Blockage settings", settings.PerformanceTimeSeries.Name);
+        settings.ExecutionFaultTimeSeries = null;
+        string errors = await Run(host, "validate");
+
+        Assert.Contains("Blockage L1: Error: Height time series not present on level meter : Level L1", errors);
+        Assert.Contains("Blockage settings: Error: ", errors);
+    }
+
+    [Fact]
+    public async Task TheConfiguratorHasTheModelFormUnderLevelSensorsAndTheSettingsSingleton()
+    {
+        var host = Start(Area(), Sensor(), Model());
+
+        string configurator = await Run(host, "configurator");
+
+        Assert.Contains("singleton ObstructionComputationSettings", configurator);
+        Assert.Contains("form ObstructionModel (Hide): Enable, Inputs/LevelMeter, Inputs/PipeDiameter, Inputs/DryWeatherMaxLevelRatio, Inputs/WetWeatherMaxLevelRatio, Inputs/LoadingMaxRatio, Blockage dry weather profile parameters/HistoricComputeDepthDays", configurator);
+        Assert.Contains("hierarchy SensorWithLevel > ObstructionModel", configurator);
+        Assert.Single(host.Store.GetEntities<ObstructionComputationSettings>());
+    }
+}
