@@ -62,11 +62,11 @@ public class ObstructionTests
     {
         var host = Start(Area(), Sensor(), Model());
 
-        Assert.Equal("task Blockage model" + Environment.NewLine, await Run(host, "tasks"));
-        string arrived = await Run(host, "arrive", "2024-01-04T00:00:00Z", "then", "tasks");
+        Assert.Equal("task Blockage model" + Environment.NewLine, await Run(host, "tasks", "Blockage model"));
+        string arrived = await Run(host, "arrive", "2024-01-04T00:00:00Z", "Blockage model", "then", "tasks", "Blockage model");
 
         // Levels from 4 January to 6 January 00:00 arrived: the days ending on 4, 5 and 6 January are computed once.
-        Assert.Contains("Level L1.HourlyObstructionStateTimeSeries: 144 samples written", arrived);
+        Assert.Contains("Level L1.HourlyObstructionStateTimeSeries: 72 samples written", arrived);
         Assert.EndsWith("task Blockage model" + Environment.NewLine, arrived);
         Assert.Equal(Hours(0, (10, 15, 1)), Written(host.Store, Outputs[2], 4));
         Assert.Equal(Hours(0), Written(host.Store, Outputs[2], 5));
@@ -76,7 +76,7 @@ public class ObstructionTests
     public async Task IndicatorsGiveTheBlockedAndOverloadedHoursPerDayAndTheThresholds()
     {
         var host = Start(Area(), Sensor(), Model());
-        await Run(host, "tasks", "--start", "2024-01-02T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+        await Run(host, "tasks", "Blockage model", "--start", "2024-01-02T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
 
         Assert.Equal(new[] { 0d, 0, 6 }, await Values(host, "Level L1", "ObstructionHoursPerDay", Day.AddDays(1), Day.AddDays(4)));
         // The rainy day is overloaded from 6:00 (0.6), but not blocked: 0.6 is below 2.2 x 0.3.
@@ -90,7 +90,7 @@ public class ObstructionTests
     {
         var host = Start(Area(), Sensor(), Model(), Sensor("Level L2"), Model("Blockage L2", "Level L2", ",\"LevelLimits\":{\"Minimum\":0,\"Maximum\":0.5}"));
 
-        await Run(host, "tasks", "--start", "2024-01-03T00:00:00Z", "--end", "2024-01-06T00:00:00Z");
+        await Run(host, "tasks", "Blockage model", "--start", "2024-01-03T00:00:00Z", "--end", "2024-01-06T00:00:00Z");
 
         // 3 January: only 1 January is a reference day, the rainy 2 January is left out.
         Assert.Equal(Hours(0.3, (0, 5, 0.2)), Written(host.Store, Outputs[0], 3));

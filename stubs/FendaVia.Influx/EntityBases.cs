@@ -41,7 +41,10 @@ namespace FendaVia.Influx.Entities.Models
 
 namespace FendaVia.Influx.Execution
 {
-    /// <summary>Collects what a computation saves; the samples are written when it is disposed.</summary>
+    /// <summary>
+    /// Told what a computation saved (the computation writes its samples itself), so that what depends on those series
+    /// is computed again. Here the computed series are evaluated when read, so the dispatcher keeps the notifications.
+    /// </summary>
     public partial interface IComputeDispatcher : IDisposable
     {
         void AppendObservedCompute(List<DataSample<double>> samples, ScalarTimeSeries series);
@@ -59,22 +62,18 @@ namespace FendaVia.Influx.Execution
 
     public partial class ComputeDispatcher : IComputeDispatcher
     {
-        private readonly List<Action> writes = new();
-
         public ComputeDispatcher(string name) => this.Name = name;
 
         public string Name { get; }
 
+        /// <summary>The series reported as computed, with the span of the samples reported.</summary>
+        public List<(ScalarTimeSeries Series, DateTime? Start, DateTime? End, DateTime? ForecastTime)> Computes { get; } = new();
+
         public void AppendObservedCompute(List<DataSample<double>> samples, ScalarTimeSeries series)
-        {
-            var copy = samples.ToList();
-            this.writes.Add(() => series.Write(copy));
-        }
+            => this.Computes.Add((series, samples.FirstOrDefault()?.Time, samples.LastOrDefault()?.Time, null));
 
         public void Dispose()
         {
-            this.writes.ForEach(w => w());
-            this.writes.Clear();
         }
     }
 

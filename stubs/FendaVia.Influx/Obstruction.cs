@@ -58,15 +58,11 @@ namespace FendaVia.Em2s.Configuration
 {
     public partial interface IAutoConfigurationVersionContext
     {
-        StandardQuantity GetQuantity(StandardQuantities quantity);
-
         ScalarTimeSeries GetAttachedSeries(InfluxEntity entity, string tag);
     }
 
     public partial class AutoConfigurationVersionContext
     {
-        public StandardQuantity GetQuantity(StandardQuantities quantity) => new(quantity);
-
         public ScalarTimeSeries GetAttachedSeries(InfluxEntity entity, string tag) => entity.GetAttachedScalarTimeSeries(tag);
     }
 
@@ -90,14 +86,15 @@ namespace FendaVia.Em2s.Configuration
         }
     }
 
-    /// <summary>The configuration being edited: its entities, the series attached to them, and deletion.</summary>
+    /// <summary>The configuration's entities and the series attached to them; a read-only version deletes nothing.</summary>
     public partial interface IConfigurationRepository
     {
-        T Get<T>(Guid id) where T : class;
+        T Get<T>(Guid id) where T : class => this.GetEntities<T>(null).FirstOrDefault(e => (e as IEntityBase)?.Id == id);
 
-        IEnumerable<AttachedEntity> GetAttachedEntities(InfluxEntity entity);
+        IEnumerable<AttachedEntity> GetAttachedEntities(InfluxEntity entity)
+            => entity.AttachedSeries.Select(a => new AttachedEntity { Tag = a.Key, OwnerEntity = entity, Series = a.Value }).ToList();
 
-        void Delete(object entity);
+        void Delete(object entity) => throw new InvalidOperationException("This configuration version is read-only.");
     }
 
     /// <summary>A series attached to an entity under a tag.</summary>
@@ -110,7 +107,7 @@ namespace FendaVia.Em2s.Configuration
         public ScalarTimeSeries Series { get; init; }
     }
 
-    /// <summary>The stand-in repository: the entity store. Deleting an attached series detaches it from its owner.</summary>
+    /// <summary>The configuration being edited: the entity store. Deleting an attached series detaches it from its owner.</summary>
     public partial class ConfigurationRepository : IConfigurationRepository
     {
         private readonly EntityStore store;
@@ -120,10 +117,7 @@ namespace FendaVia.Em2s.Configuration
         /// <summary>What was deleted, in order.</summary>
         public List<object> Deleted { get; } = new();
 
-        public T Get<T>(Guid id) where T : class => this.store.Entities.OfType<T>().FirstOrDefault(e => (e as IEntityBase)?.Id == id);
-
-        public IEnumerable<AttachedEntity> GetAttachedEntities(InfluxEntity entity)
-            => entity.AttachedSeries.Select(a => new AttachedEntity { Tag = a.Key, OwnerEntity = entity, Series = a.Value }).ToList();
+        public IEnumerable<T> GetEntities<T>(FendaVia.Em2s.Metadata.IModelMetadata metadata) => this.store.Entities.OfType<T>().ToList();
 
         public void Delete(object entity)
         {
@@ -138,6 +132,10 @@ namespace FendaVia.Em2s.Configuration
 
             this.Deleted.Add(entity);
         }
+
+        public void Dispose()
+        {
+        }
     }
 }
 
@@ -149,7 +147,7 @@ namespace FendaVia.Influx.Entities
         public ScalarTimeSeries HeightTimeSeries { get; set; }
     }
 
-    /// <summary>A type of event of the configuration.</summary>
+    /// <summary>The type of an event (an entity of the configuration).</summary>
     public partial class StandardEventType : InfluxEntity
     {
         public StandardQuantities Quantity { get; set; }
@@ -301,14 +299,13 @@ namespace FendaVia.Influx.Execution
 
     public partial interface IComputeDispatcher
     {
-        /// <summary>Announces that the series was computed over [start, end] (its samples there are written again).</summary>
+        /// <summary>Reports the series as computed over [start, end].</summary>
         void AppendObservedCompute(DateTime start, DateTime end, ScalarTimeSeries series);
     }
 
     public partial class ComputeDispatcher
     {
-        public void AppendObservedCompute(DateTime start, DateTime end, ScalarTimeSeries series)
-            => this.writes.Add(() => series.Write(series.AllSamples.Where(s => s.Time >= start && s.Time <= end).ToList()));
+        public void AppendObservedCompute(DateTime start, DateTime end, ScalarTimeSeries series) => this.Computes.Add((series, start, end, null));
     }
 }
 

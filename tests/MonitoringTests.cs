@@ -1,0 +1,269 @@
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Monitoring.Events;
+using Monitoring.Host;
+using static Monitoring.Tests.TestPlatform;
+
+namespace Monitoring.Tests;
+
+/// <summary>
+/// MonitoringModule's alarm factories, compute methods and pump event settings import. MonitoringModule itself is not
+/// in the build yet (it waits for the RegulatoryReport and Sandre parts it registers and reads), so these tests hand
+/// the stand-in event manager the factories its Starting registers.
+/// </summary>
+public class MonitoringTests
+{
+    private static readonly string Weather = "[[\"2024-01-01T00:00:00Z\",0],[\"2024-01-01T06:00:00Z\",1],[\"2024-01-01T12:00:00Z\",0]]";
+
+    private static PlatformHost StartWithAlarms(params string[] entities)
+    {
+        var host = Start(entities);
+        host.Events.RegisterEntityEventFactory(new SewerOverflowEvents());
+        host.Events.RegisterEntityEventFactory(new PumpEvent());
+        host.Events.RegisterEntityEventFactory(new PumpingStationEvent());
+        host.Events.RegisterEntityEventFactory(new SensorEvent());
+        host.Events.RegisterEntityEventFactory(new FloodingEvent());
+        return host;
+    }
+
+    private static async Task<string[]> Events(PlatformHost host, string from = "2024-01-01T00:00:00Z", string to = "2024-01-02T00:00:00Z")
+        => (await Run(host, "events", from, to)).Replace("\r", string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries);
+
+    private static string Overflow(string settings = "{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"Overflow alarms\",\"properties\":{\"EnableEventComputation\":true}}")
+        => settings;
+
+    private static readonly string[] Weir =
+    {
+        $"{{\"type\":\"RainArea\",\"name\":\"Area\",\"attached\":{{\"WetWeather\":{Weather}}}}}",
+        "{\"type\":\"Weir\",\"name\":\"W1\",\"parent\":\"Area\",\"series\":{\"OverflowTimeSeries\":[[\"2024-01-01T02:00:00Z\",1],[\"2024-01-01T04:00:00Z\",0],[\"2024-01-01T08:00:00Z\",1],[\"2024-01-01T10:00:00Z\",0]],"
+            + "\"FlowTimeSeries\":[[\"2024-01-01T02:00:00Z\",30],[\"2024-01-01T03:00:00Z\",60],[\"2024-01-01T08:00:00Z\",10]]}}",
+    };
+
+    [Fact]
+    public async Task SewerOverflowEventsSplitDryAndWetWeatherOverflowsAndIntegrateTheirFlow()
+    {
+        var host = StartWithAlarms(Weir.Append(Overflow()).ToArray());
+
+        var events = await Events(host);
+
+        // Dry: 30 m3/h for an hour, then 60 m3/h for an hour; wet: 10 m3/h for two hours.
+        Assert.Equal("2024-01-01T02:00:00Z 2024-01-01T04:00:00Z W1 Overflow in Dry Weather Critical 90", events[0]);
+        Assert.Equal("2024-01-01T08:00:00Z 2024-01-01T10:00:00Z W1 Overflow in Wet Weather Warning 20", events[1]);
+        Assert.Equal("2 event(s)", events[2]);
+    }
+
+    [Fact]
+    public async Task NoAlarmWhenTheSettingDisablesItOrTheOverflowIsOutsideARainArea()
+    {
+        var disabled = StartWithAlarms(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"Off\",\"properties\":{\"EnableEventComputation\":false}}")).ToArray());
+        var outside = StartWithAlarms(Weir[1].Replace(",\"parent\":\"Area\"", string.Empty), Overflow());
+
+        Assert.Equal(new[] { "0 event(s)" }, await Events(disabled));
+        Assert.Equal(new[] { "0 event(s)" }, await Events(outside));
+    }
+
+    [Fact]
+    public async Task MinimalDetectionAndAutoCloseDurationsShapeTheEvents()
+    {
+        var longOnly = StartWithAlarms(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"S\",\"properties\":{\"EnableEventComputation\":true,\"MinimalDetectionDuration\":\"02:30:00\"}}")).ToArray());
+        var merged = StartWithAlarms(
+            Weir[0],
+            "{\"type\":\"Weir\",\"name\":\"W2\",\"parent\":\"Area\",\"series\":{\"OverflowTimeSeries\":[[\"2024-01-01T01:00:00Z\",1],[\"2024-01-01T02:00:00Z\",0],[\"2024-01-01T03:00:00Z\",1],[\"2024-01-01T04:00:00Z\",0]]}}",
+            "{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"S\",\"properties\":{\"EnableEventComputation\":true,\"AutoCloseDuration\":\"01:30:00\"}}");
+
+        // Both overflows of W1 last two hours: shorter than 2 h 30 min.
+        Assert.Equal(new[] { "0 event(s)" }, await Events(longOnly));
+        // W2's two one-hour overflows are an hour apart, less than the auto-close duration: one event of two occurrences.
+        Assert.Equal("2024-01-01T01:00:00Z 2024-01-01T04:00:00Z W2 Overflow in Dry Weather Critical 0", (await Events(merged))[0]);
+    }
+
+    [Fact]
+    public async Task FloodingEventIsRaisedWhileTheSpilloverSpills()
+    {
+        var host = StartWithAlarms(
+            "{\"type\":\"Spillover\",\"name\":\"Street\",\"series\":{\"SpilloverTimeSeries\":[[\"2024-01-01T05:00:00Z\",1],[\"2024-01-01T05:30:00Z\",1],[\"2024-01-01T07:00:00Z\",0]]}}",
+            "{\"type\":\"FloodingEventSettings\",\"name\":\"Flooding\",\"properties\":{\"EnableEventComputation\":true}}");
+
+        Assert.Equal("2024-01-01T05:00:00Z 2024-01-01T07:00:00Z Street Flooding Critical 1", (await Events(host))[0]);
+    }
+
+    [Fact]
+    public async Task SensorThresholdsRateTheEventByTheFirstLevelCrossed()
+    {
+        const string thresholds = "[{\"Level\":\"Warning\",\"GenerateEvent\":true,\"Conditions\":[{\"$type\":\"Greater\",\"Threshold\":50}]},{\"Level\":\"Alert\",\"GenerateEvent\":true,\"Conditions\":[{\"$type\":\"Greater\",\"Threshold\":80}]}]";
+        var host = StartWithAlarms(
+            "{\"type\":\"Area\",\"name\":\"Zone\",\"attachedProperties\":{\"SensorEventGlobalSettings\":{\"EnableEventComputation\":true}}}",
+            $"{{\"type\":\"FlowMeter\",\"name\":\"FM\",\"parent\":\"Zone\",\"properties\":{{\"FlowThresholds\":{thresholds}}},\"series\":{{\"FlowTimeSeries\":[[\"2024-01-01T01:00:00Z\",40],[\"2024-01-01T02:00:00Z\",90],[\"2024-01-01T03:00:00Z\",60],[\"2024-01-01T04:00:00Z\",10]]}}}}",
+            $"{{\"type\":\"FlowMeter\",\"name\":\"Elsewhere\",\"properties\":{{\"FlowThresholds\":{thresholds}}},\"series\":{{\"FlowTimeSeries\":[[\"2024-01-01T01:00:00Z\",90]]}}}}");
+
+        // 90 crosses the warning threshold first (the list order wins); the value is the maximum. The flow meter outside
+        // the zone has no setting enabling its alarms.
+        Assert.Equal(new[] { "2024-01-01T02:00:00Z 2024-01-01T04:00:00Z FM Flow threshold. If not defined, the critical flow specified on component parametrization will be used Warning 90", "1 event(s)" }, await Events(host));
+    }
+
+    [Fact]
+    public async Task PumpingStationIsUnavailableWhileTooFewPumpsAreAvailable()
+    {
+        var host = StartWithAlarms(
+            $"{{\"type\":\"RainArea\",\"name\":\"Area\"}}",
+            "{\"type\":\"PumpingStationEventGlobalSettings\",\"name\":\"Stations\",\"properties\":{\"EnableEventComputation\":true}}",
+            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"attachedProperties\":{\"PumpingStationEventSettings\":{\"MinimumAvailablePumps.Threshold\":1}}}",
+            "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"series\":{\"AvailabilityTimeSeries\":[[\"2024-01-01T00:00:00Z\",1],[\"2024-01-01T10:00:00Z\",0],[\"2024-01-01T12:00:00Z\",1]]}}",
+            "{\"type\":\"Pump\",\"name\":\"P2\",\"parent\":\"PS\",\"series\":{\"AvailabilityTimeSeries\":[[\"2024-01-01T00:00:00Z\",1]]}}");
+
+        // Only P2 is available from 10:00 to 12:00: one pump, not more than the threshold of 1.
+        Assert.Equal(new[] { "2024-01-01T10:00:00Z 2024-01-01T12:00:00Z PS Pumping station or some devices are unavailable. It is not able to compute every event requiring data from these assets. Critical 1", "1 event(s)" }, await Events(host));
+    }
+}
+
+/// <summary>Pump alarms, the pump event settings import, and the series the OnSave composers and compute methods give.</summary>
+public class MonitoringPumpTests
+{
+    private const string P1 = "11111111-1111-1111-1111-111111111111";
+
+    private static readonly string[] Station =
+    {
+        "{\"type\":\"RainArea\",\"name\":\"Area\",\"attached\":{\"WetWeather\":[[\"2024-01-01T00:00:00Z\",0]]}}",
+        "{\"type\":\"PumpEventGlobalSettings\",\"name\":\"Pumps\",\"properties\":{\"EnableEventComputation\":true}}",
+        "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\"}",
+        // Day 1: a start at 0, 6, 12 and 18 h (4); day 2: one start (1). Expected: 2 to 6 starts a day.
+        $"{{\"type\":\"Pump\",\"name\":\"P1\",\"id\":\"{P1}\",\"parent\":\"PS\",\"series\":{{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1],[\"2024-01-01T01:30:00Z\",0],[\"2024-01-01T06:00:00Z\",1],[\"2024-01-01T07:00:00Z\",0]]}},"
+            + $"\"attached\":{{\"NumberOfStart1h\":{Series(48, i => i is 0 or 6 or 12 or 18 or 30 ? 1 : 0)},\"NumberOfStart24h\":[[\"2024-01-01T00:00:00Z\",4]]}},"
+            + "\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,\"NominalFlowRange\":null}}}",
+        "{\"type\":\"PumpEventDynamicConditionImport\",\"name\":\"Import\"}",
+    };
+
+    private static PlatformHost StartStation(params string[] more)
+    {
+        var host = Start(Station.Concat(more).ToArray());
+        host.Events.RegisterEntityEventFactory(new PumpEvent());
+        return host;
+    }
+
+    [Fact]
+    public async Task PumpStartAlarmComparesTheDailyTotalOfStartsWithTheExpectedRange()
+    {
+        var host = StartStation();
+
+        string events = await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-03T00:00:00Z");
+
+        // Four starts on day 1 are within 2..6; the single start of day 2 is not.
+        Assert.Equal("2024-01-02T00:00:00Z open P1 Start in Dry Weather Critical 1\n1 event(s)\n", events.Replace("\r", string.Empty));
+    }
+
+    [Fact]
+    public async Task NoPumpAlarmOnAWetDay()
+    {
+        var host = StartStation();
+        var area = host.Store.Find("Area");
+        area.GetAttachedScalarTimeSeries("WetWeather").Write(new[] { new DataSample<double>(Day.AddDays(1).AddHours(3), 1) });
+
+        Assert.Equal("0 event(s)\n", (await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-03T00:00:00Z")).Replace("\r", string.Empty));
+    }
+
+    [Fact]
+    public async Task ImportCreatesDynamicConditionsForTheRangesAPumpLacks()
+    {
+        var host = StartStation();
+
+        var lines = await Commands.SynchronizeAsync(host, "Import", System.Text.Encoding.UTF8.GetBytes($"{P1}\r\n\r\n{Guid.NewGuid()}\n"));
+
+        Assert.Equal(new[] { "added series \"Nominal Flow range minimum\" of P1 (FlowRate, ModelScalarDataSource)", "added series \"Nominal Flow range maximum\" of P1 (FlowRate, ModelScalarDataSource)", "updated P1" }, lines);
+        var settings = host.Store.Find("P1").GetAttachedProperty<PumpEventSettings>();
+        Assert.IsType<PumpEventDynamicConditionBetween>(settings.NominalFlowRange);
+        Assert.IsType<PumpEventStaticConditionBetween>(settings.ExpectedDailyStart);
+    }
+
+    [Fact]
+    public async Task ImportRefusesAMalformedLineBeforeTouchingAnyPump()
+    {
+        var host = StartStation();
+
+        var lines = await Commands.SynchronizeAsync(host, "Import", System.Text.Encoding.UTF8.GetBytes($"{P1}\n\nnot-a-guid\n"));
+
+        Assert.Equal(new[] { "refused: Unable to parse GUID on line 2: 'not-a-guid'" }, lines);
+        Assert.Null(host.Store.Find("P1").GetAttachedProperty<PumpEventSettings>().NominalFlowRange);
+    }
+
+    [Fact]
+    public async Task RunableEquipmentSaveCreatesStartCountsAndFunctioningTimesComputedFromTheRun()
+    {
+        var host = StartStation();
+        // The OnSave composer MonitoringModule registers for runable equipment (its class is internal).
+        var onSave = typeof(PumpEvent).Assembly.GetType("FendaVia.Influx.Monitoring.General.RunableEquipementExtensions").GetMethod("OnSave");
+        host.Composer.RegisterEntityComposer(new[] { new FendaVia.Influx.Configuration.EntityComposerConfiguration(typeof(FendaVia.Influx.Entities.RunableEquipment), (e, c) => onSave.Invoke(null, new[] { e, c })) });
+
+        string starts = await Run(host, "series", "P1", "NumberOfStart24h", "2024-01-01T00:00:00Z", "2024-01-02T00:00:00Z");
+        string time = await Run(host, "series", "P1", "FunctioningTime1h", "2024-01-01T00:00:00Z", "2024-01-01T03:00:00Z");
+
+        Assert.Contains("computed by SignalCount\n  2024-01-01T00:00:00Z 2", starts.Replace("\r", string.Empty));
+        // Running from 0:00 to 1:30: a full first hour, half the second, none of the third.
+        Assert.Equal("P1.FunctioningTime1h \"Functioning time  1h UTC\" computed by SignalDuration\n  2024-01-01T00:00:00Z 3600\n  2024-01-01T01:00:00Z 1800\n  2024-01-01T02:00:00Z 0\n", time.Replace("\r", string.Empty));
+    }
+}
+
+/// <summary>The compute methods: a series whose data source uses them is computed by them when read.</summary>
+public class ComputeMethodTests
+{
+    private const string Meters =
+        "{\"type\":\"FlowMeter\",\"name\":\"A\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",2],[\"2024-01-01T00:30:00Z\",4],[\"2024-01-01T01:00:00Z\",6],[\"2024-01-01T02:00:00Z\",0]]}},"
+        + "{\"type\":\"FlowMeter\",\"name\":\"B\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",4]]}},"
+        + "{\"type\":\"FlowMeter\",\"name\":\"C\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:30:00Z\",3]]}}";
+
+    private static PlatformHost StartComputed(string computed) => PlatformHost.Start($"{{\"entities\":[{Meters}],\"computed\":[{computed}]}}");
+
+    [Fact]
+    public async Task FlowToVolumeSumsEachFlowTimesItsDurationOverEachPeriod()
+    {
+        var host = StartComputed("{\"series\":\"A/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"TimeUnit\":\"Minutes\",\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"A/FlowTimeSeries\"}}");
+
+        string volume = await Run(host, "series", "A", "Volume", "2024-01-01T01:00:00Z", "2024-01-01T03:00:00Z");
+
+        // 2/min for 30 min and 4/min for 30 min in the first hour; 6/min for the second; stamped at each period's end.
+        Assert.Equal("A.Volume \"Volume\" computed by FlowToVolume\n  2024-01-01T01:00:00Z 180\n  2024-01-01T02:00:00Z 360\n", volume.Replace("\r", string.Empty));
+    }
+
+    [Fact]
+    public async Task FlowToVolumeValidationReportsItObsoleteAndTheMissingTimeUnit()
+    {
+        var host = StartComputed("{\"series\":\"A/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"A/FlowTimeSeries\"}}");
+
+        string errors = await Run(host, "validate");
+
+        Assert.Contains("A.Volume (FlowToVolume): Error: Obsolete method 'Flow To Volume'", errors);
+        Assert.Contains("A.Volume (FlowToVolume): Error: Please select a time unit", errors);
+    }
+
+    [Fact]
+    public async Task SteadyFlowIsTheAddedInputsLessTheSubtractedOnesAndMissingWhileOneIsMissing()
+    {
+        var host = StartComputed("{\"series\":\"B/Steady\",\"method\":\"SteadyFlowComputeMethod\",\"inputs\":{\"InputTimeSeriesToAdd\":[\"A/FlowTimeSeries\",\"B/FlowTimeSeries\"],\"InputTimeSeriesToSubstract\":[\"C/FlowTimeSeries\"]}}");
+
+        string steady = await Run(host, "series", "B", "Steady", "2024-01-01T00:00:00Z", "2024-01-01T01:30:00Z");
+
+        // C has no value before 00:30; then 4 + 4 - 3 and 6 + 4 - 3.
+        Assert.Equal("B.Steady \"Steady\" computed by SteadyFlowComputeMethod\n  2024-01-01T00:00:00Z missing\n  2024-01-01T00:30:00Z 5\n  2024-01-01T01:00:00Z 7\n", steady.Replace("\r", string.Empty));
+    }
+}
+
+/// <summary>The General client composers (their classes are internal: created as MonitoringModule.Starting does).</summary>
+public class GeneralComposerTests
+{
+    [Fact]
+    public async Task PumpingStationComposerGivesTooltipStartsFunctioningTimeAndVolumes()
+    {
+        var host = Start(
+            "{\"type\":\"RainArea\",\"name\":\"Area\",\"series\":{\"RawRainTimeSeries\":[[\"2024-01-01T03:00:00Z\",2]]}}",
+            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"series\":{\"ReferenceFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]],\"MeasuredOutcomingFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]]}}",
+            "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"series\":{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1]]},\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,\"ExpectedDailyFunctioningTimeInHours.Minimum\":1,\"ExpectedDailyFunctioningTimeInHours.Maximum\":2}}}");
+        var composer = Activator.CreateInstance(typeof(PumpEvent).Assembly.GetType("FendaVia.Influx.Monitoring.General.PumpingStationExtensions"), nonPublic: true);
+        host.Client.RegisterComposer<FendaVia.Influx.Entities.PumpingStation>(composer);
+
+        string client = (await Run(host, "client", "PS", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
+
+        Assert.Contains("tooltip Pumped Volume: 240", client);
+        Assert.Contains("range 2..6 with lines P1", client);
+        // Expected hours are drawn in seconds.
+        Assert.Contains("range 3600..7200 with lines P1", client);
+        Assert.Contains("series Measured. D.O.F.V [Area]: 240 at 2024-01-01T00:00:00Z", client);
+    }
+}
