@@ -173,9 +173,13 @@ public static partial class Commands
             var written = new List<(ScalarTimeSeries Series, int Count)>();
             void Record(ScalarTimeSeries series, IReadOnlyList<DataSample<double>> samples)
             {
-                lock (written)
+                // Other hosts (tests run in parallel) write their own series meanwhile: only this host's are recorded.
+                if (series.Parent is null || host.Store.Entities.Contains(series.Parent))
                 {
-                    written.Add((series, samples.Count));
+                    lock (written)
+                    {
+                        written.Add((series, samples.Count));
+                    }
                 }
             }
 
@@ -190,7 +194,13 @@ public static partial class Commands
             }
 
             lines.Add($"task {taskName}");
-            foreach (var group in written.GroupBy(w => w.Series))
+            List<(ScalarTimeSeries Series, int Count)> recorded;
+            lock (written)
+            {
+                recorded = written.ToList();
+            }
+
+            foreach (var group in recorded.GroupBy(w => w.Series))
             {
                 var samples = group.Key.AllSamples;
                 lines.Add($"  {Describe(group.Key.Parent)}.{group.Key.Name}: {group.Sum(g => g.Count)} samples written");

@@ -34,7 +34,6 @@ public class ObstructionModule : InfluxModule
     /// <inheritdoc />
     public override void Closing(IExecutionApplicationModuleClosingContext context)
     {
-#if OBSTRUCTION_EVENTS // Until the event and client-composition stand-ins (issue 7) are in.
         // Clears the four custom blockage and overload event definitions, for dry and wet weather,
         // when the application closes.
         _ = EventDefinition.ClearCustomEventDefinitionRegistration(new List<Guid>()
@@ -44,7 +43,6 @@ public class ObstructionModule : InfluxModule
             ObstructionEvent.WetWeatherObstructionEventDefinitionId,
             OverloadEvent.WetWeatherPipeOverloadingEventDefinitionId
         });
-#endif
     }
 
     /// <inheritdoc />
@@ -58,20 +56,16 @@ public class ObstructionModule : InfluxModule
     public override void Starting(IExecutionApplicationModuleStartingContext context)
     {
         base.Starting(context);
-#if OBSTRUCTION_EVENTS // Until the event and client-composition stand-ins (issue 7) are in.
         var eventManagerConfig = context.GetService<IEventManagerConfiguration>();
         // Both factories receive the entity store's entity collection at start-up.
-        eventManagerConfig.RegisterEntityEventFactory(new ObstructionEvent(context.EntityStore.Entities));
-        eventManagerConfig.RegisterEntityEventFactory(new OverloadEvent(context.EntityStore.Entities));
-#endif
+        eventManagerConfig.RegisterEntityEventFactory(new ObstructionEvent(context.EntityStore.Entities.OfType<EntityBase>().ToList()));
+        eventManagerConfig.RegisterEntityEventFactory(new OverloadEvent(context.EntityStore.Entities.OfType<EntityBase>().ToList()));
 
         // Registers the blockage indicators with the indicator manager.
         _ = context.GetService<IIndicatorManager>().RegisterFactory(new ObstructionIndicators());
 
-#if OBSTRUCTION_EVENTS // Until the event and client-composition stand-ins (issue 7) are in.
         context.GetService<IClientService>()
             .RegisterComposer<SensorWithLevel>(new SensorWithLevelEntityExtensions());
-#endif
     }
 
     /// <inheritdoc />
@@ -85,13 +79,11 @@ public class ObstructionModule : InfluxModule
             // Registered as a singleton entity because task scheduling reads it once through
             // GetSingleton.
             _ = options.RegisterSingletonEntity<ObstructionComputationSettings>();
-#if OBSTRUCTION_EVENTS // Until the event and client-composition stand-ins (issue 7) are in.
             // Each global setting is registered twice in a row with the same key.
             ModuleRegistrationMediator.RegisterGlobalSetting<ObstructionEventGlobalSettings>(ObstructionResourcesUI.BlockageEventGlobalSettings, options);
             ModuleRegistrationMediator.RegisterGlobalSetting<PipeOverloadEventGlobalSettings>(ObstructionResourcesUI.PipeOverloadEventGlobalSettings, options);
             ModuleRegistrationMediator.RegisterGlobalSetting<ObstructionEventGlobalSettings>(ObstructionResourcesUI.BlockageEventGlobalSettings, options);
             ModuleRegistrationMediator.RegisterGlobalSetting<PipeOverloadEventGlobalSettings>(ObstructionResourcesUI.PipeOverloadEventGlobalSettings, options);
-#endif
 
             _ = options.RegisterConfiguratorFormMetadataBuilder<ObstructionConfigurationFormBuilder>();
             _ = options.RegisterConfiguratorTreeBuilder<ObstructionConfigurationTreeBuilder>();
@@ -102,7 +94,6 @@ public class ObstructionModule : InfluxModule
     protected override void OnConfigurationApplicationReady(ConfigurationApplicationStartedContext context)
     {
         base.OnConfigurationApplicationReady(context);
-#if OBSTRUCTION_EVENTS // Until the event and client-composition stand-ins (issue 7) are in.
         // Blockage and pipe-overload settings are attached both to the blockage model and to
         // areas, from the same source types.
         _ = context.Application.GetService<IConfigurationComposer>().RegisterAttachedSettings([
@@ -126,7 +117,6 @@ public class ObstructionModule : InfluxModule
                       entityType: typeof(IArea),
                       sourceType: typeof(PipeOverloadEventGlobalSettings))
                       ]);
-#endif
     }
 
     /// <summary>

@@ -3,3 +3,4 @@
 namespace FendaVia.Em2s.Tagging { internal static partial class NamespaceMarker { } }
 namespace FendaVia.Influx.AutoConfigurators { internal static partial class NamespaceMarker { } }
 namespace Lordetro.Em2s.Application.TimeSeries { internal static partial class NamespaceMarker { } }
+namespace Influx.Monitoring.Obstruction { internal static partial class NamespaceMarker { } }

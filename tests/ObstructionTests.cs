@@ -29,8 +29,15 @@ public class ObstructionTests
             + (outputs ? ",\"attached\":{" + string.Join(",", Outputs.Select(o => $"\"{o}\":{{\"source\":\"ModelScalarDataSource\"}}")) + "}" : string.Empty) + "}";
 
     /// <summary>A pipe of 0.5: blocked at 1.8 times the dry-weather level (2.2 in wet weather), overloaded from 0.45.</summary>
-    private static string Model(string name = "Blockage L1", string sensor = "Level L1", string extra = "")
-        => $"{{\"type\":\"ObstructionModel\",\"name\":\"{name}\",\"properties\":{{\"LevelMeter\":\"{sensor}\",\"PipeDiameter\":0.5,\"HistoricComputeDepthDays\":7,\"Occurences\":{{\"Minimum\":1,\"Maximum\":2}}{extra}}}}}";
+    private static string Model(string name = "Blockage L1", string sensor = "Level L1", string extra = "", string attached = "")
+        => $"{{\"type\":\"ObstructionModel\",\"name\":\"{name}\",\"properties\":{{\"LevelMeter\":\"{sensor}\",\"PipeDiameter\":0.5,\"HistoricComputeDepthDays\":7,\"Occurences\":{{\"Minimum\":1,\"Maximum\":2}}{extra}}}{attached}}}";
+
+    /// <summary>The blockage and overload alarms, enabled.</summary>
+    private static readonly string[] Alarms =
+    {
+        "{\"type\":\"ObstructionEventGlobalSettings\",\"name\":\"Blockage events\",\"properties\":{\"EnableEventComputation\":true}}",
+        "{\"type\":\"PipeOverloadEventGlobalSettings\",\"name\":\"Overload events\",\"properties\":{\"EnableEventComputation\":true}}",
+    };
 
     private static double[] Written(FendaVia.Influx.Execution.EntityStore store, string output, int day, string sensor = "Level L1")
         => store.Find(sensor).GetAttachedScalarTimeSeries(output).GetDataSamples(Day.AddDays(day - 1), Day.AddDays(day)).Select(s => s.IsMissing ? double.NaN : Math.Round(s.Value, 6)).ToArray();
@@ -62,12 +69,12 @@ public class ObstructionTests
     {
         var host = Start(Area(), Sensor(), Model());
 
-        Assert.Equal("task Blockage model" + Environment.NewLine, await Run(host, "tasks", "Blockage model"));
+        Assert.DoesNotContain("Level L1", await Run(host, "tasks", "Blockage model"));
         string arrived = await Run(host, "arrive", "2024-01-04T00:00:00Z", "Blockage model", "then", "tasks", "Blockage model");
 
         // Levels from 4 January to 6 January 00:00 arrived: the days ending on 4, 5 and 6 January are computed once.
         Assert.Contains("Level L1.HourlyObstructionStateTimeSeries: 72 samples written", arrived);
-        Assert.EndsWith("task Blockage model" + Environment.NewLine, arrived);
+        Assert.DoesNotContain("Level L1", arrived.Split("task Blockage model")[^1]);
         Assert.Equal(Hours(0, (10, 15, 1)), Written(host.Store, Outputs[2], 4));
         Assert.Equal(Hours(0), Written(host.Store, Outputs[2], 5));
     }
@@ -130,6 +137,52 @@ public class ObstructionTests
         var dry = Start(Area(string.Empty), Sensor(), Model());
         await Run(dry, "tasks", "--start", "2024-01-04T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
         Assert.Empty(Written(dry.Store, Outputs[1], 4));
+    }
+
+    [Fact]
+    public async Task AlarmsAreRaisedForTheBlockedAndOverloadedHoursOnly()
+    {
+        var host = Start(new[] { Area(), Sensor(), Model() }.Concat(Alarms).ToArray());
+        await Run(host, "tasks", "Blockage model", "--start", "2024-01-02T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+
+        string events = await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-06T00:00:00Z", "details");
+
+        // Values are levels over the diameter: 0.6 / 0.5. Rain makes the overload of 2 January a wet-weather one.
+        var raised = events.Split(Environment.NewLine).Where(l => l.StartsWith("2024", StringComparison.Ordinal)).ToArray();
+        Assert.Equal(
+            new[] { "2024-01-02T06:00:00Z 2024-01-03T00:00:00Z Level L1 Is pipe considered overloaded during wet weather Warning 1.2", "2024-01-04T10:00:00Z 2024-01-04T16:00:00Z Level L1 Is pipe considered blocked during dry weather Critical 1.2", "2024-01-04T10:00:00Z 2024-01-04T16:00:00Z Level L1 Is pipe considered overloaded during dry weather Critical 1.2" },
+            raised);
+        Assert.Contains("      group Duration" + Environment.NewLine + "        indicator ObstructionHoursPerDay of Level L1: 6", events);
+    }
+
+    [Fact]
+    public async Task AlarmsFollowTheSettingOfTheModelAndLastAtLeastTheMinimalDuration()
+    {
+        // Blockage alarms off on the model; a two-hour overload on 5 January is shorter than the three hours needed.
+        string levels = Series(121, i => i is >= 100 and <= 101 ? 0.5 : Level(i));
+        var host = Start(new[] { Area(), Sensor(levels: levels), Model(attached: ",\"attachedProperties\":{\"ObstructionEventGlobalSettings\":{\"EnableEventComputation\":false}}") }.Concat(Alarms).ToArray());
+        await Run(host, "tasks", "Blockage model", "--start", "2024-01-04T00:00:00Z", "--end", "2024-01-06T00:00:00Z");
+
+        string events = await Run(host, "events", "2024-01-03T00:00:00Z", "2024-01-06T00:00:00Z");
+
+        Assert.Equal("2024-01-04T10:00:00Z 2024-01-04T16:00:00Z Level L1 Is pipe considered overloaded during dry weather Critical 1.2" + Environment.NewLine + "1 event(s)" + Environment.NewLine, events);
+        Assert.Equal(Hours(0, (4, 5, 1)), Written(host.Store, Outputs[3], 5));
+    }
+
+    [Fact]
+    public async Task TheSensorDetailsShowTheBlockageOverloadAndDurationCharts()
+    {
+        var host = Start(Area(), Sensor(), Model());
+        await Run(host, "tasks", "Blockage model", "--start", "2024-01-04T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+
+        string details = await Run(host, "client", "Level L1", "2024-01-05T00:00:00Z");
+
+        Assert.Contains("composer FendaVia.Influx.Monitoring.Obstruction.SensorWithLevelEntityExtensions for SensorWithLevel" + Environment.NewLine + "  section 1 Blockage" + Environment.NewLine + "    chart horizon 7d", details);
+        Assert.Contains("        indicator DryWeatherThreshold of Level L1 [Line]: 0.36 0.36 0.36 0.36 0.36 0.36 0.54", details);
+        Assert.Contains("        line 0.45 ", details);
+        Assert.Contains("        indicator ObstructionHoursPerDay of Level L1 [Column]: 6", details);
+        Assert.Contains("        indicator OverloadHoursPerDay of Level L1 [Column]: 6", details);
+        Assert.DoesNotContain("composer FendaVia.Influx.Monitoring.Obstruction", await Run(host, "client", "East"));
     }
 
     [Fact]
@@ -198,15 +251,38 @@ public class ObstructionTests
     }
 
     [Fact]
-    public async Task TheConfiguratorHasTheModelFormUnderLevelSensorsAndTheSettingsSingleton()
+    public async Task TheConfiguratorHasTheModelFormUnderLevelSensorsTheSettingsSingletonAndTheAlarmSettings()
     {
         var host = Start(Area(), Sensor(), Model());
 
         string configurator = await Run(host, "configurator");
 
-        Assert.Contains("singleton ObstructionComputationSettings", configurator);
+        Assert.Contains("singleton ObstructionComputationSettings" + Environment.NewLine + "  global setting ObstructionEventGlobalSettings (Pipe blockage event global settings)" + Environment.NewLine + "  global setting PipeOverloadEventGlobalSettings (Pipe overloading event global settings)" + Environment.NewLine, configurator);
+        Assert.Contains("attached setting PipeOverloadEventGlobalSettings on IArea (Pipe overloading event global settings)", configurator);
         Assert.Contains("form ObstructionModel (Hide): Enable, Inputs/LevelMeter, Inputs/PipeDiameter, Inputs/DryWeatherMaxLevelRatio, Inputs/WetWeatherMaxLevelRatio, Inputs/LoadingMaxRatio, Blockage dry weather profile parameters/HistoricComputeDepthDays", configurator);
         Assert.Contains("hierarchy SensorWithLevel > ObstructionModel", configurator);
         Assert.Single(host.Store.GetEntities<ObstructionComputationSettings>());
+    }
+}
+
+[CollectionDefinition("Event definitions", DisableParallelization = true)]
+public class EventDefinitionsCollection
+{
+}
+
+/// <summary>ObstructionModule's Closing, alone: the event definitions are registered for the whole process.</summary>
+[Collection("Event definitions")]
+public class ObstructionClosingTests
+{
+    [Fact]
+    public void ClosingClearsTheFourBlockageAndOverloadDefinitions()
+    {
+        var types = new[] { "Probable pipe diameter blockage", "Probable pipe overloading" };
+        var host = Start("{\"type\":\"RainArea\",\"name\":\"East\"}");
+        Assert.Equal(4, FendaVia.Influx.Events.EventDefinition.RegisteredDefinitions.Count(d => types.Contains(d.Type?.Name)));
+
+        host.Close();
+
+        Assert.DoesNotContain(FendaVia.Influx.Events.EventDefinition.RegisteredDefinitions, d => types.Contains(d.Type?.Name));
     }
 }

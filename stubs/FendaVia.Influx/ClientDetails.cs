@@ -14,6 +14,9 @@ namespace FendaVia.Influx.Client
         H1,
         Day,
         Year,
+        Weekly,
+        Hourly = Hour,
+        Daily = Day,
     }
 
     public enum ChartSerieType
@@ -415,7 +418,7 @@ namespace FendaVia.Influx.Client
         /// <summary>What is drawn in the chart outside its groups.</summary>
         public ChartGroup Own => this.own ??= new ChartGroup(this.Context);
 
-        public TimeSpan? ObservedHorizon { get; private set; }
+        public TimeSpan? ObservedHorizon { get; set; }
 
         public bool ShowInvalidData { get; private set; }
 

@@ -409,3 +409,29 @@ namespace FendaVia.Influx.TimeSeries
             => time.Kind == DateTimeKind.Utc ? true : throw new ArgumentException($"{time:O} is not a UTC time.", nameof(time));
     }
 }
+
+namespace FendaVia.Influx.Client
+{
+    public partial class Chart
+    {
+        public string Name { get; set; }
+    }
+
+    public partial class ChartIndicator
+    {
+        public double? Opacity { get; init; }
+    }
+
+    public partial class ChartGroup
+    {
+        /// <summary>The series, titled with the label of its horizontal axis.</summary>
+        public ChartScalarTimeSeries CreateScalarTimeSeries(ScalarTimeSeries series, string horizontalLine) => this.CreateScalarTimeSeries(series).SetTitle(horizontalLine);
+
+        /// <summary>An indicator of an entity of type <typeparamref name="T"/>.</summary>
+        public ChartGroup AddIndicator<T>(string name, object entity, ChartSerieType? chartSerieType = null, double? opacity = null)
+        {
+            this.Items.Add(new ChartIndicator { Name = name, Entity = (T)entity, SerieType = chartSerieType, Opacity = opacity });
+            return this;
+        }
+    }
+}
