@@ -60,6 +60,8 @@ public static partial class Commands
                 output.WriteLine($"  {record.Module.GetType().Name} {type.Name}: {(version.Added.Count == 0 ? "nothing added" : $"added {version.Added.Count}")}");
                 version.Added.ForEach(e => output.WriteLine($"    added {e.GetType().Name} {Describe(e)}"));
                 version.Updated.ForEach(e => output.WriteLine($"    updated {e.GetType().Name} {Describe(e)}"));
+                version.Deleted.ForEach(e => output.WriteLine($"    deleted {e.GetType().Name} {Describe(e)}"));
+                version.Failures.ToList().ForEach(f => output.WriteLine($"    failed: {f.Value.Message}"));
             }
         }
 
@@ -203,7 +205,7 @@ public static partial class Commands
             foreach (var group in recorded.GroupBy(w => w.Series))
             {
                 var samples = group.Key.AllSamples;
-                lines.Add($"  {Describe(group.Key.Parent)}.{group.Key.Name}: {group.Sum(g => g.Count)} samples written");
+                lines.Add($"  {Describe(group.Key)}: {group.Sum(g => g.Count)} samples written");
                 lines.AddRange(samples.Select(s => $"    {s.Time:yyyy-MM-ddTHH:mm:ssZ} {(s.IsMissing ? "missing" : PlatformHost.Format(s.Value))}"));
             }
         }
@@ -211,5 +213,6 @@ public static partial class Commands
         return lines;
     }
 
-    private static string Describe(object entity) => entity is IEntityBase named ? named.Name ?? named.Id.ToString() : entity?.ToString();
+    private static string Describe(object entity) => entity is IEntityBase named ? named.Name ?? named.Id.ToString()
+        : entity is ScalarTimeSeries { Parent: InfluxEntity owner } series ? $"{Describe(owner)}.{owner.AttachedSeries.FirstOrDefault(a => a.Value == series).Key ?? series.Name}" : entity?.ToString();
 }

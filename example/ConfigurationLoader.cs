@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
+using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;
 
@@ -190,14 +191,29 @@ public static partial class ConfigurationLoader
             samples = samples.TryGetProperty("samples", out var given) ? given : JsonDocument.Parse("[]").RootElement;
         }
 
-        series.Write(samples.EnumerateArray().Select(sample =>
-        {
-            var time = ParseTime(sample[0].GetString());
-            return sample[1].ValueKind == JsonValueKind.Null
-                ? FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateMissing(time)
-                : new DataSample<double>(time, sample[1].GetDouble(), sample.GetArrayLength() < 3 || sample[2].GetBoolean(), DataSampleQuality.Normal, false);
-        }));
+        series.Write(ReadSamples(samples));
         return series;
+    }
+
+    private static IEnumerable<DataSample<double>> ReadSamples(JsonElement samples) => samples.EnumerateArray().Select(sample =>
+    {
+        var time = ParseTime(sample[0].GetString());
+        return sample[1].ValueKind == JsonValueKind.Null
+            ? FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateMissing(time)
+            : new DataSample<double>(time, sample[1].GetDouble(), sample.GetArrayLength() < 3 || sample[2].GetBoolean(), DataSampleQuality.Normal, false);
+    }).ToList();
+
+    /// <summary>A series of the entity: a series property by (dotted) path, else an attached series by tag.</summary>
+    private static ScalarTimeSeries FindSeries(object entity, string path)
+    {
+        object target = entity;
+        foreach (var part in path.Split('.'))
+        {
+            var member = target is null ? null : (MemberInfo)target.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) ?? target.GetType().GetField(part, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            target = member is null ? null : GetMember(target, member);
+        }
+
+        return target as ScalarTimeSeries ?? (entity as InfluxEntity)?.GetAttachedScalarTimeSeries(path);
     }
 
     /// <summary>Sets a member given by a dotted path, creating the objects along it.</summary>

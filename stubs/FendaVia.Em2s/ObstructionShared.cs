@@ -1,18 +1,5 @@
-// Stand-in for the platform (FendaVia.Em2s.Configuration, FendaVia.Em2s.TimeSeries): the value attribute, series
-// references' embedded series and the data sources that save samples into their series, as the Obstruction module's
-// entities call them.
-namespace FendaVia.Em2s.Configuration
-{
-    /// <summary>The value must be positive (or zero when allowed).</summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
-    public sealed partial class PositiveValueAttribute : Attribute
-    {
-        public PositiveValueAttribute(bool allowZero) => this.AllowZero = allowZero;
-
-        public bool AllowZero { get; }
-    }
-}
-
+// Stand-in for the platform (FendaVia.Em2s.TimeSeries): series references' embedded series and the data sources that
+// save samples into their series, as the Obstruction module's entities call them.
 namespace FendaVia.Em2s.TimeSeries
 {
     /// <summary>A calculated reference holds a series of its own (embedded in its owner), created when the owner is saved.</summary>

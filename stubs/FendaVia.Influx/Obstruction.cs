@@ -27,20 +27,14 @@ namespace FendaVia.Em2s
     /// <summary>Trace helpers the modules call on their trace sources.</summary>
     public static partial class TraceSourceExtensions
     {
-        public static void TraceError(this TraceSource source, string message) => source.TraceEvent(TraceEventType.Error, 0, message);
-
         public static void TraceVerbose(this TraceSource source, string message) => source.TraceEvent(TraceEventType.Verbose, 0, message);
     }
 }
 
 namespace FendaVia.Em2s.TimeSeries
 {
-    /// <summary>Any time series.</summary>
-    public partial interface ITimeSeriesBase
-    {
-    }
-
-    public abstract partial class TimeSeriesBase : ITimeSeriesBase
+    /// <summary>The base class of the series.</summary>
+    public abstract partial class TimeSeriesBase
     {
     }
 
@@ -56,16 +50,6 @@ namespace FendaVia.Em2s.TimeSeries
 
 namespace FendaVia.Em2s.Configuration
 {
-    public partial interface IAutoConfigurationVersionContext
-    {
-        ScalarTimeSeries GetAttachedSeries(InfluxEntity entity, string tag);
-    }
-
-    public partial class AutoConfigurationVersionContext
-    {
-        public ScalarTimeSeries GetAttachedSeries(InfluxEntity entity, string tag) => entity.GetAttachedScalarTimeSeries(tag);
-    }
-
     /// <summary>A colour scale is an entity of the configuration.</summary>
     public partial class ColorScale : IEntityBase
     {
@@ -188,20 +172,16 @@ namespace FendaVia.Influx.Entities
         public IConfigurationRepository Repository { get; set; }
     }
 
-    /// <summary>A span of a compute period.</summary>
-    public readonly partial struct InfluxPeriodSpan
+    public partial class InfluxPeriodSpan
     {
-        private InfluxPeriodSpan(TimeSpan span) => this.Span = span;
-
-        public TimeSpan Span { get; }
-
-        public static InfluxPeriodSpan FromHours(double hours) => new(TimeSpan.FromHours(hours));
+        public static InfluxPeriodSpan FromHours(int hours) => new(hours, InfluxPeriodSpanUnit.Hour);
     }
 
     public partial class ComputePeriod
     {
-        /// <summary>The period cut in whole spans from start to end.</summary>
-        public static ComputePeriod CreateFullIntervals(DateTime startTime, DateTime endTime, InfluxPeriodSpan span) => new(startTime, endTime, span.Span);
+        /// <summary>The period cut in whole spans (hours or days) from start to end.</summary>
+        public static ComputePeriod CreateFullIntervals(DateTime startTime, DateTime endTime, InfluxPeriodSpan span)
+            => new(startTime, endTime, span.Unit == InfluxPeriodSpanUnit.Hour ? TimeSpan.FromHours(span.Count) : TimeSpan.FromDays(span.Count));
     }
 }
 
@@ -214,8 +194,6 @@ namespace FendaVia.Influx.Entities.Models
 
         /// <summary>Series besides the outputs that are purged with the model's results.</summary>
         public virtual IEnumerable<ITimeSeriesBase> GetAdditionalTimeSeriesToPurge(IExecutionEntityStore entityStore) => Enumerable.Empty<ITimeSeriesBase>();
-
-        public virtual IReadOnlyList<ITimeSeriesBase> GetOutputTimeSeries(IExecutionEntityStore entityStore) => new List<ITimeSeriesBase>();
 
         /// <summary>Runs the model's delete step as the platform does when the model is deleted.</summary>
         public void RunDelete(IConfigurationRepository repository) => this.OnDeleteEntity(repository);
