@@ -58,8 +58,8 @@ public class ObstructionModule : InfluxModule
         base.Starting(context);
         var eventManagerConfig = context.GetService<IEventManagerConfiguration>();
         // Both factories receive the entity store's entity collection at start-up.
-        eventManagerConfig.RegisterEntityEventFactory(new ObstructionEvent(context.EntityStore.Entities));
-        eventManagerConfig.RegisterEntityEventFactory(new OverloadEvent(context.EntityStore.Entities));
+        eventManagerConfig.RegisterEntityEventFactory(new ObstructionEvent(context.EntityStore.Entities.OfType<EntityBase>().ToList()));
+        eventManagerConfig.RegisterEntityEventFactory(new OverloadEvent(context.EntityStore.Entities.OfType<EntityBase>().ToList()));
 
         // Registers the blockage indicators with the indicator manager.
         _ = context.GetService<IIndicatorManager>().RegisterFactory(new ObstructionIndicators());

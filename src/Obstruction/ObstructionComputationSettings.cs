@@ -11,7 +11,7 @@ using System.Runtime.Serialization;
 namespace FendaVia.Influx.Monitoring.Obstruction;
 
 /// <summary>Contains all the setup settings required to run obstruction ratio computation.</summary>
-[DataContract(Namespace = Consts.SchemaNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(ObstructionResourcesUI), nameof(ObstructionResourcesUI.BlockageComputationSettings))]
 public class ObstructionComputationSettings : InfluxSettingsEntity, IPerformanceModel
 {
@@ -27,8 +27,8 @@ public class ObstructionComputationSettings : InfluxSettingsEntity, IPerformance
         };
 
         // Both references are created with copy set to true.
-        ExecutionFaultTimeSeriesReference = new ScalarTimeSeriesReference(copy: true);
-        PerformanceTimeSeriesReference = new ScalarTimeSeriesReference(copy: true);
+        ExecutionFaultTimeSeriesReference = new ScalarTimeSeriesReference(isCalculated: true);
+        PerformanceTimeSeriesReference = new ScalarTimeSeriesReference(isCalculated: true);
 
         // The fault series is created with a model data source so faults can be recorded before
         // any save creates the embedded series.

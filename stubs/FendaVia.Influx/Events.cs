@@ -18,11 +18,6 @@ namespace FendaVia.Influx.Events
         Operational,
     }
 
-    /// <summary>The type of an event (an entity of the configuration).</summary>
-    public partial class StandardEventType : InfluxEntity
-    {
-    }
-
     /// <summary>The platform's standard event types.</summary>
     public static partial class StandardEventTypes
     {

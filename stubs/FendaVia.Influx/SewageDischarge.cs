@@ -63,6 +63,7 @@ namespace FendaVia.Influx.Entities
     {
         Day,
         Year,
+        Hour,
     }
 
     /// <summary>A span of whole calendar units (days, years).</summary>
@@ -90,17 +91,9 @@ namespace FendaVia.Influx.Entities
         /// <summary>Marks the series as written by a model, unless it has a source already.</summary>
         public static ScalarTimeSeries AssignModelSourceIfNotConfigured(this ScalarTimeSeries series)
         {
-            series.Source ??= ModelSource.Instance;
+            series.Source ??= new FendaVia.Em2s.TimeSeries.ModelScalarDataSource();
             return series;
         }
-    }
-
-    /// <summary>The source of series that a model writes.</summary>
-    public sealed partial class ModelSource
-    {
-        public static readonly ModelSource Instance = new();
-
-        public override string ToString() => "Model";
     }
 }
 
@@ -313,6 +306,7 @@ namespace FendaVia.Em2s.Configuration
     {
         Hour,
         Day,
+        Days = Day,
     }
 
     /// <summary>A period of a number of units; it converts to the time span it lasts.</summary>
