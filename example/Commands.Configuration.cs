@@ -19,7 +19,7 @@ public static partial class Commands
             var options = record.Initialization.Features.ConfiguratorOptions;
             output.WriteLine(record.Module.GetType().Name);
             options.EntityAssemblies.ForEach(a => output.WriteLine($"  entities of {a.GetName().Name}"));
-            options.Objects.ForEach(o => output.WriteLine($"  object {o.Name}"));
+            options.Objects.ForEach(o => output.WriteLine($"  object {(o.IsGenericType ? $"{o.Name[..o.Name.IndexOf('`')]}<{string.Join(", ", o.GetGenericArguments().Select(a => a.Name))}>" : o.Name)}"));
             options.AttachedProperties.ForEach(p => output.WriteLine($"  attached property {p.Property.Name} on {p.Entity.Name}"));
             options.SingletonEntities.ForEach(s => output.WriteLine($"  singleton {s.Name}"));
             options.GlobalSettings.ForEach(s => output.WriteLine($"  global setting {s.Setting.Name} ({s.Name})"));
@@ -127,7 +127,7 @@ public static partial class Commands
     /// <summary>Saves the entities (all, or the one named) and reports the attached series each save created.</summary>
     public static IEnumerable<string> Save(PlatformHost host, string name)
     {
-        var context = new InfluxEntitySaveChangesContext();
+        var context = new InfluxEntitySaveChangesContext(host.Store);
         foreach (var entity in host.Store.Entities.OfType<InfluxEntity>().Where(e => name is null || e.Name == name).ToList())
         {
             var before = entity.AttachedSeries.Keys.ToList();

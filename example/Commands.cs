@@ -112,7 +112,7 @@ public static partial class Commands
 
     public static async Task PublicationAsync(PlatformHost host, DateTime from, DateTime to, TextWriter output)
     {
-        var webService = new PublicationWebServiceBuilder();
+        var webService = new PublicationWebServiceBuilder { Services = host.Services };
         foreach (var type in host.Modules.SelectMany(m => m.Initialization.Features.PublicationOptions.Configurators))
         {
             ((IPublicationWebServiceConfigurator)Activator.CreateInstance(type)).Configure(webService);

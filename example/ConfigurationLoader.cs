@@ -47,6 +47,18 @@ public static class ConfigurationLoader
                 child.ParentEntity = store.Find(parent.GetString()) ?? throw new InvalidOperationException($"Unknown parent '{parent.GetString()}' of '{child.Name}'.");
             }
 
+            if (item.TryGetProperty("attachedTo", out var attachedTo) && entity is InfluxEntity attachedEntity)
+            {
+                // An entity attached to another under a tag, as a save attaches it (its parent is that entity).
+                var attachedOwner = store.Find(attachedTo.GetString()) ?? throw new InvalidOperationException($"Unknown entity '{attachedTo.GetString()}' '{attachedEntity.Name}' is attached to.");
+                attachedEntity.ParentEntity ??= attachedOwner;
+                var mapping = Activator.CreateInstance(typeof(AttachedEntityMapping<>).MakeGenericType(entity.GetType()));
+                SetMember(mapping, nameof(AttachedEntityMapping.Tag), item.GetProperty("tag").GetString());
+                SetMember(mapping, nameof(AttachedEntityMapping.OwnerEntity), attachedOwner);
+                SetMember(mapping, "Entity", entity);
+                store.Add(mapping);
+            }
+
             if (item.TryGetProperty("properties", out var properties))
             {
                 foreach (var property in properties.EnumerateObject())
@@ -160,7 +172,18 @@ public static class ConfigurationLoader
             return store.Find(value.GetString()) ?? throw new InvalidOperationException($"Unknown entity '{value.GetString()}'.");
         }
 
-        if (value.ValueKind == JsonValueKind.Array && target.IsGenericType && target.GetGenericArguments() is [var item] && (typeof(IEntityBase).IsAssignableFrom(item) || item.IsInterface))
+        if (value.ValueKind == JsonValueKind.Object && ReferencesEntities(target))
+        {
+            var built = Activator.CreateInstance(target, nonPublic: true);
+            foreach (var member in value.EnumerateObject())
+            {
+                SetPath(built, member.Name, type => ConvertValue(member.Value, type, store));
+            }
+
+            return built;
+        }
+
+        if (value.ValueKind == JsonValueKind.Array && target.IsGenericType && target.GetGenericArguments() is [var item] && (typeof(IEntityBase).IsAssignableFrom(item) || item.IsInterface || ReferencesEntities(item)))
         {
             var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
             foreach (var element in value.EnumerateArray())
@@ -179,6 +202,11 @@ public static class ConfigurationLoader
         return value.Deserialize(target, new JsonSerializerOptions { Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() } });
     }
 
+    /// <summary>An object naming entities in its members: built member by member so that its references can name entities.</summary>
+    private static bool ReferencesEntities(Type type)
+        => type.IsClass && !type.IsAbstract && type != typeof(string) && !typeof(IEntityBase).IsAssignableFrom(type)
+            && type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Any(p => typeof(IEntityBase).IsAssignableFrom(p.PropertyType));
+
     private static MemberInfo FindMember(Type type, string name)
         => (MemberInfo)type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
             ?? type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
@@ -191,7 +219,16 @@ public static class ConfigurationLoader
     private static void SetMember(object target, string name, object value)
     {
         var member = FindMember(target.GetType(), name);
-        if (member is PropertyInfo property)
+        if (member is PropertyInfo { SetMethod: null } listProperty && listProperty.GetValue(target) is System.Collections.IList list && value is System.Collections.IEnumerable items)
+        {
+            // A list the object owns (and exposes without a setter) receives the items.
+            list.Clear();
+            foreach (var listItem in items)
+            {
+                list.Add(listItem);
+            }
+        }
+        else if (member is PropertyInfo property)
         {
             (property.SetMethod ?? property.DeclaringType.GetProperty(name)?.SetMethod)?.Invoke(target, new[] { value });
             if (property.SetMethod is null)

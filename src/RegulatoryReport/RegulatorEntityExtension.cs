@@ -2,8 +2,10 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Execution;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Monitoring.RegulatoryReport.Entities;
+using FendaVia.Influx.Monitoring.RegulatoryReport.EntitiesExtension;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport;
+using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
 
 /// <summary>
 /// Regulatory records are found only by their tag strings, so the tag builders here and the lookups

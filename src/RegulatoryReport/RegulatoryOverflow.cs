@@ -247,7 +247,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
         }
 
         /// <summary>
-        /// The parent must be an overflow. The total volume defaults to the daily last value of the
+        /// The parent must be an overflow. The total volume defaults to the daily integral of the
         /// parent's flow series, unless a compute method is already configured.
         /// </summary>
         protected override void OnSaveInfluxEntity(IInfluxEntitySaveChangesContext context)
@@ -269,7 +269,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
                         InputTimeSeries = parentOverflow.FlowTimeSeries,
                         ContinuityThreshold = TimeSpan.FromDays(1),
                         ComputePeriod = TimeSpan.FromDays(1),
-                        AggregationFunction = PeriodicAggregationFunction.Last,
+                        AggregationFunction = PeriodicAggregationFunction.Integration,
                         DataOffset = 0,
                         DataScale = 1
                     });

@@ -1,5 +1,4 @@
 using FendaVia.Em2s;
-using FendaVia.Influx.Monitoring.Asset;
 using System.Runtime.Serialization;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport;

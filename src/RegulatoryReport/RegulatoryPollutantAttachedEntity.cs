@@ -12,6 +12,7 @@ using FendaVia.Influx.TimeSeries;
 using System.Diagnostics;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport {
+    using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
     // Abstract base for the per-pollutant regulatory figures attached to one network element of
     // type TEntity. Subclasses supply the volume and weather series, and the mapping that links
     // this entity to its owner. This class derives daily and yearly concentrations and masses from
@@ -552,7 +553,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
                 isExternalToWWTP = !wwtp.UpStreamOverflows.Select(so => so.Id).Contains(ownerSewerOverflow.Id);
             }
             if (isExternalToWWTP) {
-                var pollutantTag = RegulatorEntityExtension.GetWWTPRegulatoryPollutantWithFlowTypeTag(FlowType.inflow, Pollutant);
+                var pollutantTag = RegulatorEntityExtension.GetWWTPRegulatoryPollutantWithFlowTypeTag(FlowType.Inflow, Pollutant);
                 // SingleOrDefault throws if two mappings share the same tag and plant. That
                 // exception surfaces as a validation error in OnValidate.
                 var mapping = entities.OfType<AttachedEntityMapping<RegulatoryPollutantWasteWaterTreatmentPlant>>().SingleOrDefault(e => e.Tag == pollutantTag && e.OwnerEntity == wwtp);
@@ -566,8 +567,9 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
         }
 
         /// <summary>
-        /// Sets weatherContextForCompute and wwtpYearlyConcentrationTimeSeries from the entity
-        /// store. Nothing is set when the entity has no parent. A weather context on the parent
+        /// Sets owner (the parent, when not set yet), weatherContextForCompute and
+        /// wwtpYearlyConcentrationTimeSeries from the entity store. Nothing is set when the entity has
+        /// no parent. A weather context on the parent
         /// takes precedence over the one on the sewage system.
         /// </summary>
         private void ExtractWeatherAndConcentrationFallbackValue(IReadOnlyCollection<IEntityBase> entities) {
@@ -575,6 +577,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
                 return;
             }
             var entityParent = Parent as InfluxEntity;
+            owner ??= entityParent as TEntity;
 
             var weatherContext  = (entityParent as IWeatherInformationHolder)?.WeatherContextTimeSeries;
 

@@ -10,6 +10,7 @@ using FendaVia.Influx.TimeSeries;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport
 {
+    using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
     /// <summary>
     /// Regulatory report pollutant efficiency for waste water treatment plant.
     /// </summary>
@@ -218,7 +219,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
 
             if (owner.UpStreamOverflows.Count > 0)
             {
-                upStreamOverflows = this.GetPollutantMapping(entities.OfType<EntityBase>(), owner, FlowType.UpStreamOverflow, Pollutant);
+                upStreamOverflows = this.GetPollutantMapping(entities.OfType<EntityBase>(), owner, FlowType.UpstreamOverflow, Pollutant);
             }
         }
 

@@ -7,6 +7,7 @@ using FendaVia.Influx.Entities;
 using FendaVia.Influx.TimeSeries;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport;
+using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
 
 /// <summary>
 /// Provides supervision of concentration and mass of a pollutant on a waste water treatment element
@@ -499,10 +500,10 @@ public class RegulatoryPollutantWasteWaterTreatmentPlant : InfluxEntity
     /// <exception cref="NotSupportedException">if flow type can't be found</exception>
     IEnumerable<EntityBase> GetFlowEntities(WasteWaterTreatmentPlant owner) => FlowType switch
                                                                               {
-                                                                                  FlowType.UpOverflow => owner.UpStreamOverflows.OfType<EntityBase>(),
+                                                                                  FlowType.UpstreamOverflow => owner.UpStreamOverflows.OfType<EntityBase>(),
                                                                                   FlowType.Inflow => owner.Inflows.OfType<EntityBase>(),
                                                                                   FlowType.Outflow => owner.Outflows.OfType<EntityBase>(),
-                                                                                  FlowType.ByPassFlow => owner.ByPasses.OfType<EntityBase>(),
+                                                                                  FlowType.ByPass => owner.ByPasses.OfType<EntityBase>(),
                                                                                   FlowType.ExternalInflow => owner.ExternalInflows.OfType<EntityBase>(),
                                                                                   _ => throw new NotSupportedException($"type {FlowType} is not supported")
                                                                               };

@@ -292,6 +292,15 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Enable.
+        /// </summary>
+        internal static string Enable {
+            get {
+                return ResourceManager.GetString("Enable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Event time series.
         /// </summary>
         internal static string EventTimeSeries {

@@ -12,6 +12,7 @@ using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.WasteWaterTreatmentPlant;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport;
+using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
 
 [DataContract(Namespace = "http://schemas.fendavia.example/influx/1.0.0/monitoring")]
 [LocalizableDisplayName(typeof(RegulatoryReportResources), "RegulatoryWasteWaterTreatmentPlant")]

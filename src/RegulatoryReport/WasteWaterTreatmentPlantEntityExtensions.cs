@@ -6,6 +6,7 @@ using FendaVia.Influx.Monitoring.Extensions;
 using FendaVia.Influx.Monitoring.RegulatoryReport.Entities;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport;
+using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
 
 /// <summary>
 /// Extensions for IClientEntityComposer.
@@ -105,7 +106,7 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
         // series for this pollutant add nothing.
         foreach (var overflow in wwtp.UpStreamOverflows)
         {
-            AddDailyMassTimeseriesToChart(pollutant, chartPolluantMassGroup, overflow, FlowType.Upstream, entities);
+            AddDailyMassTimeseriesToChart(pollutant, chartPolluantMassGroup, overflow, FlowType.UpstreamOverflow, entities);
         }
 
         foreach (var inflow in wwtp.Inflows)
@@ -193,12 +194,12 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
             wetWatherGroup.CreateScalarTimeSeries(
                 regulatoryWwtp.UpstreamWetWeatherOverflowVolumeTimeSeries,
                 chartDataStyleType: ChartDataStyleType.cumulative,
-                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.Upstream.GetColor());
+                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.UpstreamOverflow.GetColor());
 
             dryWeatherGroup.CreateScalarTimeSeries(
                 regulatoryWwtp.UpstreamDryWeatherOverflowVolumeTimeSeries,
                 chartDataStyleType: ChartDataStyleType.cumulative,
-                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.Upstream.GetColor());
+                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.UpstreamOverflow.GetColor());
         }
 
         if (wwtp.ByPasses.Any())

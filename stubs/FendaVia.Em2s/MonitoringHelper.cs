@@ -1,17 +1,9 @@
-// Stand-in for the platform (FendaVia.Em2s, FendaVia.Em2s.TimeSeries): the time and sample helpers MonitoringHelper calls.
+// Stand-in for the platform (FendaVia.Em2s): the time helper MonitoringHelper calls (its sample check is in FendaVia.Influx/Ecp.cs).
 namespace FendaVia.Em2s
 {
     public static partial class DateTimeHelper
     {
         /// <summary>The earliest time, in UTC.</summary>
         public static DateTime UtcMinValue => DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
-    }
-}
-
-namespace FendaVia.Em2s.TimeSeries
-{
-    public partial class DataSample<TValue>
-    {
-        public bool IsValidAndNotMissing() => this.IsValid && !this.IsMissing;
     }
 }

@@ -10,6 +10,7 @@ namespace FendaVia.Em2s.TimeSeries
         Normal,
         Estimated,
         Reconstituted,
+        Value = Normal,
     }
 
     /// <summary>One value of a time series at a time.</summary>

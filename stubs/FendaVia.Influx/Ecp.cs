@@ -123,6 +123,6 @@ namespace FendaVia.Influx.TimeSeries
     {
         public static bool IsNotMissing<T>(this DataSample<T> sample) => !sample.IsMissing;
 
-        public static bool IsValidAndNotMissing<T>(this DataSample<T> sample) => sample.IsValid && !sample.IsMissing;
+        public static bool IsValidAndNotMissing<T>(this DataSample<T> sample) => sample is not null && sample.IsValid && !sample.IsMissing;
     }
 }

@@ -68,6 +68,8 @@ namespace FendaVia.Influx.TimeSeries
         Min,
         Diff,
         Integral,
+        Last,
+        Integration,
     }
 
     /// <summary>A computed series: the input series aggregated over each compute period.</summary>
@@ -88,17 +90,19 @@ namespace FendaVia.Influx.TimeSeries
                 PeriodicAggregationFunction.Max => Indicators.AggregationFunction.Max,
                 PeriodicAggregationFunction.Min => Indicators.AggregationFunction.Min,
                 PeriodicAggregationFunction.Integral => Indicators.AggregationFunction.Integral,
+                PeriodicAggregationFunction.Last => Indicators.AggregationFunction.Last,
+                PeriodicAggregationFunction.Integration => Indicators.AggregationFunction.Integration,
                 _ => Indicators.AggregationFunction.Diff,
             };
             var from = new DateTime(start.Ticks - (start.Ticks % this.ComputePeriod.Ticks), start.Kind);
             foreach (var interval in new Entities.ComputePeriod(from, end, this.ComputePeriod).Intervals)
             {
-                var samples = this.InputTimeSeries.GetDataSamples(interval.StartTime, interval.EndTime, function is Indicators.AggregationFunction.Diff or Indicators.AggregationFunction.Integral, TimeSeriesExtensionQueryFlags.None, snapshotTime)
+                var samples = this.InputTimeSeries.GetDataSamples(interval.StartTime, interval.EndTime, function is Indicators.AggregationFunction.Diff || InfluxDataSampleHelper.IsIntegral(function), TimeSeriesExtensionQueryFlags.None, snapshotTime)
                     .Where(s => s.Time <= interval.EndTime).ToList();
                 double? value = InfluxDataSampleHelper.Aggregate(function, samples, interval.StartTime, interval.EndTime);
                 if (value.HasValue)
                 {
-                    yield return InfluxDataSampleHelper.CreateRaw(interval.StartTime, value.Value);
+                    yield return InfluxDataSampleHelper.CreateRaw(interval.StartTime, (value.Value * this.DataScale) + this.DataOffset);
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Execution
     {
         private readonly List<object> entities = new();
 
-        public IEnumerable<object> Entities => this.entities;
+        public IEnumerable<FendaVia.Em2s.EntityBase> Entities => this.entities.OfType<FendaVia.Em2s.EntityBase>();
 
         public void Add(object entity)
         {
@@ -39,7 +39,7 @@ namespace FendaVia.Em2s.Execution
     /// <summary>A store of entities.</summary>
     public partial interface IEntityStore
     {
-        IEnumerable<object> Entities { get; }
+        IEnumerable<EntityBase> Entities { get; }
 
         T GetSingleton<T>() where T : class;
 

@@ -18,6 +18,9 @@ namespace FendaVia.Em2s.Configuration
     {
         Error,
         Warning,
+        InvalidProperty,
+        Info,
+        DataBaseError,
     }
 
     public partial class ObjectValidationError

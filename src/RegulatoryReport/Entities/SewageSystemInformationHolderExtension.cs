@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport.Entities
 {
+    using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
     /// <summary>
     /// Provides a interface for Sewage system data holder.
     /// </summary>
