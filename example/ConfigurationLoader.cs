@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
+using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;
 
@@ -10,7 +11,7 @@ namespace Monitoring.Host;
 /// Reads a JSON configuration into the stand-in entity store: entities with their type, name, parent, property values,
 /// references to other entities by name, attached properties and settings, and time series with their samples.
 /// </summary>
-public static class ConfigurationLoader
+public static partial class ConfigurationLoader
 {
     private static readonly Assembly[] Assemblies = { typeof(InfluxEntity).Assembly, typeof(FendaVia.Influx.Monitoring.StandardIndicators.AreaIndicators).Assembly };
 
@@ -96,6 +97,40 @@ public static class ConfigurationLoader
                     owner.SetAttachedProperty(value);
                 }
             }
+
+            if (item.TryGetProperty("forecasts", out var forecasts))
+            {
+                LoadForecasts(entity, forecasts);
+            }
+        }
+
+        // Computed series: a series of an entity (property path or attached tag) whose data source is a compute
+        // method, with the method's values and its input series ("ENTITY/SERIES", or a list of them).
+        if (document.RootElement.TryGetProperty("computed", out var computedSeries))
+        {
+            foreach (var item in computedSeries.EnumerateArray())
+            {
+                var method = Activator.CreateInstance(ResolveType(item.GetProperty("method").GetString()), nonPublic: true);
+                foreach (var member in item.TryGetProperty("properties", out var values) ? values.EnumerateObject() : Enumerable.Empty<JsonProperty>())
+                {
+                    SetPath(method, member.Name, target => ConvertValue(member.Value, target, store));
+                }
+
+                foreach (var input in item.TryGetProperty("inputs", out var inputs) ? inputs.EnumerateObject() : Enumerable.Empty<JsonProperty>())
+                {
+                    var target = GetMember(method, FindMember(method.GetType(), input.Name));
+                    if (input.Value.ValueKind == JsonValueKind.Array && target is IList<ScalarTimeSeries> list)
+                    {
+                        input.Value.EnumerateArray().ToList().ForEach(i => list.Add(FindSeries(store, i.GetString(), false)));
+                    }
+                    else
+                    {
+                        SetMember(method, input.Name, FindSeries(store, input.Value.GetString(), false));
+                    }
+                }
+
+                FindSeries(store, item.GetProperty("series").GetString(), true).ComputeMethod = method;
+            }
         }
 
         // A pumping station's pumps are the pumps below it when the configuration does not list them.
@@ -119,6 +154,32 @@ public static class ConfigurationLoader
             ?? throw new InvalidOperationException($"Unknown type '{name}'.");
     }
 
+    /// <summary>"ENTITY/SERIES": the entity's series property (dotted path) or attached series (created when asked).</summary>
+    private static ScalarTimeSeries FindSeries(EntityStore store, string reference, bool create)
+    {
+        var (name, path) = (reference[..reference.IndexOf('/')], reference[(reference.IndexOf('/') + 1)..]);
+        var entity = store.Find(name) ?? throw new InvalidOperationException($"Unknown entity '{name}'.");
+        object owner = entity;
+        foreach (var part in path.Split('.'))
+        {
+            var property = owner?.GetType().GetProperty(part);
+            owner = property is null ? null : property.GetValue(owner);
+            if (property is null)
+            {
+                break;
+            }
+        }
+
+        var series = owner as ScalarTimeSeries ?? entity.GetAttachedScalarTimeSeries(path);
+        if (series is null && create)
+        {
+            series = new ScalarTimeSeries { Name = path, Parent = entity, IsConfigured = true };
+            entity.SetAttachedScalarTimeSeries(path, series);
+        }
+
+        return series ?? throw new InvalidOperationException($"Unknown series '{reference}'.");
+    }
+
     private static bool IsBelow(InfluxEntity entity, InfluxEntity ancestor)
     {
         for (var parent = entity.ParentEntity; parent is not null; parent = parent.ParentEntity)
@@ -135,14 +196,29 @@ public static class ConfigurationLoader
     private static ScalarTimeSeries CreateSeries(string name, object owner, JsonElement samples)
     {
         var series = new ScalarTimeSeries { Name = name, Parent = owner, IsConfigured = true };
-        series.Write(samples.EnumerateArray().Select(sample =>
-        {
-            var time = ParseTime(sample[0].GetString());
-            return sample[1].ValueKind == JsonValueKind.Null
-                ? FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateMissing(time)
-                : new DataSample<double>(time, sample[1].GetDouble(), sample.GetArrayLength() < 3 || sample[2].GetBoolean(), DataSampleQuality.Normal, false);
-        }));
+        series.Write(ReadSamples(samples));
         return series;
+    }
+
+    private static IEnumerable<DataSample<double>> ReadSamples(JsonElement samples) => samples.EnumerateArray().Select(sample =>
+    {
+        var time = ParseTime(sample[0].GetString());
+        return sample[1].ValueKind == JsonValueKind.Null
+            ? FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateMissing(time)
+            : new DataSample<double>(time, sample[1].GetDouble(), sample.GetArrayLength() < 3 || sample[2].GetBoolean(), DataSampleQuality.Normal, false);
+    }).ToList();
+
+    /// <summary>A series of the entity: a series property by (dotted) path, else an attached series by tag.</summary>
+    private static ScalarTimeSeries FindSeries(object entity, string path)
+    {
+        object target = entity;
+        foreach (var part in path.Split('.'))
+        {
+            var member = target is null ? null : (MemberInfo)target.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) ?? target.GetType().GetField(part, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            target = member is null ? null : GetMember(target, member);
+        }
+
+        return target as ScalarTimeSeries ?? (entity as InfluxEntity)?.GetAttachedScalarTimeSeries(path);
     }
 
     /// <summary>Sets a member given by a dotted path, creating the objects along it.</summary>

@@ -10,9 +10,12 @@ using FendaVia.Influx.Configuration;
 using FendaVia.Influx.Events;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
+using FendaVia.Influx.Monitoring.SewageDischarge.Entities;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 using Lordetro.Em2s.Application.Configurator;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Monitoring.Host;
 
@@ -25,6 +28,7 @@ public sealed class PlatformHost
     private PlatformHost(EntityStore store)
     {
         this.Store = store;
+        store.Services = this.Services;
         this.Services.Register<IExecutionEntityStore>(store);
         this.Services.Register<IEntityStore>(store);
         this.Services.Register<IHierarchyService>(new HierarchyService(store));
@@ -38,6 +42,9 @@ public sealed class PlatformHost
         this.Services.Register<IIndicatorManager>(this.Indicators);
         this.Services.Register<IScalarIndicatorComputer>(new ScalarIndicatorComputer());
         this.Services.Register<IInstantIndicatorComputer>(new InstantIndicatorComputer());
+        this.Services.Register<ITimeService>(new TimeService());
+        this.Services.Register<ILogger<AreaSpilloverModel>>(NullLogger<AreaSpilloverModel>.Instance);
+        store.Services = this.Services;
     }
 
     public EntityStore Store { get; }
@@ -110,6 +117,7 @@ public sealed class PlatformHost
 
         // The configuration application.
         var application = new ConfigurationApplication(this.Services);
+        application.CreateSingletonEntityIfNeeded<GuiSettings>();
         foreach (var record in this.Modules)
         {
             record.Module.Initialize(record.Initialization);
@@ -176,17 +184,28 @@ public sealed class PlatformHost
         record.Registrations.AddRange(this.Composer.AttachedSettings.Skip(settings).Select(a => $"attached setting {a.SourceType.Name} on {a.EntityType.Name}"));
     }
 
-    /// <summary>Runs the registered auto-configurators on the configuration, each with its own record of what it did.</summary>
+    /// <summary>
+    /// Runs the registered auto-configurators on the configuration, each with its own record of what it did, pass after
+    /// pass while one adds entities (one may create what another needs). One that fails is recorded and leaves the
+    /// others to run.
+    /// </summary>
     public List<(ModuleRecord Module, Type AutoConfigurator, AutoConfigurationVersionContext Version)> AutoConfigure()
     {
-        var runs = new List<(ModuleRecord, Type, AutoConfigurationVersionContext)>();
-        foreach (var record in this.Modules)
+        var runs = this.Modules.SelectMany(m => m.ConfigurationSetup.AutoConfigurators.Concat(m.Initialization.Features.ConfiguratorOptions.AutoConfigurators).Distinct()
+            .Select(type => (Module: m, AutoConfigurator: type, Version: new AutoConfigurationVersionContext(this.Store)))).ToList();
+        for (int pass = 0, added = -1; pass < 3 && added != runs.Sum(r => r.Version.Added.Count); pass++)
         {
-            foreach (var type in record.ConfigurationSetup.AutoConfigurators.Concat(record.Initialization.Features.ConfiguratorOptions.AutoConfigurators).Distinct())
+            added = runs.Sum(r => r.Version.Added.Count);
+            foreach (var (_, type, version) in runs)
             {
-                var version = new AutoConfigurationVersionContext(this.Store);
-                ((IConfigurationVersionAutoConfigurator)this.Create(type)).Configure(version);
-                runs.Add((record, type, version));
+                try
+                {
+                    ((IConfigurationVersionAutoConfigurator)this.Create(type)).Configure(version);
+                }
+                catch (Exception e)
+                {
+                    version.Failures.TryAdd(type, e);
+                }
             }
         }
 

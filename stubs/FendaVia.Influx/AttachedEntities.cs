@@ -10,20 +10,12 @@ using FendaVia.Influx.Execution;
 
 namespace FendaVia.Em2s
 {
+    /// <summary>
+    /// An entity is an <see cref="IEntityBase"/>: its Id and Name are those the entity's type gives the interface (each
+    /// type deriving from it implements the interface itself).
+    /// </summary>
     public abstract partial class EntityBase : IEntityBase
     {
-        public Guid Id => this.EntityId;
-
-        public string Name => this.EntityName;
-
-        private protected abstract Guid EntityId { get; }
-
-        private protected abstract string EntityName { get; }
-    }
-
-    public static partial class TraceSourceExtensions
-    {
-        public static void TraceError(this System.Diagnostics.TraceSource source, string message) => source.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, message);
     }
 
     public sealed partial class LocalizableString
@@ -55,11 +47,8 @@ namespace FendaVia.Em2s
 namespace FendaVia.Em2s.Configuration
 {
     /// <summary>A colour scale is an entity of the configuration.</summary>
-    public partial class ColorScale : EntityBase
+    public partial class ColorScale : EntityBase, IEntityBase
     {
-        private protected override Guid EntityId => this.Id;
-
-        private protected override string EntityName => this.Name;
     }
 
     /// <summary>The series is shown below its owner in the configurator's hierarchy.</summary>
@@ -68,29 +57,17 @@ namespace FendaVia.Em2s.Configuration
     {
     }
 
-    /// <summary>The entities of the configuration being saved.</summary>
-    public partial interface IConfigurationRepository
+    /// <summary>Look-ups in the entities of the configuration being saved.</summary>
+    public static partial class ConfigurationRepositoryExtensions
     {
-        T Get<T>(Guid id) where T : class;
-
-        T[] GetRepositoryEntities<T>(EntityCollection<T> collection) where T : class;
-
-        T GetParent<T>(object entity) where T : class;
-    }
-
-    public partial class ConfigurationRepository : IConfigurationRepository
-    {
-        private readonly EntityStore store;
-
-        public ConfigurationRepository(EntityStore store) => this.store = store;
-
-        public T Get<T>(Guid id) where T : class => this.store.GetEntities<T>().FirstOrDefault(e => (e as IEntityBase)?.Id == id);
+        public static T Get<T>(this IConfigurationRepository repository, Guid id) where T : class
+            => repository.GetEntities<T>(null).FirstOrDefault(e => (e as IEntityBase)?.Id == id);
 
         /// <summary>The configuration's entities the collection names (by id), in the collection's order.</summary>
-        public T[] GetRepositoryEntities<T>(EntityCollection<T> collection) where T : class
-            => collection.Where(r => r.Id.HasValue).Select(r => this.Get<T>(r.Id.Value) ?? r.Instance).Where(e => e is not null).ToArray();
+        public static T[] GetRepositoryEntities<T>(this IConfigurationRepository repository, EntityCollection<T> collection) where T : class
+            => collection.Where(r => r.Id.HasValue).Select(r => repository.Get<T>(r.Id.Value) ?? r.Instance).Where(e => e is not null).ToArray();
 
-        public T GetParent<T>(object entity) where T : class => (entity as InfluxEntity)?.ParentEntity as T;
+        public static T GetParent<T>(this IConfigurationRepository repository, object entity) where T : class => (entity as InfluxEntity)?.ParentEntity as T;
     }
 
     public partial interface IConfigurationVersionObjectValidationContext
@@ -136,12 +113,6 @@ namespace FendaVia.Em2s.Configuration
     public partial interface IAttachedEntityProperty
     {
         InfluxEntity Owner { get; set; }
-    }
-
-    /// <summary>Look-ups in a list of entities (the entities of a configuration version).</summary>
-    public static partial class EntityListExtensions
-    {
-        public static IReadOnlyList<T> GetAll<T>(this IEnumerable<object> entities) => entities.OfType<T>().ToList();
     }
 }
 
@@ -202,14 +173,10 @@ namespace FendaVia.Influx.Entities
 {
     using FendaVia.Em2s.TimeSeries;
 
-    public partial class InfluxEntity : EntityBase
+    public partial class InfluxEntity
     {
         /// <summary>The entity's parent (for an attached entity, the entity it is attached to).</summary>
         public EntityBase Parent => this.ParentEntity;
-
-        private protected override Guid EntityId => this.Id;
-
-        private protected override string EntityName => this.Name;
 
         /// <summary>The entity attached to this one under the tag, found through its mapping.</summary>
         public T GetAttachedEntity<T>(IEnumerable<EntityBase> entities, AttachedEntityTag tag) where T : class
@@ -225,6 +192,11 @@ namespace FendaVia.Influx.Entities
         protected virtual void OnInitializeSimulation(SimulationInitializationContext context)
         {
         }
+    }
+
+    /// <summary>A folder of the configuration.</summary>
+    public partial class Folder : InfluxEntity
+    {
     }
 
     /// <summary>What a simulation of the configuration is initialized with.</summary>
@@ -252,9 +224,11 @@ namespace FendaVia.Influx.Entities
     }
 
     /// <summary>Maps an entity attached to another (its owner) under a tag.</summary>
-    public abstract partial class AttachedEntityMapping : EntityBase
+    public abstract partial class AttachedEntityMapping : EntityBase, IEntityBase
     {
-        public Guid MappingId { get; } = Guid.NewGuid();
+        public new Guid Id { get; } = Guid.NewGuid();
+
+        public new string Name => $"{this.OwnerEntity?.Name}/{this.Tag}";
 
         public string Tag { get; init; }
 
@@ -263,10 +237,6 @@ namespace FendaVia.Influx.Entities
         public abstract EntityBase AttachedEntity { get; }
 
         public Guid AttachedEntityId => this.AttachedEntity?.Id ?? Guid.Empty;
-
-        private protected override Guid EntityId => this.MappingId;
-
-        private protected override string EntityName => $"{this.OwnerEntity?.Name}/{this.Tag}";
 
         public override string ToString() => $"{this.AttachedEntity?.GetType().Name} \"{this.AttachedEntity?.Name}\" on {this.OwnerEntity?.Name} [{this.Tag}]";
     }
@@ -313,7 +283,7 @@ namespace FendaVia.Influx.Entities
         /// <summary>The entities this save attached to others, in the order it created them.</summary>
         public List<InfluxEntity> CreatedEntities { get; } = new();
 
-        public IConfigurationRepository Repository => new ConfigurationRepository(this.Store);
+        public IConfigurationRepository Repository => new ConfigurationRepositoriesFactory(this.Store).CreateConfigurationRepositoryFromCurrentVersion();
 
         public IEnumerable<T> GetEntities<T>() => this.Store.GetEntities<T>().ToList();
 
