@@ -142,7 +142,7 @@ public static partial class Commands
                 foreach (var group in chart.Groups)
                 {
                     var axis = group.MainVerticalAxis;
-                    output.WriteLine($"{indent}    group {group.Name ?? "(unnamed)"}{(group.SmallHeight ? " (small)" : string.Empty)}{(axis.Minimum is { } min ? $" min {PlatformHost.Format(min)}" : string.Empty)}{(axis.Unit is { } unit ? $" unit {unit}" : string.Empty)}{(group.VerticalAxis.Count == 0 ? " (no axis)" : string.Empty)}");
+                    output.WriteLine($"{indent}    group {group.Name ?? "(unnamed)"}{(group.SmallHeight ? " (small)" : string.Empty)}{(group.IsStacked ? " (stacked)" : string.Empty)}{(axis.Minimum is { } min ? $" min {PlatformHost.Format(min)}" : string.Empty)}{(axis.Unit is { } unit ? $" unit {unit}" : string.Empty)}{(group.VerticalAxis.Count == 0 ? " (no axis)" : string.Empty)}");
                     WriteItems(host, group.Items, time, output, indent + "      ");
                 }
             }

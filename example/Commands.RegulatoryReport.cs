@@ -1,4 +1,6 @@
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 
 namespace Monitoring.Host;
@@ -62,6 +64,28 @@ public static partial class Commands
     private static IEnumerable<string> DependencyInitializationErrors(PlatformHost host)
         => DependencyErrors.TryGetValue(host, out var errors) ? errors.ToList() : Enumerable.Empty<string>();
 
+    /// <summary>Each series of the entity that has no name is named as the member holding it is displayed.</summary>
+    private static void NameSeries(InfluxEntity entity)
+    {
+        const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        foreach (var property in entity.GetType().GetProperties(Members).Where(p => p.PropertyType == typeof(ScalarTimeSeries) && p.CanWrite && p.GetIndexParameters().Length == 0))
+        {
+            if (property.GetValue(entity) is ScalarTimeSeries { Name: null } series)
+            {
+                var member = Hierarchy(entity.GetType()).Select(t => t.GetProperty(property.Name + "Reference", Members | BindingFlags.DeclaredOnly)).FirstOrDefault(p => p is not null) ?? property;
+                series.Name = member.GetCustomAttribute<LocalizableDisplayNameAttribute>()?.DisplayName ?? property.Name;
+            }
+        }
+    }
+
+    private static IEnumerable<Type> Hierarchy(Type type)
+    {
+        for (; type is not null; type = type.BaseType)
+        {
+            yield return type;
+        }
+    }
+
     private static void SaveAttachedProperties(PlatformHost host, InfluxEntitySaveChangesContext context)
     {
         foreach (var entity in host.Store.GetEntities<InfluxEntity>().ToList())
@@ -76,6 +100,7 @@ public static partial class Commands
         foreach (var attached in host.Store.GetEntities<AttachedEntityMapping>().Select(m => m.AttachedEntity).OfType<InfluxEntity>().ToList())
         {
             attached.RunSave(context);
+            NameSeries(attached);
         }
 
         SavedMappings.AddOrUpdate(host, host.Store.GetEntities<AttachedEntityMapping>().ToHashSet());

@@ -140,6 +140,39 @@ public class RegulatoryReportTests
     }
 
     [Fact]
+    public async Task ThePlantsDetailsShowItsVolumesByWeatherAndOneSectionPerPollutant()
+    {
+        // A collection sewage system without regulatory properties is passed over.
+        var host = Start(Configuration.Append("{\"type\":\"CollectionSewageSystem\",\"name\":\"Other network\"}").ToArray());
+
+        string details = await Run(host, "client", "Plant", "2024-01-02T12:00:00Z");
+
+        Assert.Contains("  section 10 Volumes" + Nl + "    chart horizon 7d" + Nl + "      group (unnamed) (stacked)" + Nl
+            + "        series Pollutant elements between sewer overflow and waste water treatment plant in overflow wet weather overflow volume [cumulative, stackedColumn, Blue]: 2400 at 2024-01-02T00:00:00Z", details);
+        Assert.Contains("        series Pollutant elements in overflow dry weather overflow volume [cumulative, stackedColumn, Orange]: 0 at 2024-01-02T00:00:00Z", details);
+        Assert.Contains("  section 11 COD" + Nl + "    chart horizon 7d" + Nl + "      group Mass" + Nl + "        rain of Network (oneHour): 0 over the day" + Nl
+            + "        series Serie of the daily mass in pollutant (Upstream overflows) [cumulative, stackedColumn, Red]: - at 2024-01-02T00:00:00Z" + Nl
+            + "        series Serie of the daily mass in pollutant (Inflows) [cumulative, stackedColumn, Blue]: 1200 at 2024-01-02T00:00:00Z", details);
+        Assert.Contains("        series Serie of the daily mass in pollutant (Bypasses) [cumulative, stackedColumn, Orange]: 72 at 2024-01-02T00:00:00Z" + Nl
+            + "      group Efficiency timeseries of the station in percentage" + Nl + "        series Efficiency timeseries of the station in percentage []: 0.85 at 2024-01-02T00:00:00Z", details);
+    }
+
+    [Fact]
+    public async Task AnOverflowsDetailsShowItsRegulatoryDataAndPollutantsOnlyWithARecord()
+    {
+        var host = Start(Configuration);
+        var bare = Start(Network(Properties("\"Enable\":false")), Configuration[2]);
+
+        string details = await Run(host, "client", "Weir A", "2024-01-02T12:00:00Z");
+
+        Assert.Contains("  section 1 Regulatory data" + Nl + "    chart horizon 7d" + Nl + "      group (unnamed)" + Nl + "        series Serie of the daily volume spilled [Area]: 1200 at 2024-01-02T00:00:00Z", details);
+        Assert.Contains("        series The source is a 0 or 1 time serie wich allow to know which elements is concerned with an overflow on wet weather day. [Area, Orange]: 1 at 2024-01-02T00:00:00Z", details);
+        Assert.Contains("  section 2 Regulatory Pollutant" + Nl + "    chart horizon 7d" + Nl + "      group Rainfall" + Nl + "        rain of Network (Daily): 0 over the day" + Nl
+            + "      group COD" + Nl + "        series Serie of the daily mass in pollutant [Area]: 240 at 2024-01-02T00:00:00Z", details);
+        Assert.DoesNotContain("section", await Run(bare, "client", "Weir A", "2024-01-02T12:00:00Z"));
+    }
+
+    [Fact]
     public void OverflowRecordsCarryTheStateIntoTheDayAndClipDurationsToIt()
     {
         // Spilling from 22:00 on the first day to 02:00 on the second, from 10:00 to 11:30 on the second and from

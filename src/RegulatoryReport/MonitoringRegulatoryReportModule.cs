@@ -20,11 +20,9 @@ public class MonitoringRegulatoryReportModule : InfluxModule
     public override void Starting(IExecutionApplicationModuleStartingContext context)
     {
         base.Starting(context);
-#if REGULATORY_CLIENT_COMPOSERS // Temporary (issue 6): the composers come in with the client stand-ins of issue 7.
         context.GetService<Client.IClientService>()
             .RegisterComposer<WasteWaterTreatmentPlant>(new WasteWaterTreatmentPlantEntityExtensions())
             .RegisterComposer<SewerOverflowBase>(new OverflowEntityExtensions());
-#endif
     }
 
     protected override void OnInitialize(RuntimeInitializationContext context)

@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Hierarchies;
@@ -56,7 +57,7 @@ internal class OverflowEntityExtensions : IClientEntityDetailsContent
 
         // SingleOrDefault throws if two collection systems list the same overflow, so an overflow
         // must belong to at most one of them.
-        var regulatoryCollectionSewageSystemProperties = regulatoryCollectionSewageSystemProperty?.SingleOrDefault(e => e.Overflows.Any(o => o.Overflow.Id == overflow.Id));
+        var regulatoryCollectionSewageSystemProperties = regulatoryCollectionSewageSystemProperty?.SingleOrDefault(e => e?.Overflows.Any(o => o.Overflow?.Id == overflow.Id) == true);
 
 
         var regulatoryPollutants = new List<RegulatoryPollutant>();
@@ -74,7 +75,7 @@ internal class OverflowEntityExtensions : IClientEntityDetailsContent
             //récupère la liste des réseau qui contienne la surverse
             //si le systeme d'assainissement a des polluants on les ajoute
             var sewageSystem = entities.OfType<SewageSystem>()
-              .SingleOrDefault(e => e.Overflows.Any(o => o.Overflow.Id == overflow.Id));
+              .SingleOrDefault(e => e.Overflows.Any(o => o.Overflow?.Id == overflow.Id));
             if (sewageSystem is not null && sewageSystem.Pollutants.Count > 0)
             {
                 regulatoryPollutants.AddRange(sewageSystem.Pollutants.Where(e => e.Id != Guid.Empty));

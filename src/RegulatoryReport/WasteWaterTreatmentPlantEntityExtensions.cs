@@ -49,7 +49,7 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
         var pollutantFromCollectionAssets = context.EntityStore.Entities
             .OfType<CollectionSewageSystem>()
             ?.Select(css => css.GetAttachedProperty<CollectionSewageSystemRegulatoryProperties>())
-            ?.SingleOrDefault(e => e.WasteWaterTreatmentPlant?.Id == wwtp.Id);
+            ?.SingleOrDefault(e => e?.WasteWaterTreatmentPlant?.Id == wwtp.Id);
 
         var pollutants = new List<RegulatoryPollutant>();
         if (pollutantFromCollectionAssets?.Pollutants.Any() == true)
@@ -60,7 +60,7 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
         {
             // As above, SingleOrDefault throws if several sewage systems reference this plant.
             var pollutantFromWwtp = context.EntityStore.Entities.OfType<SewageSystem>()
-                .SingleOrDefault(e => e.WasteWaterTreatmentPlant.Id == wwtp.Id);
+                .SingleOrDefault(e => e.WasteWaterTreatmentPlant?.Id == wwtp.Id);
 
             if (pollutantFromWwtp is not null && pollutantFromWwtp.Pollutants.Count > 0)
             {

@@ -14,6 +14,8 @@ namespace FendaVia.Influx.Client
         H1,
         Day,
         Year,
+        oneHour,
+        Daily,
     }
 
     public enum ChartSerieType
@@ -22,6 +24,7 @@ namespace FendaVia.Influx.Client
         Area,
         Column,
         StepLeft,
+        stackedColumn,
     }
 
     public enum ChartDataStyleType
@@ -31,6 +34,8 @@ namespace FendaVia.Influx.Client
         DataBlocks,
         NormalDeviationRange,
         Solid8,
+        Area,
+        cumulative,
     }
 
     public enum DashStyle
