@@ -91,7 +91,7 @@ public static partial class ConfigurationLoader
                     var value = Activator.CreateInstance(ResolveType(property.Name), nonPublic: true);
                     foreach (var member in property.Value.EnumerateObject())
                     {
-                        SetPath(value, member.Name, target => ConvertValue(member.Value, target, store));
+                        SetPath(value, member.Name, target => ConvertValue(member.Value, target, store, member.Name, owner));
                     }
 
                     owner.SetAttachedProperty(value);
@@ -241,30 +241,37 @@ public static partial class ConfigurationLoader
         SetMember(target, parts[^1], value(MemberType(FindMember(target.GetType(), parts[^1]))));
     }
 
-    private static object ConvertValue(JsonElement value, Type target, EntityStore store)
+    private static object ConvertValue(JsonElement value, Type target, EntityStore store, string name = null, object owner = null)
     {
+        // A series held by an object (an attached property, an object in a list): its samples.
+        if (value.ValueKind == JsonValueKind.Array && target == typeof(ScalarTimeSeries))
+        {
+            return CreateSeries(name, owner, value);
+        }
+
+        // An object held by another (in a list of an attached property, say): its members, which may name entities.
+        if (value.ValueKind == JsonValueKind.Object && target.IsClass && !target.IsAbstract && !typeof(System.Collections.IEnumerable).IsAssignableFrom(target))
+        {
+            var created = Activator.CreateInstance(target, nonPublic: true);
+            foreach (var member in value.EnumerateObject())
+            {
+                SetPath(created, member.Name, type => ConvertValue(member.Value, type, store, member.Name, owner));
+            }
+
+            return created;
+        }
+
         if (value.ValueKind == JsonValueKind.String && !target.IsAssignableFrom(typeof(string)) && (typeof(IEntityBase).IsAssignableFrom(target) || target.IsInterface))
         {
             return store.Find(value.GetString()) ?? throw new InvalidOperationException($"Unknown entity '{value.GetString()}'.");
         }
 
-        if (value.ValueKind == JsonValueKind.Object && ReferencesEntities(target))
-        {
-            var built = Activator.CreateInstance(target, nonPublic: true);
-            foreach (var member in value.EnumerateObject())
-            {
-                SetPath(built, member.Name, type => ConvertValue(member.Value, type, store));
-            }
-
-            return built;
-        }
-
-        if (value.ValueKind == JsonValueKind.Array && target.IsGenericType && target.GetGenericArguments() is [var item] && (typeof(IEntityBase).IsAssignableFrom(item) || item.IsInterface || ReferencesEntities(item)))
+        if (value.ValueKind == JsonValueKind.Array && target.IsGenericType && target.GetGenericArguments() is [var item] && (typeof(IEntityBase).IsAssignableFrom(item) || item.IsInterface || value.EnumerateArray().Any(e => e.ValueKind == JsonValueKind.Object)))
         {
             var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
             foreach (var element in value.EnumerateArray())
             {
-                list.Add(ConvertValue(element, item, store));
+                list.Add(ConvertValue(element, item, store, null, owner));
             }
 
             return list;
@@ -278,11 +285,6 @@ public static partial class ConfigurationLoader
         return value.Deserialize(target, new JsonSerializerOptions { Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() } });
     }
 
-    /// <summary>An object naming entities in its members: built member by member so that its references can name entities.</summary>
-    private static bool ReferencesEntities(Type type)
-        => type.IsClass && !type.IsAbstract && type != typeof(string) && !typeof(IEntityBase).IsAssignableFrom(type)
-            && type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Any(p => typeof(IEntityBase).IsAssignableFrom(p.PropertyType));
-
     private static MemberInfo FindMember(Type type, string name)
         => (MemberInfo)type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
             ?? type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
@@ -295,23 +297,25 @@ public static partial class ConfigurationLoader
     private static void SetMember(object target, string name, object value)
     {
         var member = FindMember(target.GetType(), name);
-        if (member is PropertyInfo { SetMethod: null } listProperty && listProperty.GetValue(target) is System.Collections.IList list && value is System.Collections.IEnumerable items)
-        {
-            // A list the object owns (and exposes without a setter) receives the items.
-            list.Clear();
-            foreach (var listItem in items)
-            {
-                list.Add(listItem);
-            }
-        }
-        else if (member is PropertyInfo property)
+        if (member is PropertyInfo property)
         {
             (property.SetMethod ?? property.DeclaringType.GetProperty(name)?.SetMethod)?.Invoke(target, new[] { value });
             if (property.SetMethod is null)
             {
-                var backing = property.DeclaringType.GetField($"<{name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
-                    ?? throw new InvalidOperationException($"{target.GetType().Name}.{name} cannot be set.");
-                backing.SetValue(target, value);
+                var backing = property.DeclaringType.GetField($"<{name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (backing is null && property.GetValue(target) is System.Collections.IList list && value is System.Collections.IEnumerable items)
+                {
+                    // A list the object only exposes (over a collection it keeps): it is filled.
+                    list.Clear();
+                    foreach (var item in items)
+                    {
+                        list.Add(item);
+                    }
+
+                    return;
+                }
+
+                (backing ?? throw new InvalidOperationException($"{target.GetType().Name}.{name} cannot be set.")).SetValue(target, value);
             }
         }
         else

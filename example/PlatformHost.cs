@@ -45,6 +45,10 @@ public sealed class PlatformHost
         this.Services.Register<ITimeService>(new TimeService());
         this.Services.Register<ILogger<AreaSpilloverModel>>(NullLogger<AreaSpilloverModel>.Instance);
         store.Services = this.Services;
+        this.Services.Register<FendaVia.Em2s.Metadata.IModelMetadata>(new FendaVia.Em2s.Metadata.ModelMetadata());
+        this.Services.Register<ITimeSeriesDataContainerManager>(new TimeSeriesDataContainerManager());
+        this.Services.Register<IDataSamplesCommentManager>(new DataSamplesCommentManager());
+        this.Services.Register<global::Influx.AspNetCore.IAsyncFileProcessor>(new global::Influx.AspNetCore.AsyncFileProcessor());
     }
 
     public EntityStore Store { get; }

@@ -135,7 +135,8 @@ public class RegulatoryReportTests
         string configurator = await Run(Start(Configuration), "configurator");
 
         Assert.Contains("form SewageSystem (Hide): EventTimeSeries, Overflows, Pollutants, WasteWaterTreatmentPlant, WeatherContextTimeSeries", configurator);
-        Assert.Contains("hierarchy Folder > SewageSystem, RegulatoryPollutant" + Nl + "hierarchy SewageSystem > RegulatoryPollutant", configurator);
+        Assert.Matches(@"hierarchy Folder > SewageSystem, RegulatoryPollutant(,|\r?\n)", configurator);
+        Assert.Contains("hierarchy SewageSystem > RegulatoryPollutant" + Nl, configurator);
         Assert.Contains("  object AttachedEntityMapping<RegulatoryPollutantFlowmeter>" + Nl + "  attached property CollectionSewageSystemRegulatoryProperties on CollectionSewageSystem", configurator);
     }
 

@@ -6,19 +6,13 @@ using FendaVia.Influx.TimeSeries;
 
 namespace FendaVia.Em2s.TimeSeries
 {
-    /// <summary>Base of the series: whether the series is disabled (a disabled computed series gives no samples).</summary>
-    public abstract partial class TimeSeriesBase
+    public partial interface TimeSeriesBase
     {
-        public bool IsDisabled
-        {
-            get => this.Disabled;
-            set => this.Disabled = value;
-        }
-
-        private protected abstract bool Disabled { get; set; }
+        /// <summary>Whether the series is disabled (a disabled computed series gives no samples).</summary>
+        bool IsDisabled { get; set; }
     }
 
-    public partial class ScalarTimeSeries : TimeSeriesBase
+    public partial class ScalarTimeSeries
     {
         public ScalarTimeSeries()
         {
@@ -46,12 +40,6 @@ namespace FendaVia.Em2s.TimeSeries
 
         /// <summary>The inputs registered for the series when its entity initialized its dependencies.</summary>
         public IReadOnlyList<ScalarTimeSeries> RegisteredInputs { get; internal set; } = Array.Empty<ScalarTimeSeries>();
-
-        private protected override bool Disabled
-        {
-            get => this.IsDisabled;
-            set => this.IsDisabled = value;
-        }
     }
 
     public partial class ScalarTimeSeriesReference

@@ -1,22 +1,32 @@
 // Stand-in for the platform (FendaVia.Em2s.TimeSeries, FendaVia.Influx.TimeSeries): the bases of periodic and instant
 // compute methods, which run the method's own Compute when a series computed by it is read, what they are given
-// (input samples, period and input window set-up, time service), and the signal duration and count methods.
+// (input samples, period and input window set-up, the time service and its conversions to and from local time), and
+// the signal duration and count methods.
 using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.TimeSeries;
 
 namespace FendaVia.Em2s.TimeSeries
 {
-    /// <summary>The time zone the platform computes local periods in.</summary>
+    /// <summary>The platform's local time zone: local periods are computed in it and times converted to and from it.</summary>
     public partial interface ITimeService
     {
         TimeZoneInfo TimeZone { get; }
+
+        DateTime ConvertTimeToLocal(DateTime time);
+
+        DateTime ConvertTimeToUtc(DateTime localTime);
     }
 
+    /// <summary>Local time in one time zone (UTC unless the host sets another).</summary>
     public partial class TimeService : ITimeService
     {
         public TimeService(TimeZoneInfo zone = null) => this.TimeZone = zone ?? TimeZoneInfo.Utc;
 
         public TimeZoneInfo TimeZone { get; }
+
+        public DateTime ConvertTimeToLocal(DateTime time) => TimeZoneInfo.ConvertTimeFromUtc(time.Kind == DateTimeKind.Local ? time.ToUniversalTime() : DateTime.SpecifyKind(time, DateTimeKind.Utc), this.TimeZone);
+
+        public DateTime ConvertTimeToUtc(DateTime localTime) => TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(localTime, DateTimeKind.Unspecified), this.TimeZone);
     }
 
     public partial interface IPeriodicComputeContext

@@ -1,22 +1,24 @@
 // Stand-in for the platform (FendaVia.Em2s, FendaVia.Em2s.Execution, FendaVia.Em2s.TimeSeries): the core members the
-// sewage discharge and treatment plant modules call: display-name attribute, checks, sequence and entity helpers,
-// sample status, and the interval queries, deletions and bound queries of scalar series.
+// sewage discharge and treatment plant modules call: the entities' id and name, synchronous runs of asynchronous code,
+// display-name formatting, checks, sequence and entity helpers, sample status, time intervals, and the interval
+// queries, deletions and bound queries of scalar series.
 using FendaVia.Influx.Entities;
 
 namespace FendaVia.Em2s
 {
     public abstract partial class EntityBase
     {
-        /// <summary>The entity's id, for an entity that has one.</summary>
-        public Guid Id => (this as IEntityBase)?.Id ?? Guid.Empty;
+        public Guid Id { get; set; } = Guid.NewGuid();
 
-        public string Name => (this as IEntityBase)?.Name;
+        public string Name { get; set; }
     }
 
     /// <summary>Runs asynchronous code from a synchronous entry point.</summary>
     public static partial class AsyncHelper
     {
         public static void RunSynchronously(Func<Task> task) => Task.Run(task).GetAwaiter().GetResult();
+
+        public static T RunSynchronously<T>(Func<Task<T>> function) => Task.Run(function).GetAwaiter().GetResult();
     }
 
     public static partial class ValidationHelper
@@ -69,14 +71,6 @@ namespace FendaVia.Em2s.Execution
 
         /// <summary>The entity of the type with the id, or null.</summary>
         T GetEntity<T>(Guid id) where T : class;
-    }
-}
-
-namespace FendaVia.Influx.Execution
-{
-    public partial class EntityStore
-    {
-        public T GetEntity<T>(Guid id) where T : class => this.entities.OfType<IEntityBase>().Where(e => e.Id == id).OfType<T>().FirstOrDefault();
     }
 }
 
@@ -140,7 +134,7 @@ namespace FendaVia.Em2s.TimeSeries
         }
     }
 
-    /// <summary>A time interval; either bound may be unknown.</summary>
+    /// <summary>A time interval, both bounds included; either bound may be unknown (that side is open).</summary>
     public partial class IntervalTime
     {
         public IntervalTime(DateTime? start, DateTime? end)
@@ -152,6 +146,8 @@ namespace FendaVia.Em2s.TimeSeries
         public DateTime? Start { get; }
 
         public DateTime? End { get; }
+
+        public bool Contains(DateTime time) => (this.Start is null || time >= this.Start) && (this.End is null || time <= this.End);
     }
 
     /// <summary>A query of the samples within [start, end].</summary>

@@ -10,6 +10,7 @@ namespace FendaVia.Em2s.TimeSeries
         Normal,
         Estimated,
         Reconstituted,
+        Good,
         Value = Normal,
     }
 

@@ -51,12 +51,6 @@ namespace FendaVia.Em2s.Configuration
     {
     }
 
-    /// <summary>The series is shown below its owner in the configurator's hierarchy.</summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
-    public sealed partial class ShowTimeSeriesInHierarchyAttribute : Attribute
-    {
-    }
-
     /// <summary>Look-ups in the entities of the configuration being saved.</summary>
     public static partial class ConfigurationRepositoryExtensions
     {
@@ -192,11 +186,6 @@ namespace FendaVia.Influx.Entities
         protected virtual void OnInitializeSimulation(SimulationInitializationContext context)
         {
         }
-    }
-
-    /// <summary>A folder of the configuration.</summary>
-    public partial class Folder : InfluxEntity
-    {
     }
 
     /// <summary>What a simulation of the configuration is initialized with.</summary>

@@ -25,11 +25,6 @@ namespace FendaVia.Influx.Indicators
 
 namespace FendaVia.Influx.Execution
 {
-    public partial interface IExecutionEntityStore
-    {
-        T GetService<T>();
-    }
-
     public partial class EntityStore
     {
         /// <summary>The platform's services (the host sets them).</summary>

@@ -21,6 +21,7 @@ namespace FendaVia.Em2s.Configuration
         InvalidProperty,
         Info,
         DataBaseError,
+        Content,
     }
 
     public partial class ObjectValidationError
