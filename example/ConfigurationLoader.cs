@@ -48,6 +48,18 @@ public static partial class ConfigurationLoader
                 child.ParentEntity = store.Find(parent.GetString()) ?? throw new InvalidOperationException($"Unknown parent '{parent.GetString()}' of '{child.Name}'.");
             }
 
+            if (item.TryGetProperty("attachedTo", out var attachedTo) && entity is InfluxEntity attachedEntity)
+            {
+                // An entity attached to another under a tag, as a save attaches it (its parent is that entity).
+                var attachedOwner = store.Find(attachedTo.GetString()) ?? throw new InvalidOperationException($"Unknown entity '{attachedTo.GetString()}' '{attachedEntity.Name}' is attached to.");
+                attachedEntity.ParentEntity ??= attachedOwner;
+                var mapping = Activator.CreateInstance(typeof(AttachedEntityMapping<>).MakeGenericType(entity.GetType()));
+                SetMember(mapping, nameof(AttachedEntityMapping.Tag), item.GetProperty("tag").GetString());
+                SetMember(mapping, nameof(AttachedEntityMapping.OwnerEntity), attachedOwner);
+                SetMember(mapping, "Entity", entity);
+                store.Add(mapping);
+            }
+
             if (item.TryGetProperty("properties", out var properties))
             {
                 foreach (var property in properties.EnumerateObject())

@@ -228,7 +228,7 @@ public class SandreTests
         Assert.Contains("SandreModule\n  entities of FendaVia.Influx.Monitoring\n  object SandreProperties\n  object SandreVariable\n  attached property SandreOverflowProperties on SewerOverflowBase\n  attached property SandreTreatmentPlantProperties on WasteWaterTreatmentPlant\n  attached property SandreFlowmeterProperties on FlowMeter\n  singleton SandreSettings\n", output.Replace("\r", string.Empty));
         Assert.Contains("form SandreVariable (Hide): Name, Parameter, Unit, TimeSeries, Support, AnalysedFraction, Lab, DetectionThreshold (advanced), QuantificationThreshold (advanced), SaturationThreshold (advanced)", output);
         Assert.Contains($"    {new ResourceManager("FendaVia.Influx.Monitoring.MonitoringResources", typeof(SandreParameter).Assembly).GetString("LabelSandreParameter", CultureInfo.InvariantCulture)} [SandreParameter]", output);
-        Assert.Contains("hierarchy Folder > Scenario", output);
+        Assert.Matches(@"hierarchy Folder > (.*, )?Scenario(,|\r?\n)", output);
         Assert.Contains("hierarchy Scenario > Structure, SubContractor, Lab, WasteDestination", output);
     }
 

@@ -6,6 +6,7 @@ using FendaVia.Influx.Monitoring.Extensions;
 using FendaVia.Influx.Monitoring.RegulatoryReport.Entities;
 
 namespace FendaVia.Influx.Monitoring.RegulatoryReport;
+using WasteWaterTreatmentPlant = FendaVia.Influx.Entities.WasteWaterTreatmentPlant;
 
 /// <summary>
 /// Extensions for IClientEntityComposer.
@@ -48,7 +49,7 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
         var pollutantFromCollectionAssets = context.EntityStore.Entities
             .OfType<CollectionSewageSystem>()
             ?.Select(css => css.GetAttachedProperty<CollectionSewageSystemRegulatoryProperties>())
-            ?.SingleOrDefault(e => e.WasteWaterTreatmentPlant?.Id == wwtp.Id);
+            ?.SingleOrDefault(e => e?.WasteWaterTreatmentPlant?.Id == wwtp.Id);
 
         var pollutants = new List<RegulatoryPollutant>();
         if (pollutantFromCollectionAssets?.Pollutants.Any() == true)
@@ -59,7 +60,7 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
         {
             // As above, SingleOrDefault throws if several sewage systems reference this plant.
             var pollutantFromWwtp = context.EntityStore.Entities.OfType<SewageSystem>()
-                .SingleOrDefault(e => e.WasteWaterTreatmentPlant.Id == wwtp.Id);
+                .SingleOrDefault(e => e.WasteWaterTreatmentPlant?.Id == wwtp.Id);
 
             if (pollutantFromWwtp is not null && pollutantFromWwtp.Pollutants.Count > 0)
             {
@@ -105,7 +106,7 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
         // series for this pollutant add nothing.
         foreach (var overflow in wwtp.UpStreamOverflows)
         {
-            AddDailyMassTimeseriesToChart(pollutant, chartPolluantMassGroup, overflow, FlowType.Upstream, entities);
+            AddDailyMassTimeseriesToChart(pollutant, chartPolluantMassGroup, overflow, FlowType.UpstreamOverflow, entities);
         }
 
         foreach (var inflow in wwtp.Inflows)
@@ -193,12 +194,12 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
             wetWatherGroup.CreateScalarTimeSeries(
                 regulatoryWwtp.UpstreamWetWeatherOverflowVolumeTimeSeries,
                 chartDataStyleType: ChartDataStyleType.cumulative,
-                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.Upstream.GetColor());
+                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.UpstreamOverflow.GetColor());
 
             dryWeatherGroup.CreateScalarTimeSeries(
                 regulatoryWwtp.UpstreamDryWeatherOverflowVolumeTimeSeries,
                 chartDataStyleType: ChartDataStyleType.cumulative,
-                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.Upstream.GetColor());
+                chartSerieType: ChartSerieType.stackedColumn).SetColor(FlowType.UpstreamOverflow.GetColor());
         }
 
         if (wwtp.ByPasses.Any())

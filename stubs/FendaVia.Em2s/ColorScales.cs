@@ -4,10 +4,6 @@ namespace FendaVia.Em2s.Configuration
     /// <summary>A colour scale: stops from 0 to 1, found by its colour identifier.</summary>
     public partial class ColorScale
     {
-        public Guid Id { get; set; } = Guid.NewGuid();
-
-        public string Name { get; set; }
-
         public string ColorIdentifier { get; set; }
 
         public List<ColorScaleValue> Values { get; } = new();

@@ -11,6 +11,7 @@ namespace FendaVia.Em2s.TimeSeries
         Estimated,
         Reconstituted,
         Good,
+        Value = Normal,
     }
 
     /// <summary>One value of a time series at a time.</summary>

@@ -17,6 +17,7 @@ namespace FendaVia.Influx.Client
         Weekly,
         Hourly = Hour,
         Daily = Day,
+        oneHour = Hour,
     }
 
     public enum ChartSerieType
@@ -25,6 +26,7 @@ namespace FendaVia.Influx.Client
         Area,
         Column,
         StepLeft,
+        stackedColumn,
     }
 
     public enum ChartDataStyleType
@@ -34,6 +36,8 @@ namespace FendaVia.Influx.Client
         DataBlocks,
         NormalDeviationRange,
         Solid8,
+        Area,
+        cumulative,
     }
 
     public enum DashStyle

@@ -137,16 +137,6 @@ namespace FendaVia.Influx.Entities
         }
     }
 
-    public partial interface IInfluxEntitySaveChangesContext
-    {
-        IConfigurationRepository Repository { get; }
-    }
-
-    public partial class InfluxEntitySaveChangesContext
-    {
-        public IConfigurationRepository Repository { get; set; }
-    }
-
     public partial class InfluxPeriodSpan
     {
         public static InfluxPeriodSpan FromHours(int hours) => new(hours, InfluxPeriodSpanUnit.Hour);
