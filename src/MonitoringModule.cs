@@ -47,7 +47,7 @@ public class MonitoringModule : InfluxModule
             .RegisterComposer<PumpingStationOld>(new PumpingStationExtensions())
             .RegisterComposer<PlantEntity>(new RainfallPlantEntityExtensions())
             .RegisterComposer<Weir>(new SewerOverflowBaseExtensions())
-            .RegisterComposer<WasteWaterTreatmentPlant>(new WasteWaterTreatmentPlantEntityExtensions());
+            .RegisterComposer<Entities.WasteWaterTreatmentPlant>(new WasteWaterTreatmentPlantEntityExtensions());
     }
 
     /// <inheritdoc />

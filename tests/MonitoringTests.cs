@@ -5,25 +5,10 @@ using static Monitoring.Tests.TestPlatform;
 
 namespace Monitoring.Tests;
 
-/// <summary>
-/// MonitoringModule's alarm factories, compute methods and pump event settings import. MonitoringModule itself is not
-/// in the build yet (it waits for the RegulatoryReport and Sandre parts it registers and reads), so these tests hand
-/// the stand-in event manager the factories its Starting registers.
-/// </summary>
+/// <summary>MonitoringModule's alarm factories, as its Starting registers them with the event manager.</summary>
 public class MonitoringTests
 {
     private static readonly string Weather = "[[\"2024-01-01T00:00:00Z\",0],[\"2024-01-01T06:00:00Z\",1],[\"2024-01-01T12:00:00Z\",0]]";
-
-    private static PlatformHost StartWithAlarms(params string[] entities)
-    {
-        var host = Start(entities);
-        host.Events.RegisterEntityEventFactory(new SewerOverflowEvents());
-        host.Events.RegisterEntityEventFactory(new PumpEvent());
-        host.Events.RegisterEntityEventFactory(new PumpingStationEvent());
-        host.Events.RegisterEntityEventFactory(new SensorEvent());
-        host.Events.RegisterEntityEventFactory(new FloodingEvent());
-        return host;
-    }
 
     private static async Task<string[]> Events(PlatformHost host, string from = "2024-01-01T00:00:00Z", string to = "2024-01-02T00:00:00Z")
         => (await Run(host, "events", from, to)).Replace("\r", string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries);
@@ -41,7 +26,7 @@ public class MonitoringTests
     [Fact]
     public async Task SewerOverflowEventsSplitDryAndWetWeatherOverflowsAndIntegrateTheirFlow()
     {
-        var host = StartWithAlarms(Weir.Append(Overflow()).ToArray());
+        var host = Start(Weir.Append(Overflow()).ToArray());
 
         var events = await Events(host);
 
@@ -54,8 +39,8 @@ public class MonitoringTests
     [Fact]
     public async Task NoAlarmWhenTheSettingDisablesItOrTheOverflowIsOutsideARainArea()
     {
-        var disabled = StartWithAlarms(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"Off\",\"properties\":{\"EnableEventComputation\":false}}")).ToArray());
-        var outside = StartWithAlarms(Weir[1].Replace(",\"parent\":\"Area\"", string.Empty), Overflow());
+        var disabled = Start(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"Off\",\"properties\":{\"EnableEventComputation\":false}}")).ToArray());
+        var outside = Start(Weir[1].Replace(",\"parent\":\"Area\"", string.Empty), Overflow());
 
         Assert.Equal(new[] { "0 event(s)" }, await Events(disabled));
         Assert.Equal(new[] { "0 event(s)" }, await Events(outside));
@@ -64,8 +49,8 @@ public class MonitoringTests
     [Fact]
     public async Task MinimalDetectionAndAutoCloseDurationsShapeTheEvents()
     {
-        var longOnly = StartWithAlarms(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"S\",\"properties\":{\"EnableEventComputation\":true,\"MinimalDetectionDuration\":\"02:30:00\"}}")).ToArray());
-        var merged = StartWithAlarms(
+        var longOnly = Start(Weir.Append(Overflow("{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"S\",\"properties\":{\"EnableEventComputation\":true,\"MinimalDetectionDuration\":\"02:30:00\"}}")).ToArray());
+        var merged = Start(
             Weir[0],
             "{\"type\":\"Weir\",\"name\":\"W2\",\"parent\":\"Area\",\"series\":{\"OverflowTimeSeries\":[[\"2024-01-01T01:00:00Z\",1],[\"2024-01-01T02:00:00Z\",0],[\"2024-01-01T03:00:00Z\",1],[\"2024-01-01T04:00:00Z\",0]]}}",
             "{\"type\":\"SewerOverflowEventsSettings\",\"name\":\"S\",\"properties\":{\"EnableEventComputation\":true,\"AutoCloseDuration\":\"01:30:00\"}}");
@@ -79,7 +64,7 @@ public class MonitoringTests
     [Fact]
     public async Task FloodingEventIsRaisedWhileTheSpilloverSpills()
     {
-        var host = StartWithAlarms(
+        var host = Start(
             "{\"type\":\"Spillover\",\"name\":\"Street\",\"series\":{\"SpilloverTimeSeries\":[[\"2024-01-01T05:00:00Z\",1],[\"2024-01-01T05:30:00Z\",1],[\"2024-01-01T07:00:00Z\",0]]}}",
             "{\"type\":\"FloodingEventSettings\",\"name\":\"Flooding\",\"properties\":{\"EnableEventComputation\":true}}");
 
@@ -90,7 +75,7 @@ public class MonitoringTests
     public async Task SensorThresholdsRateTheEventByTheFirstLevelCrossed()
     {
         const string thresholds = "[{\"Level\":\"Warning\",\"GenerateEvent\":true,\"Conditions\":[{\"$type\":\"Greater\",\"Threshold\":50}]},{\"Level\":\"Alert\",\"GenerateEvent\":true,\"Conditions\":[{\"$type\":\"Greater\",\"Threshold\":80}]}]";
-        var host = StartWithAlarms(
+        var host = Start(
             "{\"type\":\"Area\",\"name\":\"Zone\",\"attachedProperties\":{\"SensorEventGlobalSettings\":{\"EnableEventComputation\":true}}}",
             $"{{\"type\":\"FlowMeter\",\"name\":\"FM\",\"parent\":\"Zone\",\"properties\":{{\"FlowThresholds\":{thresholds}}},\"series\":{{\"FlowTimeSeries\":[[\"2024-01-01T01:00:00Z\",40],[\"2024-01-01T02:00:00Z\",90],[\"2024-01-01T03:00:00Z\",60],[\"2024-01-01T04:00:00Z\",10]]}}}}",
             $"{{\"type\":\"FlowMeter\",\"name\":\"Elsewhere\",\"properties\":{{\"FlowThresholds\":{thresholds}}},\"series\":{{\"FlowTimeSeries\":[[\"2024-01-01T01:00:00Z\",90]]}}}}");
@@ -103,7 +88,7 @@ public class MonitoringTests
     [Fact]
     public async Task PumpingStationIsUnavailableWhileTooFewPumpsAreAvailable()
     {
-        var host = StartWithAlarms(
+        var host = Start(
             $"{{\"type\":\"RainArea\",\"name\":\"Area\"}}",
             "{\"type\":\"PumpingStationEventGlobalSettings\",\"name\":\"Stations\",\"properties\":{\"EnableEventComputation\":true}}",
             "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"attachedProperties\":{\"PumpingStationEventSettings\":{\"MinimumAvailablePumps.Threshold\":1}}}",
@@ -132,12 +117,7 @@ public class MonitoringPumpTests
         "{\"type\":\"PumpEventDynamicConditionImport\",\"name\":\"Import\"}",
     };
 
-    private static PlatformHost StartStation(params string[] more)
-    {
-        var host = Start(Station.Concat(more).ToArray());
-        host.Events.RegisterEntityEventFactory(new PumpEvent());
-        return host;
-    }
+    private static PlatformHost StartStation(params string[] more) => Start(Station.Concat(more).ToArray());
 
     [Fact]
     public async Task PumpStartAlarmComparesTheDailyTotalOfStartsWithTheExpectedRange()
@@ -188,9 +168,6 @@ public class MonitoringPumpTests
     public async Task RunableEquipmentSaveCreatesStartCountsAndFunctioningTimesComputedFromTheRun()
     {
         var host = StartStation();
-        // The OnSave composer MonitoringModule registers for runable equipment (its class is internal).
-        var onSave = typeof(PumpEvent).Assembly.GetType("FendaVia.Influx.Monitoring.General.RunableEquipementExtensions").GetMethod("OnSave");
-        host.Composer.RegisterEntityComposer(new[] { new FendaVia.Influx.Configuration.EntityComposerConfiguration(typeof(FendaVia.Influx.Entities.RunableEquipment), (e, c) => onSave.Invoke(null, new[] { e, c })) });
 
         string starts = await Run(host, "series", "P1", "NumberOfStart24h", "2024-01-01T00:00:00Z", "2024-01-02T00:00:00Z");
         string time = await Run(host, "series", "P1", "FunctioningTime1h", "2024-01-01T00:00:00Z", "2024-01-01T03:00:00Z");
@@ -245,7 +222,7 @@ public class ComputeMethodTests
     }
 }
 
-/// <summary>The General client composers (their classes are internal: created as MonitoringModule.Starting does).</summary>
+/// <summary>The General client composers MonitoringModule registers.</summary>
 public class GeneralComposerTests
 {
     [Fact]
@@ -255,8 +232,6 @@ public class GeneralComposerTests
             "{\"type\":\"RainArea\",\"name\":\"Area\",\"series\":{\"RawRainTimeSeries\":[[\"2024-01-01T03:00:00Z\",2]]}}",
             "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"series\":{\"ReferenceFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]],\"MeasuredOutcomingFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]]}}",
             "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"series\":{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1]]},\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,\"ExpectedDailyFunctioningTimeInHours.Minimum\":1,\"ExpectedDailyFunctioningTimeInHours.Maximum\":2}}}");
-        var composer = Activator.CreateInstance(typeof(PumpEvent).Assembly.GetType("FendaVia.Influx.Monitoring.General.PumpingStationExtensions"), nonPublic: true);
-        host.Client.RegisterComposer<FendaVia.Influx.Entities.PumpingStation>(composer);
 
         string client = (await Run(host, "client", "PS", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
 

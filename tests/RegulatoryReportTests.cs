@@ -170,7 +170,8 @@ public class RegulatoryReportTests
         Assert.Contains("        series The source is a 0 or 1 time serie wich allow to know which elements is concerned with an overflow on wet weather day. [Area, Orange]: 1 at 2024-01-02T00:00:00Z", details);
         Assert.Contains("  section 2 Regulatory Pollutant" + Nl + "    chart horizon 7d" + Nl + "      group Rainfall" + Nl + "        rain of Network (Day): 0 over the day" + Nl
             + "      group COD" + Nl + "        series Serie of the daily mass in pollutant [Area]: 240 at 2024-01-02T00:00:00Z", details);
-        Assert.DoesNotContain("section", await Run(bare, "client", "Weir A", "2024-01-02T12:00:00Z"));
+        // No regulatory section (MonitoringModule's rainfall section of the plant remains).
+        Assert.DoesNotContain(" Regulatory", await Run(bare, "client", "Weir A", "2024-01-02T12:00:00Z"));
     }
 
     [Fact]
