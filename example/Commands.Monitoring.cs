@@ -53,6 +53,30 @@ public static partial class Commands
         }
     }
 
+    /// <summary>Validation of the objects the entities' attached properties hold and that validate themselves (a setting's condition).</summary>
+    [HostStep("validate")]
+    private static IEnumerable<string> ValidateHeldObjects(PlatformHost host)
+    {
+        foreach (var entity in host.Store.Entities.OfType<InfluxEntity>())
+        {
+            foreach (var property in entity.AttachedProperties.Values)
+            {
+                foreach (var member in property.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0))
+                {
+                    if (member.GetValue(property) is IContextualValidatableObject held && held != property)
+                    {
+                        var context = new ValidationContext(host.Store);
+                        held.Validate(context);
+                        foreach (var error in context.Errors)
+                        {
+                            yield return $"{entity.Name} {property.GetType().Name}.{member.Name}: {error}";
+                        }
+                    }
+                }
+            }
+        }
+    }
+
     [Command("events", "events FROM TO [details]                 evaluates the registered alarms over the samples and prints the events raised", 2)]
     private static Task EventsCommand(PlatformHost host, string[] args, TextWriter output)
     {

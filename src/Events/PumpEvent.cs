@@ -165,8 +165,8 @@ namespace FendaVia.Influx.Monitoring.Events
 			{
 				var estimatedFlow = pump.GetAttachedScalarTimeSeries("Estimated Flow");
 				// A zero or negative capacity would make the scaled flow thresholds meaningless,
-				// so no flow alarm is registered for it.
-				if (pump.MaxFlowCapacity > 0)
+				// so no flow alarm is registered for it, nor for a pump without the series.
+				if (estimatedFlow != null && pump.MaxFlowCapacity > 0)
 				{
 					dependencies.RegisterEventMethod(
 						pump,
@@ -265,7 +265,6 @@ namespace FendaVia.Influx.Monitoring.Events
 				// This is a translucent green band between the bounds already resolved for the
 				// event's start time.
 				group.AddRangeAnnotation(min, max, "", "#00800040");
-				setting.AddRangeAnnotationToChartGroup(group, minValue => 3600 * minValue, maxValue => 3600 * maxValue, string.Empty);
 			}
 			if (pumpEventSettings.ExpectedDailyStart is PumpEventDynamicConditionBetween potentialSetting)
 			{
