@@ -247,7 +247,7 @@ namespace FendaVia.Influx.Entities
         public double Threshold { get; set; }
     }
 
-    public partial class RetentionTank : StorageTank
+    public partial class RetentionTank : PlantEntity
     {
         public ScalarTimeSeries PumpedVolume1h => this.GetAttachedScalarTimeSeries(nameof(this.PumpedVolume1h));
     }

@@ -132,9 +132,14 @@ namespace FendaVia.Influx.Entities
         public IList<SensorThreshold> VolumeThresholds { get; set; } = new List<SensorThreshold>();
     }
 
+    /// <summary>A retention tank: a tank of its own kind (not a storage tank), with its volume and volume thresholds.</summary>
     public partial class RetentionTank
     {
         public ScalarTimeSeries FlowTimeSeries { get; set; }
+
+        public ScalarTimeSeries VolumeTimeSeries { get; set; }
+
+        public IList<SensorThreshold> VolumeThresholds { get; set; } = new List<SensorThreshold>();
     }
 
     public partial class SewerOverflowBase
