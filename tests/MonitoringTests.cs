@@ -1,4 +1,5 @@
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Entities;
 using FendaVia.Influx.Monitoring.Events;
 using Monitoring.Host;
 using static Monitoring.Tests.TestPlatform;
@@ -98,6 +99,24 @@ public class MonitoringTests
         // Only P2 is available from 10:00 to 12:00: one pump, not more than the threshold of 1.
         Assert.Equal(new[] { "2024-01-01T10:00:00Z 2024-01-01T12:00:00Z PS Pumping station or some devices are unavailable. It is not able to compute every event requiring data from these assets. Critical 1", "1 event(s)" }, await Events(host));
     }
+
+    [Fact]
+    public async Task TankVolumeThresholdRaisesOneAlarmAndASettingOnTheTankOverridesTheArea()
+    {
+        const string volume = "\"series\":{\"VolumeTimeSeries\":[[\"2024-01-01T05:00:00Z\",600],[\"2024-01-01T05:30:00Z\",700],[\"2024-01-01T08:00:00Z\",100]]}";
+        var host = Start(
+            "{\"type\":\"Area\",\"name\":\"Zone\",\"attachedProperties\":{\"SensorEventGlobalSettings\":{\"EnableEventComputation\":true}}}",
+            $"{{\"type\":\"RetentionTank\",\"name\":\"Basin\",\"parent\":\"Zone\",{volume}}}",
+            $"{{\"type\":\"StorageTank\",\"name\":\"Off\",\"parent\":\"Zone\",\"attachedProperties\":{{\"SensorEventGlobalSettings\":{{\"EnableEventComputation\":false}}}},{volume}}}");
+        foreach (var name in new[] { "Basin", "Off" })
+        {
+            dynamic tank = host.Store.Find(name);
+            tank.VolumeThresholds.Add(new VolumeThreshold { Level = ThresholdLevel.Alert, GenerateEvent = true, Conditions = { new ConfigurationConditionGreater { Threshold = 500 } } });
+        }
+
+        // Above 500 from 05:00 until 08:00, at most 700; the storage tank's own setting disables its alarms.
+        Assert.Equal(new[] { "2024-01-01T05:00:00Z 2024-01-01T08:00:00Z Basin Volume threshold Critical 700", "1 event(s)" }, await Events(host));
+    }
 }
 
 /// <summary>Pump alarms, the pump event settings import, and the series the OnSave composers and compute methods give.</summary>
@@ -138,6 +157,55 @@ public class MonitoringPumpTests
         area.GetAttachedScalarTimeSeries("WetWeather").Write(new[] { new DataSample<double>(Day.AddDays(1).AddHours(3), 1) });
 
         Assert.Equal("0 event(s)\n", (await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-03T00:00:00Z")).Replace("\r", string.Empty));
+    }
+
+    /// <summary>
+    /// Day 1 (dry): two runs of an hour; day 2 (dry): one run of six hours; day 3 (wet): one run of eight hours. Expected:
+    /// 2 to 6 starts and 2 to 4 hours a day, a flow of 80 % to 130 % of the capacity of 100.
+    /// </summary>
+    private static PlatformHost StartRuns(bool estimatedFlow = true) => Start(
+        "{\"type\":\"RainArea\",\"name\":\"Area\",\"attached\":{\"WetWeather\":[[\"2024-01-01T00:00:00Z\",0],[\"2024-01-03T00:00:00Z\",1],[\"2024-01-04T00:00:00Z\",0]]}}",
+        "{\"type\":\"PumpEventGlobalSettings\",\"name\":\"Pumps\",\"properties\":{\"EnableEventComputation\":true}}",
+        "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\"}",
+        "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"properties\":{\"MaxFlowCapacity\":100},\"series\":{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1],[\"2024-01-01T01:00:00Z\",0],[\"2024-01-01T06:00:00Z\",1],"
+            + "[\"2024-01-01T07:00:00Z\",0],[\"2024-01-02T00:00:00Z\",1],[\"2024-01-02T06:00:00Z\",0],[\"2024-01-03T00:00:00Z\",1],[\"2024-01-03T08:00:00Z\",0]]},"
+            + (estimatedFlow ? "\"attached\":{\"Estimated Flow\":[[\"2024-01-01T00:00:00Z\",100],[\"2024-01-01T06:00:00Z\",50],[\"2024-01-01T07:00:00Z\",90]]}," : string.Empty)
+            + "\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,"
+            + "\"ExpectedDailyFunctioningTimeInHours.Minimum\":2,\"ExpectedDailyFunctioningTimeInHours.Maximum\":4}}}",
+        "{\"type\":\"PumpingFlowEstimationModel\",\"name\":\"Estimation\",\"properties\":{\"Pumps\":[\"P1\"]}}");
+
+    [Fact]
+    public async Task PumpAlarmsFlagTheSavedDailyStartsAndHoursOfDryDaysAndTheFlowOutOfItsRange()
+    {
+        var host = StartRuns();
+        await Run(host, "save");
+
+        string events = await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-04T00:00:00Z");
+
+        // 50 is half the capacity; day 2 has one start and six hours; day 3 is wet.
+        Assert.Equal("2024-01-01T06:00:00Z 2024-01-01T07:00:00Z P1 Flow Warning 1\n2024-01-02T00:00:00Z 2024-01-03T00:00:00Z P1 Start in Dry Weather Critical 1\n"
+            + "2024-01-02T00:00:00Z 2024-01-03T00:00:00Z P1 Functioning Time in Dry Weather Critical 1\n3 event(s)\n", events.Replace("\r", string.Empty));
+    }
+
+    [Fact]
+    public async Task NoFlowAlarmForAPumpWithoutAnEstimatedFlow()
+    {
+        var host = StartRuns(estimatedFlow: false);
+        await Run(host, "save");
+
+        Assert.DoesNotContain("Flow Warning", await Run(host, "events", "2024-01-01T00:00:00Z", "2024-01-04T00:00:00Z"));
+    }
+
+    [Fact]
+    public async Task PumpAlarmDetailsDrawTheExpectedStartsAsCountsAndTheExpectedHoursInSeconds()
+    {
+        var host = StartRuns();
+        await Run(host, "save");
+
+        string details = (await Run(host, "events", "2024-01-02T00:00:00Z", "2024-01-03T00:00:00Z", "details")).Replace("\r", string.Empty);
+
+        Assert.Contains("indicator PumpingNumberStarts of P1: 1\n        range 2..6 #00800040\n2024", details);
+        Assert.Contains("range 7200..14400 with lines P1", details);
     }
 
     [Fact]
@@ -240,5 +308,126 @@ public class GeneralComposerTests
         // Expected hours are drawn in seconds.
         Assert.Contains("range 3600..7200 with lines P1", client);
         Assert.Contains("series Measured. D.O.F.V [Area]: 240 at 2024-01-01T00:00:00Z", client);
+    }
+
+    private static readonly string[] Plants =
+    {
+        "{\"type\":\"RainArea\",\"name\":\"Area\",\"series\":{\"RawRainTimeSeries\":[[\"2024-01-01T03:00:00Z\",2],[\"2024-01-01T05:00:00Z\",1]]}}",
+        "{\"type\":\"WasteWaterTreatmentPlant\",\"name\":\"Plant\",\"parent\":\"Area\"}",
+        "{\"type\":\"Weir\",\"name\":\"W1\",\"parent\":\"Area\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T02:00:00Z\",30]],\"Flow.HourlyVolumeTimeSeries\":[[\"2024-01-01T02:00:00Z\",30],[\"2024-01-01T03:00:00Z\",60]],"
+            + "\"Flow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",90]],\"ModelFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",80]]}}",
+        "{\"type\":\"FlowMeter\",\"name\":\"FM\",\"parent\":\"Area\",\"series\":{\"Flow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",1000],[\"2024-01-02T00:00:00Z\",1200]]}}",
+        "{\"type\":\"Spillover\",\"name\":\"Outside\"}",
+    };
+
+    [Fact]
+    public async Task PlantComposerShowsTheRainOfItsAreaAndItsRainAccumulationAndNothingOutsideARainArea()
+    {
+        var host = Start(Plants);
+
+        string plant = (await Run(host, "client", "Plant", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
+
+        Assert.Contains("composer FendaVia.Influx.Monitoring.General.RainfallPlantEntityExtensions for PlantEntity\n  section 1 Rainfall\n    chart\n      group Hourly Data (small)\n"
+            + "        rain of Area (Hour): 3 over the day\n      group Daily Data\n        indicator RainAccumulation of Plant [Column]: 3\n", plant);
+        Assert.Contains("composer FendaVia.Influx.Monitoring.RegulatoryReport.WasteWaterTreatmentPlantEntityExtensions for WasteWaterTreatmentPlant", plant);
+        Assert.DoesNotContain("section", await Run(host, "client", "Outside", "2024-01-01T12:00:00Z"));
+    }
+
+    [Fact]
+    public async Task WeirComposerShowsMeasuredVolumesAsRawAndModelVolumesAsReconstitutedUnderTheRain()
+    {
+        var host = Start(Plants);
+
+        string weir = (await Run(host, "client", "W1", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
+
+        Assert.Contains("  section 1 Volumes\n    chart\n      group Hourly Data (small) (no axis)\n        rain of Area (Hour): 3 over the day\n      group (unnamed)\n"
+            + "        series Flow.HourlyVolumeTimeSeries [Raw]: 60 at 2024-01-01T03:00:00Z\n      group Daily Data (small) (no axis)\n        rain of Area (Day): 3 over the day\n"
+            + "      group (unnamed)\n        series Flow.DailyVolumeTimeSeries [Raw]: 90 at 2024-01-01T00:00:00Z\n        series ModelFlow.DailyVolumeTimeSeries [Reconstituted]: 80 at 2024-01-01T00:00:00Z\n", weir);
+    }
+
+    [Fact]
+    public async Task PublicationGivesTheDailyVolumesOfWeirsAndFlowMeters()
+    {
+        var host = Start(Plants);
+
+        string published = (await Run(host, "publication", "2024-01-01T00:00:00Z", "2024-01-03T00:00:00Z")).Replace("\r", string.Empty);
+
+        Assert.Contains("Weirs\n  W1.volumeSpill24h\n  2024-01-01T00:00:00Z 90\n", published);
+        Assert.Contains("Flowmeters\n  FM.volume24h\n  2024-01-01T00:00:00Z 1000\n  2024-01-02T00:00:00Z 1200\n", published);
+    }
+}
+
+/// <summary>MonitoringModule's configurator registrations, the series its OnSave composers create and validation.</summary>
+public class MonitoringModuleTests
+{
+    private static async Task<string> Series(PlatformHost host, string entity, string name, string to = "2024-01-01T04:00:00Z")
+        => string.Join(" ", (await Run(host, "series", entity, name, "2024-01-01T00:00:00Z", to)).Replace("\r", string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(l => l.Trim().Split(' ')[1]));
+
+    [Fact]
+    public async Task ConfiguratorHasTheAlarmObjectsSettingsFormsAndTheImportNode()
+    {
+        string configurator = (await Run(Start(), "configurator")).Replace("\r", string.Empty);
+
+        Assert.Contains("  object VolumeThreshold\n", configurator);
+        Assert.Contains("  attached property PumpEventSettings on Pump\n  attached property PumpingStationEventSettings on PumpingStationOld\n  attached property PumpingStationEventSettings on PumpingStation\n", configurator);
+        Assert.Contains("  global setting FloodingEventSettings (Flooding event settings)\n", configurator);
+        Assert.Contains("attached setting SensorEventGlobalSettings on IArea (Sensor event global settings)\nattached setting SensorEventGlobalSettings on Sensor (Sensor event global settings)\n", configurator);
+        Assert.Contains("form EventGlobalSettingsBase (Required): Name (read-only), EnableEventComputation, MinimalDetectionDuration, AutoCloseDuration\n", configurator);
+        Assert.Contains("  Connectors\n    Dynamic condition import [PumpEventDynamicConditionImport]\n", configurator);
+    }
+
+    [Fact]
+    public async Task OverflowSaveCreatesHourlyAndDailyDurationsAndCountsOfTheOverflowAndItsSandreEventSeries()
+    {
+        var host = Start(
+            "{\"type\":\"Weir\",\"name\":\"W1\",\"series\":{\"OverflowTimeSeries\":[[\"2024-01-01T00:30:00Z\",1],[\"2024-01-01T01:15:00Z\",0],[\"2024-01-01T03:00:00Z\",1],[\"2024-01-01T03:30:00Z\",0]]},"
+                + "\"attachedProperties\":{\"SandreOverflowProperties\":{\"Code\":\"X\"}}}");
+
+        // Spilling from 00:30 to 01:15 and from 03:00 to 03:30.
+        Assert.Equal("1800 900 0 1800", await Series(host, "W1", "Duration1h"));
+        Assert.Equal("1 0 0 1", await Series(host, "W1", "Count1h"));
+        Assert.Equal("4500", await Series(host, "W1", "Duration24hTag", "2024-01-02T00:00:00Z"));
+        Assert.Equal("2", await Series(host, "W1", "Count24h", "2024-01-02T00:00:00Z"));
+        Assert.IsType<ManualScalarDataSource>(host.Store.Find("W1").GetAttachedProperty<FendaVia.Influx.Monitoring.Sandre.SandreOverflowProperties>().EventTimeSeries.Source);
+    }
+
+    [Fact]
+    public async Task PumpAndRetentionTankSavesCreateTheirPumpedVolumesFromTheChangeOfTheirFlow()
+    {
+        var host = Start(
+            "{\"type\":\"Pump\",\"name\":\"P1\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",100],[\"2024-01-01T01:00:00Z\",160],[\"2024-01-01T02:00:00Z\",200]]}}",
+            "{\"type\":\"RetentionTank\",\"name\":\"T1\",\"series\":{\"FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",10],[\"2024-01-01T01:00:00Z\",15],[\"2024-01-01T12:00:00Z\",30],[\"2024-01-02T00:00:00Z\",70]]}}");
+
+        Assert.Equal("60 40 0 0", await Series(host, "P1", "PumpedVolume1h"));
+        Assert.Equal("5 0 0 0", await Series(host, "T1", "PumpedVolume1h"));
+        Assert.Equal("60", await Series(host, "T1", "PumpedVolume24h", "2024-01-02T00:00:00Z"));
+    }
+
+    [Fact]
+    public async Task CatchmentSaveCreatesTheDrainFlowAndItsHourlyVolumeAndACollectionsDrainFlowIsDisabled()
+    {
+        var host = Start(
+            "{\"type\":\"Catchment\",\"name\":\"C1\",\"attached\":{\"DrainFlow\":[[\"2024-01-01T00:00:00Z\",5],[\"2024-01-01T01:00:00Z\",8]]}}",
+            "{\"type\":\"CatchmentCollection\",\"name\":\"CC\"}");
+
+        string saved = await Run(host, "save");
+
+        Assert.Contains("C1: DrainVolume1h \"Drain Volume (1h)\" Volume computed by PeriodicAggregation", saved);
+        Assert.Contains("CC: DrainFlow \"Drain Flow\" MassFlowRate (disabled)", saved);
+        Assert.Contains("CC: DrainVolume1h \"Drain Volume (1h)\" Volume computed by PeriodicAggregation", saved);
+        Assert.Equal("3 0", await Series(host, "C1", "DrainVolume1h", "2024-01-01T02:00:00Z"));
+    }
+
+    [Fact]
+    public async Task ValidationRefusesAnExpectedRangeWhoseMaximumIsBelowItsMinimumAndAcceptsEqualBounds()
+    {
+        var host = Start(
+            "{\"type\":\"Pump\",\"name\":\"P1\",\"attachedProperties\":{\"PumpEventSettings\":{\"ExpectedDailyStart.Minimum\":6,\"ExpectedDailyStart.Maximum\":2,"
+                + "\"ExpectedDailyFunctioningTimeInHours.Minimum\":3,\"ExpectedDailyFunctioningTimeInHours.Maximum\":3}}}");
+
+        string errors = await Run(host, "validate");
+
+        Assert.Contains("P1 PumpEventSettings.ExpectedDailyStart: Error: The minimum should be lower than the maximum", errors);
+        Assert.DoesNotContain("ExpectedDailyFunctioningTimeInHours", errors);
     }
 }
