@@ -115,15 +115,19 @@ public static partial class Commands
         }
     }
 
-    [Command("save", "save [ENTITY]                            saves entities: OnSave composers and the entities' own save")]
-    private static Task SaveCommand(PlatformHost host, string[] args, TextWriter output)
+    [Command("save", "save [ENTITY] [then COMMAND ARGS]        saves entities: OnSave composers and the entities' own save, then runs the command on the saved configuration")]
+    private static async Task SaveCommand(PlatformHost host, string[] args, TextWriter output)
     {
-        foreach (var line in Save(host, args.ElementAtOrDefault(0)))
+        int then = Array.IndexOf(args, "then");
+        foreach (var line in Save(host, then == 0 ? null : args.ElementAtOrDefault(0)))
         {
             output.WriteLine(line);
         }
 
-        return Task.CompletedTask;
+        if (then >= 0)
+        {
+            await RunAsync(host, args[then + 1], args[(then + 2)..], output);
+        }
     }
 
     /// <summary>Saves the entities (all, or the one named) and reports the attached series each save created (on the entity or another).</summary>
