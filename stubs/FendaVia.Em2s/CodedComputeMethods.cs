@@ -229,22 +229,8 @@ namespace FendaVia.Em2s.TimeSeries
     }
 
     /// <summary>The set-up a coded periodic method records: its period and input windows.</summary>
-    internal sealed class CodedPeriodicConfiguration : IPeriodicComputeMethodConfiguration
+    internal sealed class CodedPeriodicConfiguration : PeriodicConfiguration
     {
-        public FendaVia.Em2s.IServiceProvider ServiceProvider { get; } = new CodedComputeServices();
-
-        public PeriodSetup Period { get; private set; }
-
-        public List<InputWindowSetup> Windows { get; } = new();
-
-        public PeriodSetup SetupPeriod(TimeSpan period) => this.Period = new PeriodSetup { Period = period };
-
-        public InputWindowSetup SetupInputWindow(ScalarTimeSeries series)
-        {
-            var window = new InputWindowSetup { Series = series };
-            this.Windows.Add(window);
-            return window;
-        }
 
         /// <summary>The starts (UTC) of the periods overlapping [start, end), aligned on the period in local time.</summary>
         public IEnumerable<DateTime> PeriodStarts(DateTime start, DateTime end)
@@ -278,12 +264,6 @@ namespace FendaVia.Em2s.TimeSeries
         }
     }
 
-    /// <summary>The services a coded method's set-up reaches: the platform's time service, on UTC.</summary>
-    internal sealed class CodedComputeServices : FendaVia.Em2s.IServiceProvider
-    {
-        public T GetService<T>() => typeof(T) == typeof(ITimeService) ? (T)(object)new TimeService(TimeZoneInfo.Utc) : default;
-    }
-
     /// <summary>
     /// A periodic method given as a delegate. When its series is read, each period overlapping the span read gets the
     /// delegate at the period's start, with each input's samples in its window (from the period start over the span
@@ -303,7 +283,7 @@ namespace FendaVia.Em2s.TimeSeries
                 return Enumerable.Empty<DataSample<double>>();
             }
 
-            var configuration = new CodedPeriodicConfiguration();
+            var configuration = new CodedPeriodicConfiguration { ServiceProvider = new DefaultComputeServices() };
             this.Configure(configuration);
             var span = configuration.Period?.Calendar is null ? configuration.Period?.Period ?? TimeSpan.Zero : TimeSpan.FromDays(366);
             return configuration.PeriodStarts(start, end)

@@ -143,7 +143,7 @@ namespace FendaVia.Em2s.TimeSeries
         }
     }
 
-    internal sealed class PeriodicConfiguration : IPeriodicComputeMethodConfiguration
+    internal class PeriodicConfiguration : IPeriodicComputeMethodConfiguration
     {
         public FendaVia.Em2s.IServiceProvider ServiceProvider { get; init; }
 
