@@ -92,15 +92,42 @@ public class StandardIndicatorsTests
     {
         var host = Start(Configuration);
 
-        // Pump series are running totals: the spread over the day is what accumulated.
-        Assert.Equal(new[] { 11.5 }, await Values(host, "P1", "PumpingFunctioningTime"));
-        Assert.Equal(new[] { 3d }, await Values(host, "P1", "PumpingNumberStarts"));
+        // Pump series are hourly values: the day sums them.
+        Assert.Equal(new[] { 138d }, await Values(host, "P1", "PumpingFunctioningTime"));
+        Assert.Equal(new[] { 36d }, await Values(host, "P1", "PumpingNumberStarts"));
         Assert.Equal(new[] { 0d }, await Values(host, "P2", "PumpingNumberStarts"));
         Assert.Equal(new[] { 288d }, await Values(host, "PS", "PumpedVolume"));
         Assert.Equal(288, (await Named(host, "PS", "InstantPumpedVolume"))["PumpedVolume"]);
         // Faults are aligned on the union of the pumps' sample times and summed.
         Assert.Equal(new[] { 0d, 1, 0, 1 }, await Values(host, "PS", "PumpingNumberDefault"));
         Assert.Equal(new[] { 1d, 2 }, await Values(host, "PS", "PumpingNumberRuns"));
+    }
+
+    [Fact]
+    public async Task APumpsDayOfSavedHoursIsItsStationsDay()
+    {
+        var host = Start(
+            "{\"type\":\"PumpingStation\",\"name\":\"Lift\"}",
+            "{\"type\":\"Pump\",\"name\":\"Alone\",\"parent\":\"Lift\",\"series\":{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1],[\"2024-01-01T02:00:00Z\",0],[\"2024-01-01T05:00:00Z\",1],[\"2024-01-01T06:00:00Z\",0]],"
+                + "\"FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",100],[\"2024-01-01T01:00:00Z\",160],[\"2024-01-01T02:00:00Z\",200]]}}");
+        await Run(host, "save");
+
+        // Runs of two hours and of one: 3 h and 2 starts, as the station sums them; the counter rose by 100.
+        Assert.Equal(new[] { 10800d }, await Values(host, "Alone", "PumpingFunctioningTime"));
+        Assert.Equal(new[] { 2d }, await Values(host, "Alone", "PumpingNumberStarts"));
+        Assert.Equal(await Values(host, "Lift", "PumpingFunctioningTime"), await Values(host, "Alone", "PumpingFunctioningTime"));
+        Assert.Equal(await Values(host, "Lift", "PumpingNumberStarts"), await Values(host, "Alone", "PumpingNumberStarts"));
+        Assert.Equal(new[] { 100d }, await Values(host, "Alone", "PumpedVolume"));
+    }
+
+    [Fact]
+    public async Task PumpingStationFaultsAndRunsKeepOnlyTheSamplesOfThePeriod()
+    {
+        var host = Start(Configuration);
+
+        // The faults at 06:00 and 08:00 and the run at 02:00 lie at or after the end.
+        Assert.Equal(new[] { 0d, 1 }, await Values(host, "PS", "PumpingNumberDefault", Day, Day.AddHours(6)));
+        Assert.Equal(new[] { 1d }, await Values(host, "PS", "PumpingNumberRuns", Day, Day.AddHours(2)));
     }
 
     [Fact]

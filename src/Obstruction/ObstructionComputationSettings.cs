@@ -26,7 +26,7 @@ public class ObstructionComputationSettings : InfluxSettingsEntity, IPerformance
             Enable = true,
         };
 
-        // Both references are created with copy set to true.
+        // Both references are created with isCalculated set to true: they refer to calculated series.
         ExecutionFaultTimeSeriesReference = new ScalarTimeSeriesReference(isCalculated: true);
         PerformanceTimeSeriesReference = new ScalarTimeSeriesReference(isCalculated: true);
 

@@ -11,8 +11,8 @@ using FendaVia.Influx.Monitoring.StandardIndicators;
 namespace FendaVia.Influx.Monitoring.StandardIndicators
 {
     /// <summary>
-    /// Registers the daily pump indicators, each read from an hourly measurement series reduced
-    /// with Spread over the period.
+    /// Registers the daily pump indicators, each read from an hourly measurement series summed
+    /// over the period.
     /// </summary>
     public class PumpIndicators : IIndicatorFactory
     {
@@ -66,10 +66,10 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             ValidationHelper.IsNotNull(instance, null);
             ValidationHelper.IsNotNull(context, null);
 
-            // The period is fixed at one day whatever the caller asks for. The hourly series is
-            // presumably a running total, so Spread gives the growth over the day; periods with no
-            // data give 0.
-            return await context.GetAggregatedData(instance, "FunctioningTime1h", AggregationFunction.Spread, TimeSpan.FromDays(1), defaultValue: 0);
+            // The period is fixed at one day whatever the caller asks for. The hourly series holds
+            // the functioning time of each hour, so Sum gives the total over the day; periods with
+            // no data give 0.
+            return await context.GetAggregatedData(instance, "FunctioningTime1h", AggregationFunction.Sum, TimeSpan.FromDays(1), defaultValue: 0);
         }
 
         internal static async Task<IEnumerable<DataSample<double>>> ComputeNumberOfStarts(Pump instance, IIndicatorComputeContext context)
@@ -79,7 +79,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
 
             // The period is also fixed at one day here, so a request with a different period still
             // gets daily counts.
-            return await context.GetAggregatedData(instance, "NumberOfStart1h", AggregationFunction.Spread, TimeSpan.FromDays(1), defaultValue: 0);
+            return await context.GetAggregatedData(instance, "NumberOfStart1h", AggregationFunction.Sum, TimeSpan.FromDays(1), defaultValue: 0);
         }
 
         internal static async Task<IEnumerable<DataSample<double>>> ComputePumpedVolume(Pump instance, IIndicatorComputeContext context)
@@ -88,9 +88,9 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             ValidationHelper.IsNotNull(context, null);
 
             // Unlike the other two, this follows context.AggregationPeriod, so the volume can be
-            // computed over a period other than a day. With a 7-day period, Spread gives the
-            // weekly increase of the hourly series.
-            return await context.GetAggregatedData(instance, "PumpedVolume1h", AggregationFunction.Spread, context.AggregationPeriod, defaultValue: 0);
+            // computed over a period other than a day. With a 7-day period, Sum gives the
+            // weekly total of the hourly volumes.
+            return await context.GetAggregatedData(instance, "PumpedVolume1h", AggregationFunction.Sum, context.AggregationPeriod, defaultValue: 0);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
                 // Samples are read from the start of the period, converted to UTC, and sorted by
                 // time so each pump series is in time order before alignment. The trailing true
                 // argument is passed unchanged to GetDataSamples and may bring in samples that lie
-                // before the start.
+                // before the start or at and after the end.
                 var pumpSamples = pump.FaultTimeSeries?.GetDataSamples(startTime.ToUniversalTime(), context.EndTime, true, TimeSeriesExtensionQueryFlags.None, context.SnapshotTime)
                                                         .OrderBy(s => s.Time)
                                                         .ToList();
@@ -97,10 +97,10 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
 
             if (tsSamples.Count > 0)
             {
-                // Summing can produce points earlier than the period start, so they are filtered
+                // Summing can produce points outside [start, end), so they are filtered
                 // out. The result is then sorted again because those points are stamped with the
                 // latest time of each aligned row.
-                return SumSeriesDataSamples(tsSamples).Where(s => s.Time >= startTime).OrderBy(s => s.Time).ToList();
+                return SumSeriesDataSamples(tsSamples).Where(s => s.Time >= startTime && s.Time < context.EndTime).OrderBy(s => s.Time).ToList();
             }
 
             // If no pump has any samples, the result is an empty sequence rather than a
@@ -137,7 +137,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
 
             if (tsSamples.Count > 0)
             {
-                return SumSeriesDataSamples(tsSamples).Where(s => s.Time >= context.StartTime).OrderBy(s => s.Time).ToList();
+                return SumSeriesDataSamples(tsSamples).Where(s => s.Time >= context.StartTime && s.Time < context.EndTime).OrderBy(s => s.Time).ToList();
             }
 
             return new DataSample<double>[0];

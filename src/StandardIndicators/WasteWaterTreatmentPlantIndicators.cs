@@ -177,12 +177,12 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
 		}
 
 		/// <summary>
-		/// The display name passed here is the spilled volume resource, the same as for spilled and
-		/// external inflow. All three instant results therefore share one display name.
+		/// Each instant result carries the display name of the volume it computes: incoming,
+		/// spilled, external inflow, treated or bypassed.
 		/// </summary>
 		public static Task<IEnumerable<DoubleNamedValue>> ComputeIncomingVolumeOverPeriod(WasteWaterTreatmentPlant instance, IIndicatorComputeContext context)
 		{
-			return ComputeVolumeNamedIndicator(context, IndicatorsResources.WwtpSpilledVolume, instance.IncommingFlowTimeSeries);
+			return ComputeVolumeNamedIndicator(context, IndicatorsResources.IncomingVolume, instance.IncommingFlowTimeSeries);
 		}
 		public static Task<IEnumerable<DoubleNamedValue>> ComputeSpilledVolumeOverPeriod(WasteWaterTreatmentPlant instance, IIndicatorComputeContext context)
 		{
@@ -190,7 +190,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
 		}
 		public static Task<IEnumerable<DoubleNamedValue>> ComputeExternalInflowVolumeOverPeriod(WasteWaterTreatmentPlant instance, IIndicatorComputeContext context)
 		{
-			return ComputeVolumeNamedIndicator(context, IndicatorsResources.WwtpSpilledVolume, instance.ExternalInflowsTimeSeries);
+			return ComputeVolumeNamedIndicator(context, IndicatorsResources.ExternalVolume, instance.ExternalInflowsTimeSeries);
 		}
 		public static Task<IEnumerable<DoubleNamedValue>> ComputeTreatedVolumeOverPeriod(WasteWaterTreatmentPlant instance, IIndicatorComputeContext context)
 		{
