@@ -1,4 +1,5 @@
 using FendaVia.Em2s.Configuration;
+using FendaVia.Influx;
 
 namespace Monitoring.Host;
 
@@ -19,6 +20,22 @@ public static partial class Commands
             foreach (var error in context.Errors)
             {
                 yield return $"{validatable.GetType().Name} {name}: {error}";
+            }
+        }
+    }
+
+    /// <summary>
+    /// The objects the entities hold (list items such as a structure's wastes, members of attached properties) that
+    /// validate themselves and return their errors.
+    /// </summary>
+    [HostStep("validate")]
+    private static IEnumerable<string> ValidateHeldValidatableObjects(PlatformHost host)
+    {
+        foreach (var validatable in host.Store.Reachable<IValidatableObject>())
+        {
+            foreach (var error in validatable.Validate())
+            {
+                yield return $"{validatable.GetType().Name}: {error}";
             }
         }
     }

@@ -122,6 +122,24 @@ public class SandreTests
     }
 
     [Fact]
+    public async Task AnExportHoldsTheCommentsOfItsOwnRequestOnly()
+    {
+        var host = Start(Configuration);
+        await using var web = await Commands.StartWebAsync(host, "http://127.0.0.1:0");
+        using var http = Client(web);
+        var id = host.Store.GetEntities<Scenario>().Single().Id;
+        async Task<XElement> Plant(object comments)
+        {
+            var task = await (await http.PostAsJsonAsync("api/sandre/report/download", new { startTime = Day, endTime = Day.AddDays(2), id, finality = 2, comments })).Content.ReadFromJsonAsync<JsonElement>();
+            using var zip = new ZipArchive(await (await http.GetAsync($"api/files/{task.GetProperty("id").GetString()}")).Content.ReadAsStreamAsync());
+            return XDocument.Load(zip.Entries[0].Open()).Root.Element(Fct + "OuvrageDepollution");
+        }
+
+        Assert.NotNull((await Plant(new[] { new { code = "0600000001", comment = "Storm" } })).Element(Fct + "CommentairesGlobaux"));
+        Assert.Null((await Plant(null)).Element(Fct + "CommentairesGlobaux"));
+    }
+
+    [Fact]
     public async Task ReportRequestWithoutBodyIsRefused()
     {
         await using var web = await Commands.StartWebAsync(Start(Configuration), "http://127.0.0.1:0");
@@ -215,7 +233,7 @@ public class SandreTests
         var locks = await http.GetFromJsonAsync<LockInformation>($"api/sandre/scenario/{host.Store.GetEntities<Scenario>().Single().Id}/lock");
 
         Assert.Equal(
-            new[] { "Plant EventTimeSeries -", "Weir A Duration1h 2024-02-01", "Weir A Flow.DailyVolumeTimeSeries -", $"Weir A {Text("EventTimeSeriesName")} 2024-02-01", "Weir A TimeSeries -" },
+            new[] { "Plant EventTimeSeries -", "Weir A Duration1h 2024-02-01", "Weir A Flow.DailyVolumeTimeSeries -", "Weir A Weir A structure events 2024-02-01", "Weir A TimeSeries -" },
             locks.SeriesLockInformation.Select(l => $"{l.StructureName} {l.SeriesShortName} {l.LockTime?.ToString("yyyy-MM-dd") ?? "-"}"));
         Assert.Equal(HttpStatusCode.BadRequest, (await http.PostAsync("api/sandre/series/lock", new StringContent(string.Empty, null, "application/json"))).StatusCode);
     }
@@ -239,13 +257,13 @@ public class SandreTests
 
         Assert.Contains("  SandreModule SandreAutoConfigurator: nothing added\n    updated Weir Weir A\n    updated Weir Weir B\n  ", (await Run(host, "autoconfigure")).Replace("\r", string.Empty));
         var series = host.Store.Find("Weir A").GetAttachedProperty<SandreOverflowProperties>().EventTimeSeries;
-        Assert.Equal(Text("EventTimeSeriesName"), series.Name);
+        Assert.Equal("Weir A structure events", series.Name);
         Assert.IsType<ManualScalarDataSource>(series.Source);
         Assert.Null(host.Store.Find("Weir B").GetAttachedProperty<SandreOverflowProperties>());
         series.Name = "renamed";
         new FendaVia.Influx.Monitoring.Sandre.Configuration.SandreAutoConfigurator().Configure(new FendaVia.Em2s.Configuration.AutoConfigurationVersionContext(host.Store));
         Assert.Same(series, host.Store.Find("Weir A").GetAttachedProperty<SandreOverflowProperties>().EventTimeSeries);
-        Assert.Equal(Text("EventTimeSeriesName"), series.Name);
+        Assert.Equal("Weir A structure events", series.Name);
     }
 
     [Fact]
@@ -270,14 +288,22 @@ public class SandreTests
             new[]
             {
                 "No issuer: Error: No issuer: a required reference to a SubContractor is not set.",
-                $"{longName}: Content: {Text("StringTooLong")}",
-                $"{longName}: Error: {Text("StringTooLong")}",
-                $"{longName[..61]}: Content: {Text("StringTooLong")}",
-                $"{longName[..61]}: Content: {Text("EntityMissingSandreProperty")}",
-                $"{longName[..61]}: Content: {Text("NameRequiredForMeasuringPoint")}",
-                $"SandreVariable NH4: Warning: {Text("DimensionMismatch")}",
+                $"{longName}: Content: Name must not exceed 115 characters",
+                $"{longName}: Error: Name must not exceed 115 characters",
+                $"{longName[..61]}: Content: Name must not exceed 60 characters",
+                $"{longName[..61]}: Content: Bare weir has no Sandre properties",
+                $"{longName[..61]}: Content: The measuring point Coded weir requires a name",
+                "SandreVariable NH4: Warning: The dimension of the unit mg/L differs from that of the series TimeSeries",
             },
             lines);
+    }
+
+    [Fact]
+    public async Task ValidateReportsAWasteWithoutAggregationFunction()
+    {
+        var host = Start("""{"type":"CollectStructure","name":"Collection","properties":{"Code":"C","WasteCollection":[{"AggregationFunction":"None"}]}}""");
+
+        Assert.Contains($"SandreWaste: Error: {Text("AggregationRequired")}\n", (await Run(host, "validate")).Replace("\r", string.Empty));
     }
 
     [Fact]

@@ -85,7 +85,8 @@ namespace FendaVia.Influx.Monitoring.Sandre
 
             // Comments are written onto the loaded structures before serialization so the
             // serializer sees them; codes that match no structure are logged and skipped, not
-            // rejected.
+            // rejected. Those of an earlier request are cleared first: an export holds its own request's only.
+            scenario.Structures.ToList().ForEach(str => str.Comment = null);
             if (query.Comments != null)
             {
                 foreach (var structureComment in query.Comments)

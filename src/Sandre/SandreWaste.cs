@@ -18,7 +18,7 @@ namespace FendaVia.Influx.Monitoring.Sandre;
 /// </summary>
 [DataContract(Namespace = "http://schemas.fendavia.com/influx/1.0.0/monitoring")]
 [LocalizableDisplayName(typeof(SandreResource), nameof(SandreResource.Waste))]
-public class SandreWaste
+public class SandreWaste : IValidatableObject
 {
     // ReSharper disable once InconsistentNaming
     private static readonly TraceSource TraceSource = Consts.CreateTraceSource();
@@ -204,7 +204,7 @@ public class SandreWaste
 
 
 
-    #region Validation
+    #region IValidatableObject implementation
 
     /// <summary>
     /// Rejects a None aggregation function as an error, matching the empty result in GetRejets.

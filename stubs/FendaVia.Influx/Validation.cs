@@ -1,5 +1,5 @@
-// Stand-in for the platform (FendaVia.Em2s, FendaVia.Em2s.Configuration): validation of entities and of a
-// configuration version, and the save and validation hooks of entities.
+// Stand-in for the platform (FendaVia.Em2s, FendaVia.Em2s.Configuration, FendaVia.Influx): validation of entities and of a
+// configuration version, objects that validate themselves, and the save and validation hooks of entities.
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.Execution;
@@ -76,6 +76,15 @@ namespace FendaVia.Em2s.Configuration
         public void AddError(ObjectValidationError error) => this.Errors.Add(error);
 
         public void AddError(string message) => this.Errors.Add(new ObjectValidationError(ObjectValidationErrorType.Error, message));
+    }
+}
+
+namespace FendaVia.Influx
+{
+    /// <summary>An object that validates itself and returns its errors.</summary>
+    public partial interface IValidatableObject
+    {
+        IEnumerable<ObjectValidationError> Validate();
     }
 }
 
