@@ -263,7 +263,7 @@ public static partial class Commands
     {
         foreach (var property in entity.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0))
         {
-            var value = property.GetValue(entity);
+            var value = ValueOf(property, entity);
             if (value is ScalarTimeSeries series)
             {
                 yield return (property.Name, series);

@@ -25,7 +25,7 @@ public static partial class Commands
             output.WriteLine(mapping);
             var series = mapping.AttachedEntity.GetType().GetProperties()
                 .Where(p => p.PropertyType == typeof(ScalarTimeSeries) && p.GetIndexParameters().Length == 0)
-                .Select(p => (p.Name, Series: (ScalarTimeSeries)p.GetValue(mapping.AttachedEntity)))
+                .Select(p => (p.Name, Series: (ScalarTimeSeries)ValueOf(p, mapping.AttachedEntity)))
                 .Where(s => s.Series is not null)
                 .ToList();
             foreach (var (name, values) in series)
@@ -78,6 +78,19 @@ public static partial class Commands
         }
     }
 
+    /// <summary>The property's value, or null when its getter throws (a series read through dependencies that could not be set up).</summary>
+    private static object ValueOf(PropertyInfo property, object owner)
+    {
+        try
+        {
+            return property.GetValue(owner);
+        }
+        catch (TargetInvocationException)
+        {
+            return null;
+        }
+    }
+
     private static IEnumerable<Type> Hierarchy(Type type)
     {
         for (; type is not null; type = type.BaseType)
@@ -117,7 +130,7 @@ public static partial class Commands
             {
                 // An entity whose dependencies cannot be set up computes none of its series.
                 entity.GetType().GetProperties().Where(p => p.PropertyType == typeof(ScalarTimeSeries) && p.GetIndexParameters().Length == 0)
-                    .Select(p => p.GetValue(entity) as ScalarTimeSeries).Where(t => t?.ComputeMethod is not null).ToList().ForEach(t => t.IsDisabled = true);
+                    .Select(p => ValueOf(p, entity) as ScalarTimeSeries).Where(t => t?.ComputeMethod is not null).ToList().ForEach(t => t.IsDisabled = true);
                 errors.Add($"{Describe(entity)} ({entity.GetType().Name}{(entity.ParentEntity is null ? string.Empty : " on " + entity.ParentEntity.Name)}): {e.GetType().Name}: {e.Message}");
             }
         }

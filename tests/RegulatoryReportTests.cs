@@ -159,6 +159,15 @@ public class RegulatoryReportTests
     }
 
     [Fact]
+    public async Task ThePlantsSectionsAreComposedOnceThoughBothModulesRegisterTheirComposer()
+    {
+        string[] details = (await Run(Start(Configuration), "client", "Plant", "2024-01-02T12:00:00Z")).Split(Nl);
+
+        Assert.Single(details, line => line == "  section 10 Volumes");
+        Assert.Single(details, line => line == "  section 11 COD");
+    }
+
+    [Fact]
     public async Task AnOverflowsDetailsShowItsRegulatoryDataAndPollutantsOnlyWithARecord()
     {
         var host = Start(Configuration);

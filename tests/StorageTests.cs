@@ -55,6 +55,18 @@ public class StorageTests
     }
 
     [Fact]
+    public async Task TaskComputesTheForecastRunsOfAModelSeriesThatHoldsNoOtherSamples()
+    {
+        var host = Start(Gui, Area(), TankA);
+
+        await Run(host, "tasks");
+
+        // The tracker records the runs A's model series already holds: A rises 10 then 15 (above 5).
+        Assert.Equal(new[] { 0d, 10, 15 }, Forecast(host, "AreaDynamicStoredVolume", 3));
+        Assert.Equal(new[] { 150d, 160, 175 }, Forecast(host, "AreaMaxStoredVolume", 3));
+    }
+
+    [Fact]
     public async Task TaskRunsAgainOnlyOnWhatTheTrackerRecordedSinceTheLastRun()
     {
         var host = Start(Gui, Area(), TankA, TankB);

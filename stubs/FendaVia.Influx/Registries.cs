@@ -7,14 +7,18 @@ namespace FendaVia.Influx.Client
         IClientService RegisterComposer<T>(object composer);
     }
 
-    /// <summary>The client composers, by entity type.</summary>
+    /// <summary>The client composers, one per composer and entity type.</summary>
     public partial class ClientService : IClientService
     {
         public List<(Type EntityType, object Composer)> Composers { get; } = new();
 
         public IClientService RegisterComposer<T>(object composer)
         {
-            this.Composers.Add((typeof(T), composer));
+            if (!this.Composers.Any(c => c.EntityType == typeof(T) && c.Composer.GetType() == composer.GetType()))
+            {
+                this.Composers.Add((typeof(T), composer));
+            }
+
             return this;
         }
     }

@@ -118,7 +118,7 @@ namespace FendaVia.Influx.Execution
 
     /// <summary>
     /// The tracker: for each key, the series it depends on and, per series, the span of the samples written since the
-    /// last commit. Registering with <c>trackExistingData</c> records the samples the series already hold.
+    /// last commit. Registering with <c>trackExistingData</c> records the samples and forecast runs the series already hold.
     /// </summary>
     public partial class TimeSeriesTrackerManager : ITimeSeriesTrackerManager, IDisposable
     {
@@ -140,6 +140,7 @@ namespace FendaVia.Influx.Execution
                     foreach (var series in list)
                     {
                         this.Record(key, series, series.AllSamples);
+                        series.Forecasts.Values.ToList().ForEach(run => this.Record(key, series, run));
                     }
                 }
             }
