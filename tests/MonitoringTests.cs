@@ -268,6 +268,17 @@ public class ComputeMethodTests
     }
 
     [Fact]
+    public async Task FlowToVolumeCountsAnHourWithoutAReadingFromItsStart()
+    {
+        var host = StartComputed("{\"series\":\"B/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"TimeUnit\":\"Minutes\",\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"B/FlowTimeSeries\"}}");
+
+        string volume = await Run(host, "series", "B", "Volume", "2024-01-01T01:00:00Z", "2024-01-01T03:00:00Z");
+
+        // B reads 4/min at 00:00 only: the second hour takes it from 01:00, not from 00:00.
+        Assert.Equal("B.Volume \"Volume\" computed by FlowToVolume\n  2024-01-01T01:00:00Z 240\n  2024-01-01T02:00:00Z 240\n", volume.Replace("\r", string.Empty));
+    }
+
+    [Fact]
     public async Task FlowToVolumeValidationReportsItObsoleteAndTheMissingTimeUnit()
     {
         var host = StartComputed("{\"series\":\"A/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"A/FlowTimeSeries\"}}");

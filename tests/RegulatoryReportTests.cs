@@ -192,6 +192,16 @@ public class RegulatoryReportTests
     }
 
     [Fact]
+    public void AnOverflowRecordsDailyVolumeKeepsASpillAcrossAMidnightWithoutASample()
+    {
+        // 0 at 21:00, 90 from 22:00 to 02:00, 0 at 03:00: 45 + 180 on each side of midnight.
+        var weir = Weir("Weir A", At((0, 0), (22, 1), (27, 0)), _ => 0).Replace(Series(73, _ => 0), At((0, 0), (21, 0), (22, 90), (26, 90), (27, 0), (72, 0)));
+        var host = Start(Network(), Configuration[1], weir, Weir("Weir B", At((0, 0)), _ => 0), Configuration[4], Configuration[5], Configuration[6], Configuration[7]);
+
+        Assert.Equal(new[] { 225d, 225, 0 }, Days(Record<RegulatoryOverflow>(host, "Weir A").OverflowVolumeTimeSeries));
+    }
+
+    [Fact]
     public void FlowMeterAndPlantRecordsSplitTheDailyVolumesByWeather()
     {
         var host = Start(Configuration);

@@ -94,6 +94,20 @@ public class SewageDischargeTests
     }
 
     [Fact]
+    public async Task AForecastRunOffTheHourIntegratesEachHourFromTheSignalAtItsStart()
+    {
+        var host = Start(
+            Model,
+            Coast,
+            Weir("W1", "Collector", $"\"FlowTimeSeries\":{Series(3, _ => 0)},\"ModelFlowTimeSeries\":{Series(3, _ => 0)}", more: $",\"forecasts\":{{\"ModelFlowTimeSeries\":{{\"2024-01-01T02:30:00Z\":{At((2.5, 6), (3.5, 2), (4.5, 0))}}}}}"));
+
+        await Run(host, "forecasts");
+
+        // 03:00-04:00 from 4 (between 6 and 2) through 2 to 1; 04:00-04:30 from 1 to 0.
+        Assert.Equal(new[] { "3 2.25", "4 0.25" }, Samples(Attached(host, "Coast", "VolumeOfSewerNetworkSpilledFlow").Forecasts[Day.AddHours(2.5)]));
+    }
+
+    [Fact]
     public async Task AnHourPartlyObservedIsCompletedWithTheLatestForecastAndMarkedEstimated()
     {
         var host = Start(

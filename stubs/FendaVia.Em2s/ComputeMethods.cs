@@ -171,7 +171,7 @@ namespace FendaVia.Em2s.TimeSeries
     /// A method computing one value per period. When the series is read, each period [start, end) of the span read
     /// (aligned on the period, in local time when asked) gets the method's Compute at the period's end, given each
     /// input's samples in its window: from the period start to the span set by TakeAfter (the whole period by
-    /// default), with the sample at or before the start when asked.
+    /// default), with the sample at or before the start, stamped at the start, when asked.
     /// </summary>
     public abstract partial class PeriodicComputeMethodBase<T> : IComputedSeries
     {
@@ -239,7 +239,7 @@ namespace FendaVia.Em2s.TimeSeries
             var beginning = all.LastOrDefault(s => s.Time <= periodStart);
             if (window.BeginningDataSample && beginning is not null && !inside.Contains(beginning))
             {
-                inside.Insert(0, beginning);
+                inside.Insert(0, new DataSample<double>(periodStart, beginning.Value, beginning.IsValid, beginning.Quality, beginning.IsMissing) { StoreTime = beginning.StoreTime });
             }
 
             return inside.ToArray();

@@ -98,7 +98,7 @@ namespace FendaVia.Influx.TimeSeries
             foreach (var interval in new Entities.ComputePeriod(from, end, this.ComputePeriod).Intervals)
             {
                 var samples = this.InputTimeSeries.GetDataSamples(interval.StartTime, interval.EndTime, function is Indicators.AggregationFunction.Diff || InfluxDataSampleHelper.IsIntegral(function), TimeSeriesExtensionQueryFlags.None, snapshotTime)
-                    .Where(s => s.Time <= interval.EndTime).ToList();
+                    .Where(s => s.Time <= interval.EndTime || InfluxDataSampleHelper.IsIntegral(function)).ToList();
                 double? value = InfluxDataSampleHelper.Aggregate(function, samples, interval.StartTime, interval.EndTime);
                 if (value.HasValue)
                 {

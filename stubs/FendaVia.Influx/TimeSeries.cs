@@ -34,7 +34,7 @@ namespace FendaVia.Influx.TimeSeries
             var list = samples.ToList();
             foreach (var interval in period.Intervals)
             {
-                var inInterval = InInterval(list, interval.StartTime, interval.EndTime, IsIntegral(function));
+                var inInterval = InInterval(list, interval.StartTime, interval.EndTime, IsIntegral(function), IsIntegral(function));
                 double? value = Aggregate(function, inInterval, interval.StartTime, interval.EndTime);
                 yield return value.HasValue ? CreateRaw(interval.StartTime, value.Value) : CreateMissing(interval.StartTime);
             }
@@ -61,10 +61,14 @@ namespace FendaVia.Influx.TimeSeries
         public static bool IsIntegral(AggregationFunction function)
             => function is AggregationFunction.Integral or AggregationFunction.IntegralHour or AggregationFunction.Integration or AggregationFunction.TemporalIntegral;
 
-        /// <summary>The samples of [start, end); with <paramref name="closing"/> the first sample at or after the end is added.</summary>
-        public static List<DataSample<double>> InInterval(IReadOnlyList<DataSample<double>> samples, DateTime start, DateTime end, bool closing)
+        /// <summary>
+        /// The samples of [start, end); with <paramref name="closing"/> the first sample at or after the end is added, with
+        /// <paramref name="opening"/> the last sample before the start.
+        /// </summary>
+        public static List<DataSample<double>> InInterval(IReadOnlyList<DataSample<double>> samples, DateTime start, DateTime end, bool closing, bool opening = false)
         {
-            var result = samples.Where(s => s.Time >= start && s.Time < end).ToList();
+            var before = opening ? samples.LastOrDefault(s => s.Time < start) : null;
+            var result = samples.Where(s => (s.Time >= start && s.Time < end) || s == before).ToList();
             var after = closing ? samples.FirstOrDefault(s => s.Time >= end) : null;
             if (after is not null)
             {
