@@ -71,9 +71,9 @@ namespace FendaVia.Influx.Monitoring.Coyote
                 }
 
                 var samples = pumpSamples.ToList();
-                // AddRange puts each pump's sample list into the list of series, so
+                // Add puts each pump's sample list into the list of series, so
                 // dataSamples.Count is the number of contributing pumps.
-                dataSamples.AddRange(samples);
+                dataSamples.Add(samples);
             }
 
             if (dataSamples.Count > 0)
