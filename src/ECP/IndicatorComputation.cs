@@ -100,9 +100,8 @@ namespace FendaVia.Influx.Monitoring.ECP
 			double cumulativeTotalVolume = 0;
 			if (values.Any())
 			{
-				// Every sample is summed as is, whether or not it is marked missing, and an empty
-				// set leaves the total at zero.
-				cumulativeTotalVolume = values.Sum(ds => ds.Value);
+				// Missing samples are left out of the sum, and an empty set leaves the total at zero.
+				cumulativeTotalVolume = values.Where(s => s.IsNotMissing()).Sum(ds => ds.Value);
 			}
 
 			// Average daily volume per unit of network length. For example, 600 over 3 days on a
