@@ -48,8 +48,7 @@ namespace FendaVia.Influx.Monitoring.Events {
         return new List<EventData>(0);
       }
 
-      // Unlike the starts detector, a window shorter than a day here moves the end back one day
-      // instead of moving the start.
+      // As in the starts detector, a window shorter than a day moves the start back one day.
       var startTime = GetStartTime(context);
       var endTime = GetEndTime(context);
       var dataSamples1day = GetAggregatedData(startTime, endTime, inputTimeSerie, AggregationFunction.Sum, TimeSpan.FromDays(1));
@@ -153,6 +152,10 @@ namespace FendaVia.Influx.Monitoring.Events {
 
     private static DateTime GetStartTime(EntityEventDataComputeContext context) {
       var startTime = context.StartTime.ToLocalTime().RoundToBeginningOfDay().ToUniversalTime();
+      var endTime = GetEndTime(context);
+      if (endTime - startTime < TimeSpan.FromHours(24)) {
+        startTime = endTime.AddDays(-1);
+      }
       return startTime;
     }
 
@@ -163,9 +166,6 @@ namespace FendaVia.Influx.Monitoring.Events {
         endTime = currentDateTime;
       }
 
-      if (endTime - GetStartTime(context) < TimeSpan.FromHours(24)) {
-        endTime = endTime.AddDays(-1);
-      }
       return endTime;
     }
   }
