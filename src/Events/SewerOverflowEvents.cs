@@ -37,7 +37,7 @@ namespace FendaVia.Influx.Monitoring.Events
 		/// <summary> Sewer overflow wet weather event definition </summary>
 		static readonly EventDefinition WetWeatherOverflowValue = EventDefinition
 			.Create(new Guid("4B0094FA-8944-4331-8F18-971802DF1255"), EventCategory.Hydraulics
-				, StandardEventTypes.OverflowDryWeather,
+				, StandardEventTypes.OverflowWetWeather,
 				LocalizableString.FromResource(() => EventsResourcesUI.WetWeatherOverflow), StandardEventQuantificationMethods.Sum,
 				StandardEventOccurrenceQuantificationMethods.Integral)
 			.WithSeverityMethod(StandardEventSeverityMethods.Warning)
@@ -108,7 +108,7 @@ namespace FendaVia.Influx.Monitoring.Events
 						(entity, context) => DetectOverflowEvents(entity, context, false, weatherSerie),
 						series.ToArray()).SetMinimalDetectionDuration(setting.MinimalDetectionDuration)
 						.SetCloseDuration(setting.AutoCloseDuration);
-					// This definition reuses the dry weather event type but has its own GUID,
+					// This definition has its own wet weather event type, GUID,
 					// label and Warning severity.
 					dependencies.RegisterEventInstantMethod(sewerOverflow, WetWeatherOverflowValue,
 						(entity, context) => DetectOverflowEvents(entity, context, true, weatherSerie),

@@ -22,6 +22,7 @@ namespace FendaVia.Influx.Events
     public static partial class StandardEventTypes
     {
         public static readonly StandardEventType OverflowDryWeather = Create(nameof(OverflowDryWeather));
+        public static readonly StandardEventType OverflowWetWeather = Create(nameof(OverflowWetWeather));
         public static readonly StandardEventType DECANTING_INDICATION = Create(nameof(DECANTING_INDICATION));
         public static readonly StandardEventType PumpingStationUnavailable = Create(nameof(PumpingStationUnavailable));
         public static readonly StandardEventType SensorFlowThreshold = Create(nameof(SensorFlowThreshold));
