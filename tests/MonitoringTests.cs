@@ -261,10 +261,10 @@ public class ComputeMethodTests
     {
         var host = StartComputed("{\"series\":\"A/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"TimeUnit\":\"Minutes\",\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"A/FlowTimeSeries\"}}");
 
-        string volume = await Run(host, "series", "A", "Volume", "2024-01-01T01:00:00Z", "2024-01-01T03:00:00Z");
+        string volume = await Run(host, "series", "A", "Volume", "2024-01-01T00:00:00Z", "2024-01-01T02:00:00Z");
 
-        // 2/min for 30 min and 4/min for 30 min in the first hour; 6/min for the second; stamped at each period's end.
-        Assert.Equal("A.Volume \"Volume\" computed by FlowToVolume\n  2024-01-01T01:00:00Z 180\n  2024-01-01T02:00:00Z 360\n", volume.Replace("\r", string.Empty));
+        // 2/min for 30 min and 4/min for 30 min in the first hour; 6/min for the second; stamped at each period's start.
+        Assert.Equal("A.Volume \"Volume\" computed by FlowToVolume\n  2024-01-01T00:00:00Z 180\n  2024-01-01T01:00:00Z 360\n", volume.Replace("\r", string.Empty));
     }
 
     [Fact]

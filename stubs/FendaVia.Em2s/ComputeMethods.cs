@@ -169,7 +169,7 @@ namespace FendaVia.Em2s.TimeSeries
 
     /// <summary>
     /// A method computing one value per period. When the series is read, each period [start, end) of the span read
-    /// (aligned on the period, in local time when asked) gets the method's Compute at the period's end, given each
+    /// (aligned on the period, in local time when asked) gets the method's Compute at the period's start, given each
     /// input's samples in its window: from the period start to the span set by TakeAfter (the whole period by
     /// default), with the sample at or before the start, stamped at the start, when asked.
     /// </summary>
@@ -208,7 +208,7 @@ namespace FendaVia.Em2s.TimeSeries
 
                 var periodEnd = periodStart + period;
                 var inputs = windows.Where(w => w.Series is not null).ToDictionary(w => w.Series, w => Window(w, periodStart, periodEnd, snapshotTime));
-                var result = this.Compute(new TimeSeriesInputsDataSamples(inputs), periodEnd, new ComputeContext { PeriodStart = periodStart });
+                var result = this.Compute(new TimeSeriesInputsDataSamples(inputs), periodStart, new ComputeContext { PeriodStart = periodStart });
                 if (result is DataSample<double> sample)
                 {
                     yield return sample;

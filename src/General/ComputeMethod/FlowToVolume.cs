@@ -91,7 +91,7 @@ public class FlowToVolume : PeriodicComputeMethodBase<double>
 
     /// <summary>
     /// Each reading counts from its own time to the next one, and the last reading counts up to the
-    /// period time. Readings at 0 and 30 minutes of 2 and 4 per minute, closed at 60 minutes, give
+    /// period end. Readings at 0 and 30 minutes of 2 and 4 per minute, closed at 60 minutes, give
     /// 2×30 + 4×30 = 180. An empty input throws in First().
     /// </summary>
     private double ComputeVolume(DataSample<double>[] inputData, DateTime time)
@@ -107,7 +107,7 @@ public class FlowToVolume : PeriodicComputeMethodBase<double>
             beginningDataSample  =  endingDataSample;
         }
 
-        volume += this.CalculateVolume(beginningDataSample, new DataSample<double>(time, lastDataSample.Value));
+        volume += this.CalculateVolume(beginningDataSample, new DataSample<double>(time + this.AggregationPeriod, lastDataSample.Value));
         return volume;
     }
 
