@@ -321,6 +321,21 @@ public class GeneralComposerTests
         Assert.Contains("series Measured. D.O.F.V [Area]: 240 at 2024-01-01T00:00:00Z", client);
     }
 
+    [Fact]
+    public async Task PumpingStationComposerSkipsExternalFlowsWithoutSeries()
+    {
+        var host = Start(
+            "{\"type\":\"RainArea\",\"name\":\"Area\"}",
+            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"series\":{\"MeasuredOutcomingFlow.FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",10]],\"MeasuredOutcomingFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]]}}");
+        var station = (PumpingStation)host.Store.Find("PS");
+        station.ExternalFlowAndVolumes.Add(new ExternalFlowAndVolumes { FlowAndVolumesType = FlowAndVolumesType.Incoming });
+        station.ExternalFlowAndVolumes.Add(new ExternalFlowAndVolumes { FlowAndVolumesType = FlowAndVolumesType.Outgoing });
+
+        string client = (await Run(host, "client", "PS", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
+
+        Assert.Contains("series Measured. D.O.F.V [Area]: 240 at 2024-01-01T00:00:00Z", client);
+    }
+
     private static readonly string[] Plants =
     {
         "{\"type\":\"RainArea\",\"name\":\"Area\",\"series\":{\"RawRainTimeSeries\":[[\"2024-01-01T03:00:00Z\",2],[\"2024-01-01T05:00:00Z\",1]]}}",

@@ -94,11 +94,11 @@ internal class PumpingStationExtensions : IClientEntityDetailsContent, IClientEn
             new(entity.MeasuredIncommingFlow?.FlowTimeSeries, GeneralResources.IncomingFlow)
         };
 
-        // An external flow whose FlowTimeSeries is null throws when reading its Name. The pipeline
-        // is lazy and runs during AddRange.
+        // An external flow whose FlowTimeSeries is null gets a null title and is skipped later. The
+        // pipeline is lazy and runs during AddRange.
         var externalFlows = entity.ExternalFlowAndVolumes?
             .Where(f => f.FlowAndVolumesType == FlowAndVolumesType.Incoming)
-            .Select(f => new SeriesWithTitle(f.FlowTimeSeries, f.FlowTimeSeries.Name));
+            .Select(f => new SeriesWithTitle(f.FlowTimeSeries, f.FlowTimeSeries?.Name));
 
         if (externalFlows != null)
             incomingFlows.AddRange(externalFlows);
@@ -120,7 +120,7 @@ internal class PumpingStationExtensions : IClientEntityDetailsContent, IClientEn
 
         var externalFlows = entity.ExternalFlowAndVolumes?
             .Where(f => f.FlowAndVolumesType == FlowAndVolumesType.Outgoing)
-            .Select(f => new SeriesWithTitle(f.FlowTimeSeries, f.FlowTimeSeries.Name));
+            .Select(f => new SeriesWithTitle(f.FlowTimeSeries, f.FlowTimeSeries?.Name));
 
         if (externalFlows != null)
             outcomingFlows.AddRange(externalFlows);
@@ -137,7 +137,7 @@ internal class PumpingStationExtensions : IClientEntityDetailsContent, IClientEn
         };
 
         var externalVolumes = entity.ExternalFlowAndVolumes?.Where(f => f.FlowAndVolumesType == FlowAndVolumesType.Incoming)
-            .Select(f => new SeriesWithTitle(f.DailyVolumeTimeSeries, f.DailyVolumeTimeSeries.Name));
+            .Select(f => new SeriesWithTitle(f.DailyVolumeTimeSeries, f.DailyVolumeTimeSeries?.Name));
 
         if (externalVolumes != null)
             incomingVolumes.AddRange(externalVolumes);
@@ -156,7 +156,7 @@ internal class PumpingStationExtensions : IClientEntityDetailsContent, IClientEn
         };
 
         var externalVolumes = entity.ExternalFlowAndVolumes?.Where(f => f.FlowAndVolumesType == FlowAndVolumesType.Outgoing)
-            .Select(f => new SeriesWithTitle(f.DailyVolumeTimeSeries, f.DailyVolumeTimeSeries.Name));
+            .Select(f => new SeriesWithTitle(f.DailyVolumeTimeSeries, f.DailyVolumeTimeSeries?.Name));
 
         if (externalVolumes != null)
             outcomingVolumes.AddRange(externalVolumes);
