@@ -93,6 +93,16 @@ public class ObstructionTests
     }
 
     [Fact]
+    public async Task ADailyThresholdIsTheHighestDryWeatherLevelOfTheDayTimesTheRatio()
+    {
+        var host = Start(Area(), Sensor(), Model());
+        await Run(host, "tasks", "Blockage model", "--start", "2024-01-04T00:00:00Z", "--end", "2024-01-05T00:00:00Z");
+
+        // 4 January's profile: 0.2 at night, 0.3 by day; one value for the day, 1.8 x 0.3.
+        Assert.Equal(new[] { 0.54 }, await Values(host, "Level L1", "DryWeatherThreshold", Day.AddDays(3), Day.AddDays(4), TimeSpan.FromDays(1)));
+    }
+
+    [Fact]
     public async Task TheProfileLeavesOutRainyDaysAndTakesTheMedianOfAnHourOutsideTheLevelLimits()
     {
         var host = Start(Area(), Sensor(), Model(), Sensor("Level L2"), Model("Blockage L2", "Level L2", ",\"LevelLimits\":{\"Minimum\":0,\"Maximum\":0.5}"));

@@ -124,12 +124,11 @@ namespace FendaVia.Influx.Monitoring.Obstruction
 						if (daySamples.Any())
 						{
 							var ratio = isDryWeather ? model.DryWeatherMaxLevelRatio : model.WetWeatherMaxLevelRatio;
-							// The samples are summed, not maximised. For example, levels 0.2 and
-							// 0.3 with a ratio of 1.5 give 0.75.
-							var max = daySamples.Sum(d => d.Value);
-							// One result is added per sample, all stamped at the interval start,
-							// so an interval holding n samples yields n identical values.
-							daySamples.ForEach(d => results.Add(DataSampleHelper.CreateRaw(interval.StartTime, max * ratio)));
+							// The highest sample is taken. For example, levels 0.2 and
+							// 0.3 with a ratio of 1.5 give 0.45.
+							var max = daySamples.Max(d => d.Value);
+							// One result is added per interval, stamped at the interval start.
+							results.Add(DataSampleHelper.CreateRaw(interval.StartTime, max * ratio));
 						}
 					}
 				}
