@@ -228,8 +228,8 @@ namespace FendaVia.Influx.Monitoring.Obstruction
         #endregion Time series accessors
 
         /// <summary>
-        /// Purges the obstruction-state, dry-weather and mean-level series. The overload-state
-        /// series is not in this list.
+        /// Purges the obstruction-state, dry-weather, mean-level and overload-state
+        /// series.
         /// </summary>
         public override IEnumerable<ITimeSeriesBase> GetAdditionalTimeSeriesToPurge(IExecutionEntityStore entityStore)
         {
@@ -237,7 +237,8 @@ namespace FendaVia.Influx.Monitoring.Obstruction
             {
                 GetHourlyObstructionStateTimeSeries(),
                 GetHourlyDryWeatherLevelTimeSeries(),
-                GetHourlyMeanLevelTimeSeries()
+                GetHourlyMeanLevelTimeSeries(),
+                GetHourlyOverloadStateTimeSeries()
             };
         }
 
