@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Monitoring.Operations
     /// <summary>
     /// Agregador por áreas de las operaciones de limpieza
     /// </summary>
-    internal class AggregatedByPeriodsCleaningCampaignIndicatorFactory : AggregatedByPeriodsOperationIndicatorFactory
+    internal class AggregatedByPeriodsCleaningCampaignIndicatorFactory : AggregatedByPeriodsOperationIndicatorFactory, IIndicatorFactory
     {
         /// <summary>
         /// Registers three area table indicators for cleaning operations. The string ids are the
