@@ -15,7 +15,7 @@ namespace FendaVia.Influx.Monitoring.Operations
     /// <summary>
     /// Agregador por áreas de las operaciones de inspección
     /// </summary>
-    internal class AggregatedByPeriodsInspectionIndicatorFactory : AggregatedByPeriodsOperationIndicatorFactory
+    internal class AggregatedByPeriodsInspectionIndicatorFactory : AggregatedByPeriodsOperationIndicatorFactory, IIndicatorFactory
     {
         /// <summary>
         /// Registers three area table indicators for inspection operations. The string ids are the
