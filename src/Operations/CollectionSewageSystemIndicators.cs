@@ -149,10 +149,10 @@ public class CollectionSewageSystemIndicators : IIndicatorFactory
         indicatorManager.Register (scalarIndicator);
 
         // This table is the only one here created with a quantity argument,
-        // StandardQuantities.Volume.
+        // StandardQuantities.Length.
         indicatorManager.Register (TableIndicator.Create<CollectionSewageSystem> (AreaIndicatorsComputation.OperationLengthBySubareasName,
             LocalizableString.FromResource (() => IndicatorsResources.OperationLengthBySubareas),
-            StandardQuantities.Volume, (instance, context) =>
+            StandardQuantities.Length, (instance, context) =>
             {
                 return AreaIndicatorsComputation.ComputeOperationsBySubareasIndicator (instance, context);
             }));
