@@ -200,7 +200,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
                 this.VolumeTimeSeries.AssignComputeMethodIfNotConfigured(() => new PeriodicAggregation
                 {
                     InputTimeSeries = ownerFlowmeter.FlowTimeSeries,
-                    ContinuityThreshold = TimeSpan.FromDays(1),
+                    ContinuityThreshold = this.IntegrationContinuityThreshold,
                     ComputePeriod = TimeSpan.FromDays(1),
                     AggregationFunction = PeriodicAggregationFunction.Integration,
                     DataOffset = 0,

@@ -267,7 +267,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
                     () => new PeriodicAggregation
                     {
                         InputTimeSeries = parentOverflow.FlowTimeSeries,
-                        ContinuityThreshold = TimeSpan.FromDays(1),
+                        ContinuityThreshold = this.IntegrationContinuityThreshold,
                         ComputePeriod = TimeSpan.FromDays(1),
                         AggregationFunction = PeriodicAggregationFunction.Integration,
                         DataOffset = 0,
