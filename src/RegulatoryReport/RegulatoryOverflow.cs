@@ -374,6 +374,11 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
                 return this.WeatherContextTimeSeries;
             }
 
+            if (owner == null)
+            {
+                return null;
+            }
+
             var weatherSeries = FindWeatherTimeSeriesFromCollectionSewageSystem(entities, owner);
            
             return weatherSeries ?? FindWeatherSeriesFromSewageSystem(entities, owner);
