@@ -267,6 +267,20 @@ public class RegulatoryReportTests
     }
 
     [Fact]
+    public void AnUnmeasuredElementOutsideThePlantTakesThePlantsYearlyConcentrationAsAMass()
+    {
+        // Weir A, not upstream of the plant, spills 1200 on the wet day and is never measured; the plant's inflow is
+        // given 0.4 for the year.
+        var host = Start(Configuration.Take(8).Append("{\"type\":\"RegulatoryPollutantWasteWaterTreatmentPlant\",\"name\":\"COD inflow\",\"attachedTo\":\"Plant\","
+            + "\"tag\":\"RegulatoryReports_Inflow_COD\",\"properties\":{\"Pollutant\":\"COD\",\"FlowType\":\"Inflow\"},\"series\":{\"YearlyConcentrationTimeSeries\":" + At((0, 0.4)) + "}}").ToArray());
+        var weirA = Record<RegulatoryPollutantOverflow>(host, "Weir A", "RegulatoryReports_COD");
+
+        Assert.Equal(new[] { 480d }, Days(weirA.YearlyMassTimeSeries, 1));
+        Assert.Equal(new[] { 0.4d }, Days(weirA.YearlyConcentrationTimeSeries, 1));
+        Assert.Equal(new[] { 0d, 480, 0 }, Days(weirA.DailyWetWeatherMassTimeSeries));
+    }
+
+    [Fact]
     public async Task SewageSystemsSaveTheirRecordsAndMayNotShareAnOverflow()
     {
         string System(string name, string overflow) => $"{{\"type\":\"SewageSystem\",\"name\":\"{name}\",\"properties\":{{\"Overflows\":[{{\"Overflow\":\"{overflow}\"}}],\"Pollutants\":[\"COD\"]}},"

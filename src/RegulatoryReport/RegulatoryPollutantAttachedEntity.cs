@@ -355,7 +355,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
                 cfg.SetupNonNullInputWindow(timeSeries).TakeAfter(TimeSpan.FromDays(1)).IncludeBeginningDataSample();
             });    
             // The period is the local calendar year. A 366-day window covers a leap year in full,
-            // and the compute methods then keep only samples up to the same date one year later.
+            // and the compute methods then keep only samples from time up to, not including, the same date one year later.
             YearlyMassTimeSeries = new ScalarTimeSeries(new CodedPeriodicComputeMethod<double>(ComputeYearlyMass), cfg => {
                 cfg.SetupPeriod(new LocalYearlyPeriodicCalendar(cfg.ServiceProvider.GetService<ITimeService>()));
                 // wwtpYearlyConcentrationTimeSeries is listed here so the plant's yearly value is
@@ -756,7 +756,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
         }
 
         /// <summary>
-        /// Divides the yearly mass by the average of the positive volumes up to one year after
+        /// Divides the yearly mass by the average of the positive volumes in the year that starts at
         /// time. The yearly mass is itself an average daily mass, so this gives a volume-weighted
         /// concentration. For example, days (10 at 100) and (20 at 300) give a mass of 3500 and an
         /// average volume of 200, so 17.5, which equals 7000 / 400.
@@ -767,7 +767,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
             if (currentMassSample != null && volumeSamples != null && volumeSamples.Length > 0) {
                 // Zero and negative volumes are excluded so that days without flow do not lower
                 // the average volume.
-                volumeSamples = volumeSamples.Where(sample => sample.Time <= time.AddYears(1)).Where(e => e.Value > 0).ToArray();
+                volumeSamples = volumeSamples.Where(sample => sample.Time >= time && sample.Time < time.AddYears(1)).Where(e => e.Value > 0).ToArray();
                 if (!volumeSamples.Any()) {
                     return InfluxDataSampleHelper.CreateMissing<double>(time);
                 }
@@ -794,8 +794,8 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
         /// <summary>
         /// Yearly mass is the mean of concentration × volume over the days that have both a
         /// concentration and a positive volume at the same timestamp. For example, 1000 and 6000
-        /// give 3500. If no day qualifies, the plant's yearly concentration sample is returned as
-        /// is, with its own validity and quality.
+        /// give 3500. If no day qualifies, the plant's yearly concentration times the average
+        /// positive daily volume is returned, with the plant sample's validity and quality.
         /// </summary>
         DataSample<double> ComputeYearlyMass(TimeSeriesInputsDataSamples dataSamples, DateTime time, IPeriodicComputeContext context) {
             var concentrationSamples = dataSamples.GetNonMissingOrNull(RawDailyConcentrationTimeSeries);
@@ -804,10 +804,9 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
             if (concentrationSamples == null || dailyVolumeSamples == null) {
                 return InfluxDataSampleHelper.CreateMissing<double>(time);
             }
-            // The bound is inclusive, so a sample stamped exactly one year after time is still
-            // counted.
-            concentrationSamples = concentrationSamples.Where(sample => sample.Time <= time.AddYears(1)).ToArray();
-            dailyVolumeSamples = dailyVolumeSamples.Where(sample => sample.Time <= time.AddYears(1)).ToArray();
+            // Only samples within the year that starts at time are counted.
+            concentrationSamples = concentrationSamples.Where(sample => sample.Time >= time && sample.Time < time.AddYears(1)).ToArray();
+            dailyVolumeSamples = dailyVolumeSamples.Where(sample => sample.Time >= time && sample.Time < time.AddYears(1)).ToArray();
 
             int nbSum = 0;
             double sumMass = 0;
@@ -837,10 +836,11 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
             } else {
                 if (wwtpYearlyConcentrationTimeSeries != null) {
                     var fallbackSample = dataSamples.GetNonMissingOrNull(wwtpYearlyConcentrationTimeSeries, time);
-                    if (fallbackSample != null) {
+                    var positiveVolumeSamples = dailyVolumeSamples.Where(e => e.Value > 0).ToArray();
+                    if (fallbackSample != null && positiveVolumeSamples.Any()) {
                         return InfluxDataSampleHelper.CreateRaw<double>(
                                  time,
-                                  fallbackSample.Value,
+                                  fallbackSample.Value * positiveVolumeSamples.Average(e => e.Value),
                                   fallbackSample.IsValid,
                                   fallbackSample.Quality);
                     }
@@ -859,8 +859,8 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
         
         /// <summary>
         /// Same averaging as ComputeYearlyMass, but only over days whose weather matches
-        /// wetWeather. Its no-data fallback is the same plant value, used for both the dry and the
-        /// wet split.
+        /// wetWeather. Its no-data fallback is the same plant value, times the average positive
+        /// volume of the days whose weather matches wetWeather.
         /// </summary>
         DataSample<double> ComputeYearlyWeatherMass(TimeSeriesInputsDataSamples dataSamples, DateTime time, bool wetWeather) {
             var concentrationSamples = dataSamples.GetNonMissingOrNull(RawDailyConcentrationTimeSeries);
@@ -873,8 +873,8 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
                 return InfluxDataSampleHelper.CreateMissing<double>(time);
             }
 
-            concentrationSamples = concentrationSamples.Where(sample => sample.Time <= time.AddYears(1)).ToArray();
-            dailyVolumeSamples = dailyVolumeSamples.Where(sample => sample.Time <= time.AddYears(1)).ToArray();
+            concentrationSamples = concentrationSamples.Where(sample => sample.Time >= time && sample.Time < time.AddYears(1)).ToArray();
+            dailyVolumeSamples = dailyVolumeSamples.Where(sample => sample.Time >= time && sample.Time < time.AddYears(1)).ToArray();
             weatherSamples = weatherSamples.Where(sample => sample.Time <= time.AddYears(1)).ToArray();
 
             int nbSum = 0;
@@ -904,10 +904,11 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport {
             } else {
                 if (wwtpYearlyConcentrationTimeSeries != null) {
                     var fallbackSample = dataSamples.GetNonMissingOrNull(wwtpYearlyConcentrationTimeSeries, time);
-                    if (fallbackSample != null) {
+                    var positiveVolumeSamples = dailyVolumeSamples.Where(e => e.Value > 0 && IsWetWeather(weatherSamples, e.Time) == wetWeather).ToArray();
+                    if (fallbackSample != null && positiveVolumeSamples.Any()) {
                         return InfluxDataSampleHelper.CreateRaw<double>(
                                  time,
-                                  fallbackSample.Value,
+                                  fallbackSample.Value * positiveVolumeSamples.Average(e => e.Value),
                                   fallbackSample.IsValid,
                                   fallbackSample.Quality);
                     }
