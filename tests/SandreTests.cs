@@ -192,6 +192,18 @@ public class SandreTests
     }
 
     [Fact]
+    public async Task AMeasuringPointWithoutSandrePropertiesLeavesTheOthersListed()
+    {
+        var host = Start(Configuration.Select(c => c.Replace("\"MeasuringPoints\":[\"Weir A\"]", "\"MeasuringPoints\":[\"Weir A\",\"Weir B\"]")).Append("""{"type":"Weir","name":"Weir B","parent":"Network"}""").ToArray());
+        await using var web = await Commands.StartWebAsync(host, "http://127.0.0.1:0");
+        using var http = Client(web);
+
+        var points = (await http.GetFromJsonAsync<JsonElement>($"api/sandre/measuring-point?entityId={FolderId}")).GetProperty("measuringPoints");
+
+        Assert.Equal(new[] { "Plant", "Weir A" }, points.EnumerateArray().Select(p => p.GetProperty("structureName").GetString()));
+    }
+
+    [Fact]
     public async Task StructureEventsAreCreatedListedCheckedForConflictsAndDeleted()
     {
         var host = Start(Configuration);

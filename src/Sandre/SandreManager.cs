@@ -143,12 +143,13 @@ public class SandreManager : ISandreManager
         };
 
     /// <summary>
-    /// A weir without the overflow property would fail here, unlike the lock lookup, which checks
-    /// for null.
+    /// A weir without the overflow property or its event series is skipped here, like the lock
+    /// lookup, which checks for null.
     /// </summary>
     static IEnumerable<MeasuringPoint> GetCollectStructureEventTimesSeries(CollectStructure collectStructure)
         => collectStructure.MeasuringPoints
             .OfType<Weir>()
+            .Where(point => point.GetAttachedProperty<SandreOverflowProperties>()?.EventTimeSeries != null)
             .Select(point => new MeasuringPoint
             {
                 EventSeries = point.GetAttachedProperty<SandreOverflowProperties>().EventTimeSeries,
