@@ -368,6 +368,14 @@ public class SandreTests
     }
 
     [Fact]
+    public void AWeirWithoutRainAreaExportsItsOtherAnalysesWithoutRain()
+    {
+        var host = Start(Configuration.Select(c => c.Replace("\"name\":\"Weir A\",\"parent\":\"Network\",", "\"name\":\"Weir A\",")).ToArray());
+
+        Assert.Equal(new[] { "1782 2024-01-01 90 0", "1552 2024-01-01 120 0", "1782 2024-01-02 10 0", "1552 2024-01-02 80 0" }, Analyses(Export(host, Day, Day.AddDays(2)).Element(Fct + "SystemeCollecte")).Where(a => !a.StartsWith("1335", StringComparison.Ordinal)));
+    }
+
+    [Fact]
     public async Task AVariableWithoutParameterFailsTheExport()
     {
         var host = Start(Configuration);

@@ -133,9 +133,9 @@ public class SandreOverflowProperties : SandreProperties
         {
             var rainArea = hierarchyService.GetFirstAncestorUsingDefaultHierarchy<RainArea>(Entity!);
 
-            // Unlike the flowmeter case, a weir with no rain area fails here when rain export is
-            // on.
-            var rainSerie = rainArea!.GetRawRainTimeSeries();
+            // As in the flowmeter case, a weir with no rain area yields no rain series when rain
+            // export is on.
+            var rainSerie = rainArea?.GetRawRainTimeSeries();
 
             var dailyRainAnalyses = BuildRainAnalyses(rainSerie, start, end, entityStore, timeService, dataContainerManager, dataSamplesCommentManager);
 
