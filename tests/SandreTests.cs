@@ -391,6 +391,21 @@ public class SandreTests
     }
 
     [Fact]
+    public async Task AScenarioWithoutIssuerExportsThePlantAnalysesWithoutProducer()
+    {
+        var host = Start(Configuration.Select(c => c.Replace("\"Issuer\":\"Metropole\",", string.Empty)).ToArray());
+        await using var web = await Commands.StartWebAsync(host, "http://127.0.0.1:0");
+        using var http = Client(web);
+
+        var task = await (await http.PostAsJsonAsync("api/sandre/report/download", new { startTime = Day, endTime = Day.AddDays(2), id = host.Store.GetEntities<Scenario>().Single().Id, finality = 1 })).Content.ReadFromJsonAsync<JsonElement>();
+        using var zip = new ZipArchive(await (await http.GetAsync($"api/files/{task.GetProperty("id").GetString()}")).Content.ReadAsStreamAsync());
+        var plant = XDocument.Load(zip.Entries[0].Open()).Root.Element(Fct + "OuvrageDepollution");
+
+        Assert.Equal(new[] { "1552 2024-01-01 5000 0", "1552 2024-01-02 5200 0" }, Analyses(plant));
+        Assert.Empty(plant.Descendants(Fct + "Producteur"));
+    }
+
+    [Fact]
     public void ADayWithSeveralEventSamplesIsFlaggedAsAnError()
     {
         var host = Start(Configuration);

@@ -106,7 +106,7 @@ namespace FendaVia.Influx.Monitoring.Sandre
             }
 
             // Dates use ddMMyyyy, so 5 March 2024 becomes "05032024" in the file name.
-            string fileNameWithoutExt = $"{scenario.Issuer.Code}-{query.StartTime.ToString("ddMMyyyy")}" +
+            string fileNameWithoutExt = $"{scenario.Issuer?.Code}-{query.StartTime.ToString("ddMMyyyy")}" +
                                         $"-{query.EndTime.ToString("ddMMyyyy")}";
 
             // With exactly one structure, the structure code is appended so single-structure
@@ -116,7 +116,7 @@ namespace FendaVia.Influx.Monitoring.Sandre
             {
                 var onts = scenario.Structures[0];
                 fileNameWithoutExt =
-                    $"{scenario.Issuer.Code}-{query.StartTime.ToString("ddMMyyyy")}" +
+                    $"{scenario.Issuer?.Code}-{query.StartTime.ToString("ddMMyyyy")}" +
                     $"-{query.EndTime.ToString("ddMMyyyy")}" +
                     $"-{onts.Code}";
             }

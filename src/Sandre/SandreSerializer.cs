@@ -727,7 +727,7 @@ public class SandreSerializer
                 NomIntervenant = new NomIntervenant { Value = analyse.LabName },
             },
             Parametre = new FctAssainOuvrageDepollutionPointMesurePrlvtAnalyseParametre { CdParametre = new CdParametre { Value = analyse.ParameterCode } },
-            Producteur = new FctAssainOuvrageDepollutionPointMesurePrlvtAnalyseProducteur { CdIntervenant = new CdIntervenant { Value = Scenario.Issuer!.Code, schemeAgencyID = "SIRET" }, NomIntervenant = new NomIntervenant { Value = Scenario.Issuer.Name } },
+            Producteur = Scenario.Issuer == null ? null : new FctAssainOuvrageDepollutionPointMesurePrlvtAnalyseProducteur { CdIntervenant = new CdIntervenant { Value = Scenario.Issuer.Code, schemeAgencyID = "SIRET" }, NomIntervenant = new NomIntervenant { Value = Scenario.Issuer.Name } },
             QualRsAnalyse = new QualRsAnalyse { Value = ParseEnum<CodeType414>(analyse.Quality) },
             StatutRsAnalyse = new StatutRsAnalyse { Value = ParseEnum<CodeType461>(analyse.Status) },
             UniteMesure = new FctAssainOuvrageDepollutionPointMesurePrlvtAnalyseUniteMesure { CdUniteMesure = new CdUniteMesure { Value = analyse.Unit } },
