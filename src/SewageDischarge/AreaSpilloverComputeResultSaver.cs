@@ -122,11 +122,11 @@ internal class AreaSpilloverComputeResultSaver
         await SaveObsResultAsync(timeSeries,result,dispatcher).ConfigureAwait(false);
         
         // Gestion du résultat de prévision
-        if (result is AreaSpilloverForecastComputeResult forecastResult)
+        if (result is AreaSpilloverForecastComputeResult forecastResult && timeSeries != null)
         {
-            // The null-forgiving operator only silences the compiler. A forecast result for an
-            // area without an attached series would fail inside SaveForecastResultAsync.
-            await SaveForecastResultAsync(timeSeries!,forecastResult,dispatcher).ConfigureAwait(false);
+            // A forecast result for an area without an attached series is skipped, as the
+            // observed path skips it.
+            await SaveForecastResultAsync(timeSeries,forecastResult,dispatcher).ConfigureAwait(false);
         }
         
 
