@@ -169,7 +169,7 @@ public class SewageDischargeTests
 
         Assert.Equal(new[] { "added ScalarTimeSeries Upstream.StormWaterSpilledFlow", "added ScalarTimeSeries Upstream.VolumeOfStormWaterSpilledFlow", "deleted ScalarTimeSeries Upstream.SewerNetworkSpilledFlow" }, applied.Split(Environment.NewLine).Select(l => l.Trim()).Where(l => l.Contains(" Upstream.") && !l.Contains("Stored")));
         var flow = Attached(stormOnly, "Upstream", "StormWaterSpilledFlow");
-        Assert.Equal(("Spilled flow", StandardQuantities.FlowSquareMeterPerSecond, "Model"), (flow.Name, flow.Quantity.StandardQuantity, flow.Source.ToString()));
+        Assert.Equal(("Spilled flow", StandardQuantities.FlowCubicMeterPerSecond, "Model"), (flow.Name, flow.Quantity.StandardQuantity, flow.Source.ToString()));
         Assert.Equal(StandardQuantities.VolumeM3, Attached(stormOnly, "Upstream", "VolumeOfStormWaterSpilledFlow").Quantity.StandardQuantity);
     }
 

@@ -47,7 +47,7 @@ public sealed class CollectionSystemAutoConfigurator : IConfigurationVersionAuto
 		}
 
 		var volumeQuantity = context.GetQuantity(StandardQuantities.VolumeM3);
-		var flowQuantity = context.GetQuantity(StandardQuantities.FlowSquareMeterPerSecond);
+		var flowQuantity = context.GetQuantity(StandardQuantities.FlowCubicMeterPerSecond);
 		// Without both quantities the series could not be typed, so no series is added or deleted
 		// at all.
 		if (volumeQuantity is null || flowQuantity is null)

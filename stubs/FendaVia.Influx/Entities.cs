@@ -42,7 +42,7 @@ namespace FendaVia.Influx.Entities
         ExtendedDayCount = 1L << 31,
         ConcentrationMass = 1L << 32,
         FlowConcentration = 1L << 33,
-        FlowSquareMeterPerSecond = 1L << 34,
+        FlowCubicMeterPerSecond = 1L << 34,
         RegulatoryReportsConcentration = 1L << 35,
         RegulatoryReportsMass = 1L << 36,
     }
