@@ -69,7 +69,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             {
                 // An overflow whose flow is null or not a FlowAndVolumesBase yields a null series,
                 // which the aggregation skips.
-                double overflowVolume = await AggregateVolumes(overflows.Select(o => ((FlowAndVolumesBase)o.Flow)?.HourlyVolumeTimeSeries), startTime, endTime, context.SnapshotTime);
+                double overflowVolume = await AggregateVolumes(overflows.Select(o => (o.Flow as FlowAndVolumesBase)?.HourlyVolumeTimeSeries), startTime, endTime, context.SnapshotTime);
 
                 result.Add(DoubleNamedValue.Create(IndicatorsResources.OverflowVolume, overflowVolume, StandardQuantities.Volume));
             }
