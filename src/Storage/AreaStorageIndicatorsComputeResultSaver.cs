@@ -87,22 +87,28 @@ internal static class AreaStorageIndicatorsComputeResultSaver
 		{
 			// store area observed
 			var areaDynamicStoredVolumeSerieObserved = result.Area.GetAttachedScalarTimeSeries(AreaEntityAutoConfigurator.AreaDynamicStoredVolumeTag);
-			// Unlike the cleanup path, the attached series is not checked for null here.
-			await areaDynamicStoredVolumeSerieObserved.SaveDataSamplesAsync(result.DynamicStoredVolumeSamples.ToList(), cancellationToken)
-				.ConfigureAwait(false);
+			// Like the cleanup path, an area without the attached series is skipped.
+			if (areaDynamicStoredVolumeSerieObserved != null)
+			{
+				await areaDynamicStoredVolumeSerieObserved.SaveDataSamplesAsync(result.DynamicStoredVolumeSamples.ToList(), cancellationToken)
+					.ConfigureAwait(false);
 
-			// The dispatcher is notified only after the save has completed.
-			dispatcher.AppendObservedCompute(result.DynamicStoredVolumeSamples, areaDynamicStoredVolumeSerieObserved);
+				// The dispatcher is notified only after the save has completed.
+				dispatcher.AppendObservedCompute(result.DynamicStoredVolumeSamples, areaDynamicStoredVolumeSerieObserved);
+			}
 		}
 
 		if (result.MaximumStoredVolumeSamples != null && result.MaximumStoredVolumeSamples.Any())
 		{
 			// store area observed
 			var areaMaximumStoredVolumeSerieObserved = result.Area.GetAttachedScalarTimeSeries(AreaEntityAutoConfigurator.AreaMaxStoredVolumeTag);
-			await areaMaximumStoredVolumeSerieObserved.SaveDataSamplesAsync(result.MaximumStoredVolumeSamples.ToList(), cancellationToken)
-				.ConfigureAwait(false);
+			if (areaMaximumStoredVolumeSerieObserved != null)
+			{
+				await areaMaximumStoredVolumeSerieObserved.SaveDataSamplesAsync(result.MaximumStoredVolumeSamples.ToList(), cancellationToken)
+					.ConfigureAwait(false);
 
-			dispatcher.AppendObservedCompute(result.MaximumStoredVolumeSamples, areaMaximumStoredVolumeSerieObserved);
+				dispatcher.AppendObservedCompute(result.MaximumStoredVolumeSamples, areaMaximumStoredVolumeSerieObserved);
+			}
 		}
 	}
 
@@ -119,6 +125,7 @@ internal static class AreaStorageIndicatorsComputeResultSaver
 		{
 			var areaDynamicStoredVolumeSerieObserved = result.Area.GetAttachedScalarTimeSeries(AreaEntityAutoConfigurator.AreaDynamicStoredVolumeTag);
 
+			if (areaDynamicStoredVolumeSerieObserved != null)
 			foreach (var forecast in result.DynamicStoredVolumeForecastSamples)
 			{
 				await areaDynamicStoredVolumeSerieObserved.SaveForecastDataSamplesAsync(forecast, cancellationToken)
@@ -132,6 +139,7 @@ internal static class AreaStorageIndicatorsComputeResultSaver
 		{
 			var areaMaximumStoredVolumeSerieObserved = result.Area.GetAttachedScalarTimeSeries(AreaEntityAutoConfigurator.AreaMaxStoredVolumeTag);
 
+			if (areaMaximumStoredVolumeSerieObserved != null)
 			foreach (var forecast in result.MaximumStoredVolumeForecastSamples)
 			{
 				await areaMaximumStoredVolumeSerieObserved.SaveForecastDataSamplesAsync(forecast, cancellationToken)
