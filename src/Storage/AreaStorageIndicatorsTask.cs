@@ -86,6 +86,7 @@ internal class AreaStorageIndicatorsTask : ITask
         var hierarchyService = entityStore.GetService<IHierarchyService>();
         var distributionPipelineCollectionSystems = new List<IArea>();
         distributionPipelineCollectionSystems.AddRange(entityStore.GetEntities<CollectionSystemBase>());
+        var dependencies = new List<AreaIndicatorsComputationDependency>();
         foreach (var area in distributionPipelineCollectionSystems)
         {
             var storageTanks = hierarchyService.GetDescendantsUsingDefaultHierarchyAndRightsFilter<StorageTank>(area.Id);
@@ -95,14 +96,14 @@ internal class AreaStorageIndicatorsTask : ITask
                 // A tank without core indicator properties gets a threshold of zero.
                 var thresholdPercentage = indicators?.Threshold ?? default;
 
-                this.computationDependencies.AddRange(
+                dependencies.AddRange(
                     GetDependenciesFromStorageTank(storageTank, area, thresholdPercentage, settingsService));
             }
         }
 
-        // Dependencies accumulate across calls, so Distinct keeps repeated registration from
-        // duplicating entries. Record equality compares area, series, threshold and type.
-        this.computationDependencies = this.computationDependencies.Distinct().ToList();
+        // Dependencies are rebuilt on each call, and Distinct drops repeated entries. Record
+        // equality compares area, series, threshold and type.
+        this.computationDependencies = dependencies.Distinct().ToList();
         // A series may back both observed and forecast entries, so it is registered with the
         // tracker only once.
         return this.computationDependencies.Select(dependency => dependency.VolumeSeries).Distinct();
