@@ -261,10 +261,10 @@ public class ComputeMethodTests
     {
         var host = StartComputed("{\"series\":\"A/Volume\",\"method\":\"FlowToVolume\",\"properties\":{\"TimeUnit\":\"Minutes\",\"AggregationPeriod\":\"01:00:00\"},\"inputs\":{\"InputTimeSeries\":\"A/FlowTimeSeries\"}}");
 
-        string volume = await Run(host, "series", "A", "Volume", "2024-01-01T01:00:00Z", "2024-01-01T03:00:00Z");
+        string volume = await Run(host, "series", "A", "Volume", "2024-01-01T00:00:00Z", "2024-01-01T02:00:00Z");
 
-        // 2/min for 30 min and 4/min for 30 min in the first hour; 6/min for the second; stamped at each period's end.
-        Assert.Equal("A.Volume \"Volume\" computed by FlowToVolume\n  2024-01-01T01:00:00Z 180\n  2024-01-01T02:00:00Z 360\n", volume.Replace("\r", string.Empty));
+        // 2/min for 30 min and 4/min for 30 min in the first hour; 6/min for the second; stamped at each period's start.
+        Assert.Equal("A.Volume \"Volume\" computed by FlowToVolume\n  2024-01-01T00:00:00Z 180\n  2024-01-01T01:00:00Z 360\n", volume.Replace("\r", string.Empty));
     }
 
     [Fact]
@@ -318,6 +318,21 @@ public class GeneralComposerTests
         Assert.Contains("range 2..6 with lines P1", client);
         // Expected hours are drawn in seconds.
         Assert.Contains("range 3600..7200 with lines P1", client);
+        Assert.Contains("series Measured. D.O.F.V [Area]: 240 at 2024-01-01T00:00:00Z", client);
+    }
+
+    [Fact]
+    public async Task PumpingStationComposerSkipsExternalFlowsWithoutSeries()
+    {
+        var host = Start(
+            "{\"type\":\"RainArea\",\"name\":\"Area\"}",
+            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"series\":{\"MeasuredOutcomingFlow.FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",10]],\"MeasuredOutcomingFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]]}}");
+        var station = (PumpingStation)host.Store.Find("PS");
+        station.ExternalFlowAndVolumes.Add(new ExternalFlowAndVolumes { FlowAndVolumesType = FlowAndVolumesType.Incoming });
+        station.ExternalFlowAndVolumes.Add(new ExternalFlowAndVolumes { FlowAndVolumesType = FlowAndVolumesType.Outgoing });
+
+        string client = (await Run(host, "client", "PS", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
+
         Assert.Contains("series Measured. D.O.F.V [Area]: 240 at 2024-01-01T00:00:00Z", client);
     }
 

@@ -192,6 +192,18 @@ public class SandreTests
     }
 
     [Fact]
+    public async Task AMeasuringPointWithoutSandrePropertiesLeavesTheOthersListed()
+    {
+        var host = Start(Configuration.Select(c => c.Replace("\"MeasuringPoints\":[\"Weir A\"]", "\"MeasuringPoints\":[\"Weir A\",\"Weir B\"]")).Append("""{"type":"Weir","name":"Weir B","parent":"Network"}""").ToArray());
+        await using var web = await Commands.StartWebAsync(host, "http://127.0.0.1:0");
+        using var http = Client(web);
+
+        var points = (await http.GetFromJsonAsync<JsonElement>($"api/sandre/measuring-point?entityId={FolderId}")).GetProperty("measuringPoints");
+
+        Assert.Equal(new[] { "Plant", "Weir A" }, points.EnumerateArray().Select(p => p.GetProperty("structureName").GetString()));
+    }
+
+    [Fact]
     public async Task StructureEventsAreCreatedListedCheckedForConflictsAndDeleted()
     {
         var host = Start(Configuration);
@@ -356,6 +368,14 @@ public class SandreTests
     }
 
     [Fact]
+    public void AWeirWithoutRainAreaExportsItsOtherAnalysesWithoutRain()
+    {
+        var host = Start(Configuration.Select(c => c.Replace("\"name\":\"Weir A\",\"parent\":\"Network\",", "\"name\":\"Weir A\",")).ToArray());
+
+        Assert.Equal(new[] { "1782 2024-01-01 90 0", "1552 2024-01-01 120 0", "1782 2024-01-02 10 0", "1552 2024-01-02 80 0" }, Analyses(Export(host, Day, Day.AddDays(2)).Element(Fct + "SystemeCollecte")).Where(a => !a.StartsWith("1335", StringComparison.Ordinal)));
+    }
+
+    [Fact]
     public async Task AVariableWithoutParameterFailsTheExport()
     {
         var host = Start(Configuration);
@@ -368,6 +388,21 @@ public class SandreTests
 
         Assert.Equal(HttpStatusCode.InternalServerError, file.StatusCode);
         Assert.Contains(Text("MissingSandreParameterExceptionMessage"), await file.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task AScenarioWithoutIssuerExportsThePlantAnalysesWithoutProducer()
+    {
+        var host = Start(Configuration.Select(c => c.Replace("\"Issuer\":\"Metropole\",", string.Empty)).ToArray());
+        await using var web = await Commands.StartWebAsync(host, "http://127.0.0.1:0");
+        using var http = Client(web);
+
+        var task = await (await http.PostAsJsonAsync("api/sandre/report/download", new { startTime = Day, endTime = Day.AddDays(2), id = host.Store.GetEntities<Scenario>().Single().Id, finality = 1 })).Content.ReadFromJsonAsync<JsonElement>();
+        using var zip = new ZipArchive(await (await http.GetAsync($"api/files/{task.GetProperty("id").GetString()}")).Content.ReadAsStreamAsync());
+        var plant = XDocument.Load(zip.Entries[0].Open()).Root.Element(Fct + "OuvrageDepollution");
+
+        Assert.Equal(new[] { "1552 2024-01-01 5000 0", "1552 2024-01-02 5200 0" }, Analyses(plant));
+        Assert.Empty(plant.Descendants(Fct + "Producteur"));
     }
 
     [Fact]

@@ -267,7 +267,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
                     () => new PeriodicAggregation
                     {
                         InputTimeSeries = parentOverflow.FlowTimeSeries,
-                        ContinuityThreshold = TimeSpan.FromDays(1),
+                        ContinuityThreshold = this.IntegrationContinuityThreshold,
                         ComputePeriod = TimeSpan.FromDays(1),
                         AggregationFunction = PeriodicAggregationFunction.Integration,
                         DataOffset = 0,
@@ -372,6 +372,11 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
             if (this.WeatherContextTimeSeries != null)
             {
                 return this.WeatherContextTimeSeries;
+            }
+
+            if (owner == null)
+            {
+                return null;
             }
 
             var weatherSeries = FindWeatherTimeSeriesFromCollectionSewageSystem(entities, owner);
