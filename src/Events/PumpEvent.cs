@@ -69,7 +69,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			foreach (var station in store.Entities.OfType<IPumpingStation>())
 			{
 				// Stations with no pumps, or a null pump list, are skipped below.
-				var pumps = station.Pumps?.Select(p => p as Pump)as IEnumerable<Pump>;
+				var pumps = station.Pumps?.Select(p => p as Pump);
 				if (pumps?.Any() == true)
 				{
 					IntializeEntityEventDependencies(pumps, station, pumpingModels, dependencies);

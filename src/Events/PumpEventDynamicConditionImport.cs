@@ -58,7 +58,7 @@ public class PumpEventDynamicConditionImport : InfluxEntity, IAssetSynchronizati
 					// clones with at least one new range are returned as updated.
 					var updatedEntity = pump.DeepCloneByPreservingReferences();
 
-					var pumpEventSettings = ((InfluxEntity)updatedEntity).GetAttachedProperty<PumpEventSettings>();
+					var pumpEventSettings = updatedEntity.GetAttachedProperty<PumpEventSettings>();
 
 					if (pumpEventSettings != null)
 					{
