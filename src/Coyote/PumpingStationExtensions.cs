@@ -72,7 +72,7 @@ internal class PumpingStationExtensions : IClientEntityDetailsContent, IClientEn
         // Add max flow capacity line
         double maxFlow = pump.MaxFlowCapacity;
         // The eight-digit colour carries an alpha component, so the line is drawn translucent.
-        pumpChartGroup.AddLineAnnotation(maxFlow, string.Empty, "#00800040");
+        pumpChartGroup.AddLineAnnotation(maxFlow, string.Empty, Consts.GreenHexCode);
     }
 
     private static void AddNominalFlowRangeAnnotation(ChartGroup group, Pump pump, ChartGroup pumpChartGroup, PumpEventSettings pumpEventSettings)

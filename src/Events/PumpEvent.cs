@@ -264,7 +264,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			{
 				// This is a translucent green band between the bounds already resolved for the
 				// event's start time.
-				group.AddRangeAnnotation(min, max, "", "#00800040");
+				group.AddRangeAnnotation(min, max, "", Consts.GreenHexCode);
 			}
 			if (pumpEventSettings.ExpectedDailyStart is PumpEventDynamicConditionBetween potentialSetting)
 			{

@@ -62,8 +62,8 @@ public class PumpEventDynamicConditionBetween : PumpEventConditionBase
     {
         // Both thresholds use the same translucent fill so the band between them reads as one
         // normal range.
-        group.AddTimeSeries(this.MinimumTimeSeries, ChartDataStyleType.NormalDeviationRange, ChartSerieType.Area, "#00800040", chartLineOpacity, EventsResourcesUI.MinimumThreshold, true);
-        group.AddTimeSeries(this.MaximumTimeSeries, ChartDataStyleType.NormalDeviationRange, ChartSerieType.Area, "#00800040", chartLineOpacity, EventsResourcesUI.MaximumThreshold, true);
+        group.AddTimeSeries(this.MinimumTimeSeries, ChartDataStyleType.NormalDeviationRange, ChartSerieType.Area, Consts.GreenHexCode, chartLineOpacity, EventsResourcesUI.MinimumThreshold, true);
+        group.AddTimeSeries(this.MaximumTimeSeries, ChartDataStyleType.NormalDeviationRange, ChartSerieType.Area, Consts.GreenHexCode, chartLineOpacity, EventsResourcesUI.MaximumThreshold, true);
     }
 
     public override double? GetMinimum(DateTime time)

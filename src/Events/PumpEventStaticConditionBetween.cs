@@ -33,7 +33,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			ValidationHelper.IsNotNull(maxRange, null);
 			ValidationHelper.IsNotNull(group, null);
 
-			group.AddRangeAnnotationWithLines(minRange(Minimum), maxRange(Maximum), lineName, "#00800040", "#00800040");
+			group.AddRangeAnnotationWithLines(minRange(Minimum), maxRange(Maximum), lineName, Consts.GreenHexCode, Consts.GreenHexCode);
 		}
 
 		public void AddRangeAnnotationToChartGroup(ChartGroup group, Func<double, double> minRange, Func<double, double> maxRange, string lineName)
@@ -42,7 +42,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			ValidationHelper.IsNotNull(maxRange, null);
 			ValidationHelper.IsNotNull(group, null);
 
-			group.AddRangeAnnotation(minRange(Minimum), maxRange(Maximum), lineName, "#00800040", (Quantity)null);
+			group.AddRangeAnnotation(minRange(Minimum), maxRange(Maximum), lineName, Consts.GreenHexCode, (Quantity)null);
 		}
 
 		public override double? GetMinimum(DateTime time) => Minimum;
