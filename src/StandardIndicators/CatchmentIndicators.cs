@@ -56,7 +56,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
 
 			// The steady series is found by its attached name; if it or the drained series is
 			// absent, both sample lists stay empty and every interval comes out missing.
-			ScalarTimeSeries ts = instance.GetAttachedScalarTimeSeries("SteadyVolumeTimeSeries");
+			ScalarTimeSeries ts = instance.GetAttachedScalarTimeSeries(Consts.SteadyVolumeTimeSeriesTagName);
 			ScalarTimeSeries drainedVolume = instance.GetDrainVolumeTimeSeries();
 
 			List<DataSample<double>> steadySamples = new List<DataSample<double>>();
