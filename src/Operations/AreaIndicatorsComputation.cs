@@ -241,9 +241,9 @@ public static class AreaIndicatorsComputation
 
                 // Values are divided by 1000 so that metres show as kilometres with two decimals.
                 // For example, 2500 m shows as "2.50 km".
-                row.AddValuesWithFormat("{0:N2} km", plannedOperations / 1000.0);
-                row.AddValuesWithFormat("{0:N2} km", completedOperations / 1000.0);
-                row.AddValuesWithFormat("{0:N2} km", correctiveOperations / 1000.0);
+                row.AddValuesWithFormat(OperationIndicatorHelper.LengthFormat, plannedOperations / 1000.0);
+                row.AddValuesWithFormat(OperationIndicatorHelper.LengthFormat, completedOperations / 1000.0);
+                row.AddValuesWithFormat(OperationIndicatorHelper.LengthFormat, correctiveOperations / 1000.0);
                 // The argument order matters: the first value is the numerator, so this is
                 // completed over planned.
                 row.AddRatio(completedOperations, plannedOperations);
@@ -274,17 +274,17 @@ public static class AreaIndicatorsComputation
     /// </summary>
     internal static Task<TableValues> ComputeSumAggregationOperationsByArea(IArea instance, IIndicatorComputeContext context, TaskType? type = null)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsByArea, "{0:N0}", type);
+        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsByArea, OperationIndicatorHelper.NumberOfOperationsFormat, type);
     }
 
     internal static Task<TableValues> ComputeCleanSumAggregationOperationsByArea(IArea instance, IIndicatorComputeContext context)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsByArea, "{0:N0}", TaskType.Cleaning);
+        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsByArea, OperationIndicatorHelper.NumberOfOperationsFormat, TaskType.Cleaning);
     }
 
     internal static Task<TableValues> ComputeInspectSumAggregationOperationsByArea(IArea instance, IIndicatorComputeContext context)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsByArea, "{0:N0}", TaskType.Inspection);
+        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsByArea, OperationIndicatorHelper.NumberOfOperationsFormat, TaskType.Inspection);
     }
 
     /// <summary>
@@ -292,32 +292,32 @@ public static class AreaIndicatorsComputation
     /// </summary>
     internal static Task<TableValues> ComputeSumAggregationOperationsLengthByArea(IArea instance, IIndicatorComputeContext context, TaskType? type = null)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsLengthByArea, "{0:N2} km", type);
+        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsLengthByArea, OperationIndicatorHelper.LengthFormat, type);
     }
 
     internal static Task<TableValues> ComputeCleanSumAggregationOperationsLengthByArea(IArea instance, IIndicatorComputeContext context)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsLengthByArea, "{0:N2} km", TaskType.Cleaning);
+        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsLengthByArea, OperationIndicatorHelper.LengthFormat, TaskType.Cleaning);
     }
 
     internal static Task<TableValues> ComputeInspectSumAggregationOperationsLengthByArea(IArea instance, IIndicatorComputeContext context)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsLengthByArea, "{0:N2} km", TaskType.Inspection);
+        return ComputeIndicator(instance, context, ComputeSumAggregationOperationsLengthByArea, OperationIndicatorHelper.LengthFormat, TaskType.Inspection);
     }
 
     internal static Task<TableValues> ComputeSumAggregationInterventionsByArea(IArea instance, IIndicatorComputeContext context)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationInterventionsByArea, "{0:N0}");
+        return ComputeIndicator(instance, context, ComputeSumAggregationInterventionsByArea, OperationIndicatorHelper.NumberOfOperationsFormat);
     }
 
     internal static Task<TableValues> ComputeCleanSumAggregationInterventionsByArea(IArea instance, IIndicatorComputeContext context)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationInterventionsByArea, "{0:N0}", TaskType.Cleaning);
+        return ComputeIndicator(instance, context, ComputeSumAggregationInterventionsByArea, OperationIndicatorHelper.NumberOfOperationsFormat, TaskType.Cleaning);
     }
 
     internal static Task<TableValues> ComputeInspectSumAggregationInterventionsByArea(IArea instance, IIndicatorComputeContext context)
     {
-        return ComputeIndicator(instance, context, ComputeSumAggregationInterventionsByArea, "{0:N0}", TaskType.Inspection);
+        return ComputeIndicator(instance, context, ComputeSumAggregationInterventionsByArea, OperationIndicatorHelper.NumberOfOperationsFormat, TaskType.Inspection);
     }
 
     /// <summary>

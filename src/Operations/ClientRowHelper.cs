@@ -20,6 +20,6 @@ public static class ClientRowHelper
         if (dividend == 0 || divider == 0)
             row.AddText (string.Format ("{0}/{1}", Math.Round (dividend), Math.Round (divider)));
         else
-            row.AddValuesWithFormat ("{0:N2}", dividend / divider);
+            row.AddValuesWithFormat (OperationIndicatorHelper.RatioFormat, dividend / divider);
     }
 }
