@@ -348,7 +348,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
         /// <param name="entities">Candidate entities</param>
         /// <returns>Matching mapping</returns>
         private AttachedEntityMapping<WasteWaterTreatmentPlant> GetMapping(IEnumerable<EntityBase> entities) =>
-            entities.OfType<AttachedEntityMapping<WasteWaterTreatmentPlant>>().SingleOrDefault(mapping => (mapping.AttachedEntityId == Id) && (mapping.Tag == "RegulatoryReports"));
+            entities.OfType<AttachedEntityMapping<WasteWaterTreatmentPlant>>().SingleOrDefault(mapping => (mapping.AttachedEntityId == Id) && (mapping.Tag == RegulatorEntityExtension.RegulatoryTag));
     }
     #endregion
 }

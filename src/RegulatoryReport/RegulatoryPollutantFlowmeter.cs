@@ -48,7 +48,7 @@ public class RegulatoryPollutantFlowmeter : RegulatoryPollutantAttachedEntity<Fl
 
         if (mapping == null)
         {
-            throw new NotSupportedException($"No attached entity was found for entity \"{this.Name}\" and tag \"{"RegulatoryReports"}\"");
+            throw new NotSupportedException($"No attached entity was found for entity \"{this.Name}\" and tag \"{RegulatorEntityExtension.RegulatoryTag}\"");
         }
 
         this.regulatoryFlowMeter = mapping.Entity;
@@ -66,7 +66,7 @@ public class RegulatoryPollutantFlowmeter : RegulatoryPollutantAttachedEntity<Fl
 
         if (mapping == null)
         {
-            throw new NotSupportedException($"No attached entity was found for entity \"{this.Name}\" and tag \"{"RegulatoryReports"}\"");
+            throw new NotSupportedException($"No attached entity was found for entity \"{this.Name}\" and tag \"{RegulatorEntityExtension.RegulatoryTag}\"");
         }
 
         this.regulatoryFlowMeter = mapping.Entity;
@@ -85,6 +85,6 @@ public class RegulatoryPollutantFlowmeter : RegulatoryPollutantAttachedEntity<Fl
     private AttachedEntityMapping<RegulatoryFlowmeter>? GetMapping(IEnumerable<EntityBase> entities)
     {
         return entities.OfType<AttachedEntityMapping<RegulatoryFlowmeter>>()
-                    .SingleOrDefault(mapping => mapping.OwnerEntity == this.Parent && mapping.Tag == "RegulatoryReports");
+                    .SingleOrDefault(mapping => mapping.OwnerEntity == this.Parent && mapping.Tag == RegulatorEntityExtension.RegulatoryTag);
     }
 }

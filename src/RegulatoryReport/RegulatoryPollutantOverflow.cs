@@ -109,7 +109,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
         /// <param name="entities">Candidate entities</param>
         /// <returns>Matching mapping</returns>
         private AttachedEntityMapping<RegulatoryOverflow> GetMapping(IEnumerable<EntityBase> entities) =>
-            entities.OfType<AttachedEntityMapping<RegulatoryOverflow>>().SingleOrDefault(mapping => (mapping.OwnerEntity == Parent) && (mapping.Tag == "RegulatoryReports"));
+            entities.OfType<AttachedEntityMapping<RegulatoryOverflow>>().SingleOrDefault(mapping => (mapping.OwnerEntity == Parent) && (mapping.Tag == RegulatorEntityExtension.RegulatoryTag));
         #endregion
     }
 }

@@ -342,7 +342,7 @@ public class RegulatoryPollutantWasteWaterTreatmentPlant : InfluxEntity
         owner = GetMapping(entities, Pollutant!);
         if (owner == null)
         {
-            throw new NotSupportedException($"No treatment plant was found for entity \"{Name}\" and tag \"{"RegulatoryReports"}\"");
+            throw new NotSupportedException($"No treatment plant was found for entity \"{Name}\" and tag \"{RegulatorEntityExtension.RegulatoryTag}\"");
         }
 
         // Extraction must run before any registration below, because the dependency arrays are
@@ -410,7 +410,7 @@ public class RegulatoryPollutantWasteWaterTreatmentPlant : InfluxEntity
             // Pollutant must be set before extraction; the null-forgiving operator means a null
             // pollutant throws here.
             var pollutantTagName = Pollutant!.GetRegulatoryTag();
-            var regulatoryTagName = "RegulatoryReports";
+            var regulatoryTagName = RegulatorEntityExtension.RegulatoryTag;
 
             if (entity is FlowMeter)
             {

@@ -376,7 +376,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
             // upstream totals.
             var upstreamMapping = entities
                 .OfType<AttachedEntityMapping<RegulatoryOverflow>>()
-                .SingleOrDefault(e => e.Tag == "RegulatoryReports" && e.OwnerEntity == overflow);
+                .SingleOrDefault(e => e.Tag == RegulatorEntityExtension.RegulatoryTag && e.OwnerEntity == overflow);
 
             if (upstreamMapping != null)
             {
@@ -412,7 +412,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
         {
             var flowMetermapping = allEntities
                 .OfType<AttachedEntityMapping<RegulatoryFlowmeter>>()
-                .SingleOrDefault(e => e.Tag == "RegulatoryReports" && e.OwnerEntity == flowmeter);
+                .SingleOrDefault(e => e.Tag == RegulatorEntityExtension.RegulatoryTag && e.OwnerEntity == flowmeter);
             if (flowMetermapping != null)
             {
                 regulatoryFlowmeters.Add(flowMetermapping.Entity);
@@ -544,7 +544,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
     {
         var mapping = entities
             .OfType<AttachedEntityMapping<RegulatoryFlowmeter>>()
-            .SingleOrDefault(mapping => mapping.AttachedEntityId == Id && mapping.Tag == "RegulatoryReports");
+            .SingleOrDefault(mapping => mapping.AttachedEntityId == Id && mapping.Tag == RegulatorEntityExtension.RegulatoryTag);
         if (mapping == null)
         {
             throw new NotImplementedException("The entity associated with " + Name + " is not an overflow");
@@ -562,7 +562,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
         return entities
             .OfType<AttachedEntityMapping<RegulatoryWasteWaterTreatmentPlant>>()
             .SingleOrDefault(mapping =>
-                mapping.Tag == "RegulatoryReports"
+                mapping.Tag == RegulatorEntityExtension.RegulatoryTag
                 && mapping.AttachedEntityId == Id);
     }
     
