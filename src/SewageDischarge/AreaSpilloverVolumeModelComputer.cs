@@ -18,12 +18,12 @@ internal class AreaSpilloverVolumeModelComputer : AreaSpilloverVolumeComputerBas
     /// </summary>
     private readonly Dictionary<string, string> modelFlowTypeToFlowObservedType = new()
     {
-        { "StormWaterSpilledFlowModelType", "StormWaterSpilledFlowType"},
-        { "StormWaterModelSpilledFlowModelType", "StormWaterModelSpilledFlowType"},
-        { "SewerNetworkSpilledFlowModelType", "SewerNetworkSpilledFlowType"},
-        { "SewerNetworkModelSpilledFlowModelType", "SewerNetworkModelSpilledFlowType"},
-        { "WaterResourceSpilledFlowModelType", "WaterResourceSpilledFlowType"},
-        { "WaterResourceModelSpilledFlowModelType", "WaterResourceModelSpilledFlowType"},
+        { Constants.StormWaterSpilledFlowModelType, Constants.StormWaterSpilledFlowType},
+        { Constants.StormWaterModelSpilledFlowModelType, Constants.StormWaterModelSpilledFlowType},
+        { Constants.SewerNetworkSpilledFlowModelType, Constants.SewerNetworkSpilledFlowType},
+        { Constants.SewerNetworkModelSpilledFlowModelType, Constants.SewerNetworkModelSpilledFlowType},
+        { Constants.WaterResourceSpilledFlowModelType, Constants.WaterResourceSpilledFlowType},
+        { Constants.WaterResourceModelSpilledFlowModelType, Constants.WaterResourceModelSpilledFlowType},
     };
 
     private readonly Execution.IExecutionEntityStore entityStore;
