@@ -29,38 +29,38 @@ namespace FendaVia.Influx.Monitoring.ECP
 
 			// Minimum flow is registered twice, as a scalar aggregated per day and as an instant
 			// value, and both share one display name.
-			ScalarIndicator areaMinimumFlowMediumIndicator = ScalarIndicator.Create<CollectionSystemBase>("AreaMinimumFlow", LocalizableString.FromResource(() => IndicatorResources.MinimumFlow),
+			ScalarIndicator areaMinimumFlowMediumIndicator = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaMinimumFlow, LocalizableString.FromResource(() => IndicatorResources.MinimumFlow),
 				StandardQuantities.Flow, AreaIndicatorsComputation.ComputeAreaMinimumFlow);
 			areaMinimumFlowMediumIndicator.DefaultAggregationPeriod = daySpan;
 			indicatorManager.Register(areaMinimumFlowMediumIndicator);
 
-			InstantIndicator areaMinimumFlowInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaInstantMinimumFlow", LocalizableString.FromResource(() => IndicatorResources.MinimumFlow),
+			InstantIndicator areaMinimumFlowInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaInstantMinimumFlow, LocalizableString.FromResource(() => IndicatorResources.MinimumFlow),
 				StandardQuantities.Flow, AreaIndicatorsComputation.ComputeAreaInstantMinimumFlow);
 			indicatorManager.Register(areaMinimumFlowInstantIndicator);
 
 			// Each volume below follows the same pattern: a daily scalar indicator plus an instant
 			// twin computed by the matching Instant method.
-			ScalarIndicator areaProducedVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>("AreaProducedVolume", LocalizableString.FromResource(() => IndicatorResources.ProducedVolume),
+			ScalarIndicator areaProducedVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaProducedVolume, LocalizableString.FromResource(() => IndicatorResources.ProducedVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaProducedVolume);
 			areaProducedVolumeIndicator.DefaultAggregationPeriod = daySpan;
 			indicatorManager.Register(areaProducedVolumeIndicator);
 
-			InstantIndicator areaProducedVolumeInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaInstantProducedVolume", LocalizableString.FromResource(() => IndicatorResources.ProducedVolume),
+			InstantIndicator areaProducedVolumeInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaInstantProducedVolume, LocalizableString.FromResource(() => IndicatorResources.ProducedVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaInstantProducedVolume);
 			indicatorManager.Register(areaProducedVolumeInstantIndicator);
 
-			ScalarIndicator areaEcpVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>("AreaECPVolume", LocalizableString.FromResource(() => IndicatorResources.ECPVolume),
+			ScalarIndicator areaEcpVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaECPVolume, LocalizableString.FromResource(() => IndicatorResources.ECPVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaECPVolume);
 			areaEcpVolumeIndicator.DefaultAggregationPeriod = daySpan;
 			indicatorManager.Register(areaEcpVolumeIndicator);
 
-			InstantIndicator areaEcpInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaInstantECPVolume", LocalizableString.FromResource(() => IndicatorResources.ECPVolume),
+			InstantIndicator areaEcpInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaInstantECPVolume, LocalizableString.FromResource(() => IndicatorResources.ECPVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaInstantECPVolume);
 			indicatorManager.Register(areaEcpInstantIndicator);
 
 			// The validation status takes no quantity argument, and no aggregation period is set
 			// for it.
-			ScalarIndicator areaEcpStatusIndicator = ScalarIndicator.Create<CollectionSystemBase>("AreaECPVolumesValidationStatus", LocalizableString.FromResource(() => IndicatorResources.ECPVolumesValidationStatus),
+			ScalarIndicator areaEcpStatusIndicator = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaECPVolumesValidationStatus, LocalizableString.FromResource(() => IndicatorResources.ECPVolumesValidationStatus),
 				AreaIndicatorsComputation.ComputeAreaECPVolumesValidationStatusAsync);
 			indicatorManager.Register(areaEcpStatusIndicator);
 
@@ -68,64 +68,64 @@ namespace FendaVia.Influx.Monitoring.ECP
 				AreaIndicatorsComputation.ComputeAreaInstantECPVolumesValidationStatusAsync);
 			indicatorManager.Register(areaEcpInstantStatusIndicator);
 
-			ScalarIndicator areaWasteWaterVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>("AreaWasteWaterVolume", LocalizableString.FromResource(() => IndicatorResources.WasteWaterVolume),
+			ScalarIndicator areaWasteWaterVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaWasteWaterVolume, LocalizableString.FromResource(() => IndicatorResources.WasteWaterVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaWasteWaterVolume);
 			areaWasteWaterVolumeIndicator.DefaultAggregationPeriod = daySpan;
 			indicatorManager.Register(areaWasteWaterVolumeIndicator);
 
-			InstantIndicator areaWasteWaterVolumeInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaInstantWasteWaterVolume", LocalizableString.FromResource(() => IndicatorResources.WasteWaterVolume),
+			InstantIndicator areaWasteWaterVolumeInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaInstantWasteWaterVolume, LocalizableString.FromResource(() => IndicatorResources.WasteWaterVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaInstantWasteWaterVolume);
 			indicatorManager.Register(areaWasteWaterVolumeInstantIndicator);
 
-			ScalarIndicator areaEcpmVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>("AreaECPMVolume", LocalizableString.FromResource(() => IndicatorResources.ECPMVolume),
+			ScalarIndicator areaEcpmVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaECPMVolume, LocalizableString.FromResource(() => IndicatorResources.ECPMVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaECPMVolume);
 			areaEcpmVolumeIndicator.DefaultAggregationPeriod = daySpan;
 			indicatorManager.Register(areaEcpmVolumeIndicator);
 
-			InstantIndicator areaEcpmInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaInstantECPMVolume", LocalizableString.FromResource(() => IndicatorResources.ECPMVolume),
+			InstantIndicator areaEcpmInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaInstantECPMVolume, LocalizableString.FromResource(() => IndicatorResources.ECPMVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaInstantECPMVolume);
 			indicatorManager.Register(areaEcpmInstantIndicator);
 
 			// The three ratios are instant-only and expressed in percent.
-			InstantIndicator parasiticClearWaterVolumeRatioIndicator = InstantIndicator.Create<CollectionSystemBase>("ParasiticClearWaterVolumeRatio", LocalizableString.FromResource(() => IndicatorResources.ParasiticClearWaterVolumeRatio),
+			InstantIndicator parasiticClearWaterVolumeRatioIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.ParasiticClearWaterVolumeRatio, LocalizableString.FromResource(() => IndicatorResources.ParasiticClearWaterVolumeRatio),
 				StandardQuantities.Percent, AreaIndicatorsComputation.ComputeParasiticClearWaterVolumeRatio);
 			indicatorManager.Register(parasiticClearWaterVolumeRatioIndicator);
 
-			InstantIndicator wasteWaterVolumeRatioIndicator = InstantIndicator.Create<CollectionSystemBase>("WasteWaterVolumeRatio", LocalizableString.FromResource(() => IndicatorResources.WasteWaterVolumeRatio),
+			InstantIndicator wasteWaterVolumeRatioIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.WasteWaterVolumeRatio, LocalizableString.FromResource(() => IndicatorResources.WasteWaterVolumeRatio),
 				StandardQuantities.Percent, AreaIndicatorsComputation.ComputeWasteWaterVolumeRatio);
 			indicatorManager.Register(wasteWaterVolumeRatioIndicator);
 
-			InstantIndicator meteoricClearWaterVolumeRatioIndicator = InstantIndicator.Create<CollectionSystemBase>("MeteoricClearWaterVolumeRatio", LocalizableString.FromResource(() => IndicatorResources.MeteoricClearWaterVolumeRatio),
+			InstantIndicator meteoricClearWaterVolumeRatioIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.MeteoricClearWaterVolumeRatio, LocalizableString.FromResource(() => IndicatorResources.MeteoricClearWaterVolumeRatio),
 				StandardQuantities.Percent, AreaIndicatorsComputation.ComputeMeteoricClearWaterVolumeRatio);
 			indicatorManager.Register(meteoricClearWaterVolumeRatioIndicator);
 
 			// The infiltration factor is registered with no quantity argument.
-			InstantIndicator infiltrationRateInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("CollectionSystemLinearInfiltrationFactor", LocalizableString.FromResource(() => IndicatorResources.LinearInfiltrationFactor),
+			InstantIndicator infiltrationRateInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.LinearInfiltrationFactor, LocalizableString.FromResource(() => IndicatorResources.LinearInfiltrationFactor),
 				AreaIndicatorsComputation.ComputeAreaLinearInfiltrationFactor);
 			indicatorManager.Register(infiltrationRateInstantIndicator);
 
 			// The population equivalent is a head count rather than a measured quantity, so it is
 			// given default(Quantity).
-			InstantIndicator theoreticalPopulationEquivalentInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("TheoreticalPopulationEquivalent", LocalizableString.FromResource(() => IndicatorResources.TheoreticalPopulationEquivalent),
+			InstantIndicator theoreticalPopulationEquivalentInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.TheoreticalPopulationEquivalent, LocalizableString.FromResource(() => IndicatorResources.TheoreticalPopulationEquivalent),
 				default(Quantity), AreaIndicatorsComputation.ComputeAreaInstantTheoreticalPopulationEquivalent);
 			indicatorManager.Register(theoreticalPopulationEquivalentInstantIndicator);
 
-			InstantIndicator validTotalVolumeRatioInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("ValidTotalVolumeRatio", LocalizableString.FromResource(() => IndicatorResources.ValidTotalVolumeRatio),
+			InstantIndicator validTotalVolumeRatioInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.ValidTotalVolumeRatio, LocalizableString.FromResource(() => IndicatorResources.ValidTotalVolumeRatio),
 				StandardQuantities.Percent, AreaIndicatorsComputation.ComputeValidTotalVolumeRatio);
 			indicatorManager.Register(validTotalVolumeRatioInstantIndicator);
 
-			ScalarIndicator areaTotalVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>("AreaTotalVolume", LocalizableString.FromResource(() => IndicatorResources.TotalVolume),
+			ScalarIndicator areaTotalVolumeIndicator = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaTotalVolume, LocalizableString.FromResource(() => IndicatorResources.TotalVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaTotalVolume);
 			areaTotalVolumeIndicator.DefaultAggregationPeriod = daySpan;
 			indicatorManager.Register(areaTotalVolumeIndicator);
 
-			InstantIndicator areaTotalVolumeInstantIndicator = InstantIndicator.Create<CollectionSystemBase>("AreaInstantTotalVolume", LocalizableString.FromResource(() => IndicatorResources.TotalVolume),
+			InstantIndicator areaTotalVolumeInstantIndicator = InstantIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.AreaInstantTotalVolume, LocalizableString.FromResource(() => IndicatorResources.TotalVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeAreaInstantTotalVolume);
 			indicatorManager.Register(areaTotalVolumeInstantIndicator);
 
 			// The rain-over volume is computed by hour, and one day is its default aggregation
 			// period.
-			ScalarIndicator hourlyRainOverVolume = ScalarIndicator.Create<CollectionSystemBase>("CollectionSewageSystemHourlyRainOverVolume", LocalizableString.FromResource(() => IndicatorResources.ComputeHourlyRainOverVolume),
+			ScalarIndicator hourlyRainOverVolume = ScalarIndicator.Create<CollectionSystemBase>(AreaIndicatorsComputation.CollectionSewageSystemHourlyRainOverVolume, LocalizableString.FromResource(() => IndicatorResources.ComputeHourlyRainOverVolume),
 				StandardQuantities.Volume, AreaIndicatorsComputation.ComputeHourlyRainOverVolume);
 			hourlyRainOverVolume.DefaultAggregationPeriod = daySpan;
 			indicatorManager.Register(hourlyRainOverVolume);
