@@ -106,10 +106,10 @@ namespace FendaVia.Influx.Monitoring.Pumping
             var pumpingStations = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance);
 
             // Step 2 get the sum of the attached time series for the current time interval
-            var toto = pumpingStations.Select(ps => ps.ReferenceFlow?.DailyVolumeTimeSeries);
+            var dailyVolumeTimeSeries = pumpingStations.Select(ps => ps.ReferenceFlow?.DailyVolumeTimeSeries);
 
             // Series are summed across stations first, then within each one-day bucket.
-            var toret = await context.GetAggregatedData(toto, AggregationFunction.Sum, AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
+            var toret = await context.GetAggregatedData(dailyVolumeTimeSeries, AggregationFunction.Sum, AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
 
             return toret;
         }
@@ -155,10 +155,10 @@ namespace FendaVia.Influx.Monitoring.Pumping
             // time, whatever period the context asks for.
             var startTime = context.EndTime.RoundToBegenningOfYear();
 
-            var toto = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance);
+            var pumpingStations = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance);
             var rowsResult = new List<TableRow>();
 
-            foreach (var pumpingStation in toto)
+            foreach (var pumpingStation in pumpingStations)
             {
                 // The null-conditional chain leaves the task null when the station has no
                 // reference flow or hourly volume series, so nothing is awaited.
