@@ -317,8 +317,7 @@ public class ObstructionComputationRun
     internal bool IsWetWeather(DateTime startTime, DateTime endTime, IEnumerable<DataSample<double>> dataSamples)
     {
         // A rain sample value of exactly 1 means rain; any other value counts as dry.
-        var resp = GetDataSamplesWithPrevious(startTime, endTime, dataSamples).Any(s => s.Value == 1);
-        return resp;
+        return GetDataSamplesWithPrevious(startTime, endTime, dataSamples).Any(s => s.Value == 1);
     }
 
     /// <summary>Retourne le niveau d'obstruction en fonction du type de temps, de la hauteur mesuree et de la hauteur de reference.</summary>

@@ -60,14 +60,12 @@ namespace FendaVia.Influx.Monitoring.Pumping
             var pumps = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance).SelectMany(p => p.Pumps);
 
             // Step 2 get the sum of the attached time series for the current time interval
-            var toret = await context.GetAggregatedData(pumps.Select(p => p as Pump),
+            // Per-pump hourly functioning times are summed across pumps and then per one-day
+            // bucket.
+            return await context.GetAggregatedData(pumps.Select(p => p as Pump),
                 "FunctioningTime1h",
                 AggregationFunction.Sum,
                 AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
-
-            // Per-pump hourly functioning times are summed across pumps and then per one-day
-            // bucket.
-            return toret;
         }
 
         /// <summary>
@@ -86,12 +84,10 @@ namespace FendaVia.Influx.Monitoring.Pumping
             var pumps = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance).SelectMany(p => p.Pumps);
 
             // Step 2 get the sum of the attached time series for the current time interval
-            var toret = await context.GetAggregatedData(pumps.Select(p => p as Pump),
+            return await context.GetAggregatedData(pumps.Select(p => p as Pump),
                 "NumberOfStart1h",
                 AggregationFunction.Sum,
                 AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
-
-            return toret;
         }
 
         /// <summary>
@@ -109,9 +105,7 @@ namespace FendaVia.Influx.Monitoring.Pumping
             var dailyVolumeTimeSeries = pumpingStations.Select(ps => ps.ReferenceFlow?.DailyVolumeTimeSeries);
 
             // Series are summed across stations first, then within each one-day bucket.
-            var toret = await context.GetAggregatedData(dailyVolumeTimeSeries, AggregationFunction.Sum, AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
-
-            return toret;
+            return await context.GetAggregatedData(dailyVolumeTimeSeries, AggregationFunction.Sum, AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
         }
 
         /// <summary>
