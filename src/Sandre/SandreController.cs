@@ -114,11 +114,11 @@ namespace FendaVia.Influx.Monitoring.Sandre
             // structure "S9" gives "A1-01012024-31012024-S9".
             if (scenario.Structures.Count == 1)
             {
-                var onts = scenario.Structures[0];
+                var structure = scenario.Structures[0];
                 fileNameWithoutExt =
                     $"{scenario.Issuer.Code}-{query.StartTime.ToString("ddMMyyyy")}" +
                     $"-{query.EndTime.ToString("ddMMyyyy")}" +
-                    $"-{onts.Code}";
+                    $"-{structure.Code}";
             }
 
             // The zip and the XML entry inside it share the same base name.
