@@ -51,9 +51,9 @@ internal class OverflowEntityExtensions : IClientEntityDetailsContent
 
     private static void CreateChartPolluantSection(ClientCompositionContext context, EntityDetails details, SewerOverflowBase overflow, IEnumerable<EntityBase> entities)
     {
-        var streete = context.EntityStore.Entities.OfType<CollectionSewageSystem>();
+        var collectionSewageSystems = context.EntityStore.Entities.OfType<CollectionSewageSystem>();
 
-        var regulatoryCollectionSewageSystemProperty = streete?.Select(css => css.GetAttachedProperty<CollectionSewageSystemRegulatoryProperties>());
+        var regulatoryCollectionSewageSystemProperty = collectionSewageSystems?.Select(css => css.GetAttachedProperty<CollectionSewageSystemRegulatoryProperties>());
 
         // SingleOrDefault throws if two collection systems list the same overflow, so an overflow
         // must belong to at most one of them.

@@ -28,10 +28,10 @@ internal class WasteWaterTreatmentPlantEntityExtensions : IClientEntityDetailsCo
             // Section orders start at 10. The volume section takes 10, and the post-increment
             // hands 11 to the first pollutant section, so volumes always sit above the pollutant
             // charts.
-            int o = 10;
-            AddWetDryWeatherVolumeGroup(details, wwtpRegulatoryProperties, wwtp, o++);
+            int order = 10;
+            AddWetDryWeatherVolumeGroup(details, wwtpRegulatoryProperties, wwtp, order++);
 
-            CreateChartPolluantSection(context, details, wwtp, entities, o);
+            CreateChartPolluantSection(context, details, wwtp, entities, order);
         }
     }
 
