@@ -65,16 +65,15 @@ public static class RegulatorEntityExtension
            flow.GetOrCreateRegulatoryInformation(context, pollutants);
        });
 
-        // The efficiency record is created only when the plant has outflows or upstream overflows,
-        // despite the variable's name. The Count checks below assume these collections are not
-        // null.
-        var useExternalInflows = wwtp.Outflows?.Any() == true ? true : wwtp.UpStreamOverflows?.Any() == true ? true : false;
+        // The efficiency record is created only when the plant has outflows or upstream overflows.
+        // The Count checks below assume these collections are not null.
+        var hasOutflowsOrUpstreamOverflows = wwtp.Outflows?.Any() == true ? true : wwtp.UpStreamOverflows?.Any() == true ? true : false;
 
         // Each pollutant gets one record per flow category that has members, so an empty category
         // creates nothing.
         foreach (var pollutant in pollutants)
         {
-            if (useExternalInflows)
+            if (hasOutflowsOrUpstreamOverflows)
             {
                 // The efficiency tag includes "_Efficiency_" so it never matches the per-flow-type
                 // tag of the same pollutant.
