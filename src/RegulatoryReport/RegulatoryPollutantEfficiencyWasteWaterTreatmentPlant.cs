@@ -320,9 +320,9 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
 
             // Quality merges only the samples that took part in the value, so skipped optional
             // flows do not lower it.
-            var quality = ComputeMethodHelper.GetMergedValidity(validitySources);
-            var dataSampleMethod = ComputeMethodHelper.ComputeDefaultDataSampleQualityMethod(validitySources.ToArray());
-            return InfluxDataSampleHelper.CreateRaw(time, value, quality, dataSampleMethod);
+            var validity = ComputeMethodHelper.GetMergedValidity(validitySources);
+            var quality = ComputeMethodHelper.ComputeDefaultDataSampleQualityMethod(validitySources.ToArray());
+            return InfluxDataSampleHelper.CreateRaw(time, value, validity, quality);
         }
 
         /// <summary>
