@@ -357,7 +357,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
     /// </summary>
     private void ExtractInputOuputsFromConfiguration(IReadOnlyCollection<IEntityBase> entities)
     {
-        var upstreams1 = new List<RegulatoryOverflow>();
+        var upstreamRegulatoryOverflows = new List<RegulatoryOverflow>();
         
         // During configuration validation the plant may not have been resolved from a mapping yet,
         // so the parent entity is used instead. Once set, the field is kept, and later calls reuse
@@ -380,13 +380,13 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
 
             if (upstreamMapping != null)
             {
-                upstreams1.Add(upstreamMapping.Entity);
+                upstreamRegulatoryOverflows.Add(upstreamMapping.Entity);
             }
         }
 
         // The list is built locally and then assigned, so the field is replaced in one step rather
         // than filled in place.
-        upstreams = upstreams1;
+        upstreams = upstreamRegulatoryOverflows;
 
         inflows = InitializeFlowmetersDependencies(entities, wasteWaterTreatmentPlant.Inflows).ToList();
 
