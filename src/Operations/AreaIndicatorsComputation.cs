@@ -620,7 +620,7 @@ public static class AreaIndicatorsComputation
             criteria.ElementType = ElementType.Inlets;
 
             Element[] inlets = context.GetElements(criteria);
-            var inletIds = inlets.Length;
+            var numberOfInlets = inlets.Length;
 
             OperationCriteria operationCriteria = OperationIndicatorHelper.CreateOperationCriteria(
                 instance,
@@ -640,8 +640,8 @@ public static class AreaIndicatorsComputation
 
             return new List<DoubleNamedValue>
             {
-                new DoubleNamedValue(OperationResources.TotalNumberOfInlets, inletIds),
-                new DoubleNamedValue(OperationResources.CleanedInletsRatio,  inletIds == 0 ? 0 : (double)cleaningOperations / inletIds)
+                new DoubleNamedValue(OperationResources.TotalNumberOfInlets, numberOfInlets),
+                new DoubleNamedValue(OperationResources.CleanedInletsRatio,  numberOfInlets == 0 ? 0 : (double)cleaningOperations / numberOfInlets)
             };
         });
     }
