@@ -55,13 +55,13 @@ public class ObstructionComputationRun
         var intervals = utcComputeStart.GetIntervals(utcComputeEnd, TimeSpan.FromDays(1)).OrderBy(e => e);
 
         // On récupère les données nécéssaire au calculs. La station pluvieuse necessaire pour les décrues.
-        var models = model.LevelMeter.HeightTimeSeries.GetValidDataSamples(historyStart, utcComputeEnd).ToList();
+        var levelMeterSamples = model.LevelMeter.HeightTimeSeries.GetValidDataSamples(historyStart, utcComputeEnd).ToList();
         // The rain series comes from the first RainArea ancestor of the level meter in the default
         // hierarchy; its samples are read over the same span as the level history.
-        var datas = hierarchyService.GetFirstAncestorUsingDefaultHierarchy<RainArea>(model.LevelMeter).GetWeatherTimeSeries().GetValidDataSamples(historyStart, utcComputeEnd, true).ToList();
+        var weatherSamples = hierarchyService.GetFirstAncestorUsingDefaultHierarchy<RainArea>(model.LevelMeter).GetWeatherTimeSeries().GetValidDataSamples(historyStart, utcComputeEnd, true).ToList();
 
         // On calcul le profil journalier pour chaque jour à traiter
-        var drySamples = GetAllDryDataFlowSamples(historyStart, utcComputeEnd, models, datas);
+        var drySamples = GetAllDryDataFlowSamples(historyStart, utcComputeEnd, levelMeterSamples, weatherSamples);
 
         double percentProgress = 0;
         // intervals is an ordered lazy query, so FirstOrDefault, LastOrDefault and Count
@@ -94,7 +94,7 @@ public class ObstructionComputationRun
             var endTime = day;
             // The upper bound is inclusive here, unlike the dry-profile filter below, so a sample
             // exactly at the day boundary counts toward validity of both adjacent days.
-            var levelSamples = models.Where(e => e.Time >= startTime && e.Time <= day);
+            var levelSamples = levelMeterSamples.Where(e => e.Time >= startTime && e.Time <= day);
 
             // On calcul le ratio d'obstruction si toutes les conditions de validités sont OK
             if (IsDataValid(levelSamples, startTime, day))
@@ -106,7 +106,7 @@ public class ObstructionComputationRun
                 var hours = dryLevelSamples.Select(s => s.Time);
                 // Rain anywhere in the day, including the last value before it, marks every hour
                 // of that day as wet weather.
-                bool wetWeather = IsWetWeather(startTime, endTime, datas);
+                bool wetWeather = IsWetWeather(startTime, endTime, weatherSamples);
                 // Hours are taken from the dry profile samples, so an hour with no profile sample
                 // yields no mean-level or obstruction output at all.
                 foreach (DateTime hour in hours)
@@ -121,7 +121,7 @@ public class ObstructionComputationRun
                     var obstructionValue = InfluxDataSampleHelper.CreateMissing<double>(hour);
 
                     // Si nous avons au moins un flux mesuré dans l'heure
-                    var measuredSamples = GetDataSamplesWithPrevious(hour, hourEndTime, models);
+                    var measuredSamples = GetDataSamplesWithPrevious(hour, hourEndTime, levelMeterSamples);
                     // The list includes the last sample before the hour, so a count above zero can
                     // hold only that earlier value and still gives a weighted mean.
                     if (measuredSamples.Count > 0)
