@@ -64,14 +64,14 @@ namespace FendaVia.Influx.Monitoring.SewageDischarge
             context.IsNotNull();
             var service = context.EntityStore.GetService<IInfluxSettingsService>();
             // Gets all the sewer overflows that are used in the computing (hourly-volume) of scalar
-            var hourlyVolumeTimeSeriesList = context.HierarchyService
+            var sewerOverflows = context.HierarchyService
                 .GetDescendantsUsingDefaultHierarchy<SewerOverflowBase>(area.Id)
                 .Where(so => !sewerOverflowExclusion(so));
             // The setting chooses the source: with it on, overflows lacking their own
             // hourly-volume series fall back to modelled volumes; with it off, only measured flow
             // series count.
             var timeSeries = service.UseVirtualWeirForAreaIndicatorsInSettings(area) ?
-                hourlyVolumeTimeSeriesList.GetHourlyVolumeTimeSeriesWithModelFallback() : hourlyVolumeTimeSeriesList.GetHourlyVolumeTimeSeries();
+                sewerOverflows.GetHourlyVolumeTimeSeriesWithModelFallback() : sewerOverflows.GetHourlyVolumeTimeSeries();
             return ComputeSewerOverflowSpilledVolumeAsync(context, timeSeries);
         }
 
