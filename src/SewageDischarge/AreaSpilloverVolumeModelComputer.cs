@@ -82,14 +82,14 @@ internal class AreaSpilloverVolumeModelComputer : AreaSpilloverVolumeComputerBas
         }
         // The latest forecast issued after observation stopped and before the hour ends supplies
         // the missing part of that hour.
-        var firstForecast = result.ForecastDataSamples.Where(forecast =>
+        var lastForecast = result.ForecastDataSamples.Where(forecast =>
                                                     forecast.Forecast.Time < correspondingInterval.Value.EndTime &&
                                                     forecast.Forecast.Time > lastTimeOfCorrespondingObserved).OrderBy(forecast => forecast.Forecast.Time).LastOrDefault();
-        if (firstForecast is null)
+        if (lastForecast is null)
         {
             return Enumerable.Empty<DataSample<double>>();
         }
-        var observedVolumeToCompleteSample = await ComputeObservedVolumeAsync(correspondingResult!, firstForecast, lastTimeOfCorrespondingObserved, correspondingInterval.Value, cancellationToken).ConfigureAwait(false);
+        var observedVolumeToCompleteSample = await ComputeObservedVolumeAsync(correspondingResult!, lastForecast, lastTimeOfCorrespondingObserved, correspondingInterval.Value, cancellationToken).ConfigureAwait(false);
         if (observedVolumeToCompleteSample is null)
             return Enumerable.Empty<DataSample<double>>();
 
