@@ -93,10 +93,10 @@ public static class AreaIndicatorsComputation
 
         // This one-day period is anchored on context.EndTime itself. ComputeOverflowYesterday uses
         // the same span but shifts the anchor back one day.
-        InfluxPeriodSpan yesterdayPeriodSpan = new InfluxPeriodSpan(1, InfluxPeriodSpanUnit.Day);
+        InfluxPeriodSpan oneDayPeriodSpan = new InfluxPeriodSpan(1, InfluxPeriodSpanUnit.Day);
         // The span is resolved in the local time zone and then returned as UTC bounds, so day
         // edges follow local midnight rather than UTC midnight.
-        InfluxPeriodInterval interval = yesterdayPeriodSpan.GetUtcIntervalUsingLocalTimeZone(context.EndTime);
+        InfluxPeriodInterval interval = oneDayPeriodSpan.GetUtcIntervalUsingLocalTimeZone(context.EndTime);
 
         // One-day windows read the hourly volume series, while the week, thirty-day and calendar
         // windows read the daily one.
@@ -116,8 +116,8 @@ public static class AreaIndicatorsComputation
         ValidationHelper.IsNotNull(area);
         ValidationHelper.IsNotNull(context);
 
-        InfluxPeriodSpan yesterdayPeriodSpan = new InfluxPeriodSpan(30, InfluxPeriodSpanUnit.Day);
-        InfluxPeriodInterval interval = yesterdayPeriodSpan.GetUtcIntervalUsingLocalTimeZone(context.EndTime);
+        InfluxPeriodSpan thirtyDaysPeriodSpan = new InfluxPeriodSpan(30, InfluxPeriodSpanUnit.Day);
+        InfluxPeriodInterval interval = thirtyDaysPeriodSpan.GetUtcIntervalUsingLocalTimeZone(context.EndTime);
 
         var sewerOverflows = context.GetDescendantsUsingDefaultHierarchy<SewerOverflowBase>(area).Select(e => new SewerOverFlow(e.Name, e.Flow?.DailyVolumeTimeSeries));
 
@@ -135,8 +135,8 @@ public static class AreaIndicatorsComputation
         ValidationHelper.IsNotNull(area);
         ValidationHelper.IsNotNull(context);
 
-        InfluxPeriodSpan yesterdayPeriodSpan = new InfluxPeriodSpan(7, InfluxPeriodSpanUnit.Day);
-        InfluxPeriodInterval interval = yesterdayPeriodSpan.GetUtcIntervalUsingLocalTimeZone(context.EndTime);
+        InfluxPeriodSpan sevenDaysPeriodSpan = new InfluxPeriodSpan(7, InfluxPeriodSpanUnit.Day);
+        InfluxPeriodInterval interval = sevenDaysPeriodSpan.GetUtcIntervalUsingLocalTimeZone(context.EndTime);
 
         var sewerOverflows = context.GetDescendantsUsingDefaultHierarchy<SewerOverflowBase>(area).Select(e => new SewerOverFlow(e.Name, e.Flow?.DailyVolumeTimeSeries));
 
@@ -399,10 +399,10 @@ public static class AreaIndicatorsComputation
             snapshotTime);
             // Each point's samples in the window are summed separately, giving one named value per
             // point rather than one area total.
-            double? yesterdayOverflow = InfluxDataSampleHelper.AggregateDataSamples(AggregationFunction.Sum, dataSamples);
+            double? overflowVolume = InfluxDataSampleHelper.AggregateDataSamples(AggregationFunction.Sum, dataSamples);
 
             // The value is nullable and is passed on as returned by the aggregation helper.
-            results.Add(DoubleNamedValue.Create(sewerOverflow.Name, yesterdayOverflow, StandardQuantities.Volume));
+            results.Add(DoubleNamedValue.Create(sewerOverflow.Name, overflowVolume, StandardQuantities.Volume));
         }
 
         return results;
