@@ -38,7 +38,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             var computer = new WasteWaterTreatmentPlantComputeVolume(context);
             // FlowTimeSeries is assumed to be set; the null-forgiving operator gives no check for
             // a flow meter without one.
-            InstantIndicatorContext condition = InstantIndicatorContextBuilder.Create(context)
+            InstantIndicatorContext indicatorContext = InstantIndicatorContextBuilder.Create(context)
                                                                               .RegisterTimeSeries(instance.FlowTimeSeries!)
                                                                               .ShouldBePositive()
                                                                               .UseSamplesComputer(computer)
@@ -47,7 +47,7 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
                                                                               .BuildIndicatorContext();
 
             // Assumes IInstantIndicatorComputer is registered in the service provider.
-            DataSample<double> instant = await context.ServiceProvider.GetService<IInstantIndicatorComputer>().ComputeAsync(condition);
+            DataSample<double> instant = await context.ServiceProvider.GetService<IInstantIndicatorComputer>().ComputeAsync(indicatorContext);
             return DoubleNamedValue.Create(IndicatorsResources.TransitedVolumeIndicator, instant, StandardQuantities.Volume).AsEnumerable();
         }
     }
