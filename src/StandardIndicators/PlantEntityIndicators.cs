@@ -19,14 +19,14 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
             _ = ValidationHelper.IsNotNull(indicatorManager);
             _ = ValidationHelper.IsNotNull(serviceProvider);
 
-            ScalarIndicator scalarVolume = ScalarIndicator.Create<PlantEntity>(
+            ScalarIndicator rainAccumulation = ScalarIndicator.Create<PlantEntity>(
                 RainAccumulationIndicator,
                 LocalizableString.FromResource(() => IndicatorsResources.RainAccumulation),
                 StandardQuantities.Rainfall,
                 static async (instance, context) => await ComputeRainAccumulation(instance, context));
             // Daily aggregation unless the caller sets another period.
-            scalarVolume.DefaultAggregationPeriod = TimeSpan.FromDays(1);
-            _ = indicatorManager.Register(scalarVolume);
+            rainAccumulation.DefaultAggregationPeriod = TimeSpan.FromDays(1);
+            _ = indicatorManager.Register(rainAccumulation);
         }
 
         internal static async Task<IEnumerable<DataSample<double>>> ComputeRainAccumulation(PlantEntity instance, IIndicatorComputeContext context)
