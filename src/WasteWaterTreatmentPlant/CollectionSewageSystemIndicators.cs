@@ -285,71 +285,71 @@ namespace FendaVia.Influx.Monitoring.WasteWaterTreatmentPlant
             // Scalar indicators produce time series. Each of the five series is registered with a
             // one-hour default aggregation period, so without an explicit period the samples are
             // grouped hourly.
-            var builder00 = ScalarIndicator.Create<CollectionSewageSystem>(
+            var incomingVolumeIndicator = ScalarIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantIncomingVolumeName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantIncomingVolume), StandardQuantities.Volume,
                 ComputeWasteWaterTreatmentPlantIncomingVolumeAsync);
             // The default period must be set before Register, since the builder is handed to the
             // manager at that point.
-            builder00.DefaultAggregationPeriod = onePeriodByHour;
-            indicatorManager.Register(builder00);           
+            incomingVolumeIndicator.DefaultAggregationPeriod = onePeriodByHour;
+            indicatorManager.Register(incomingVolumeIndicator);           
 
-            var builder01 = ScalarIndicator.Create<CollectionSewageSystem>(
+            var treatedVolumeIndicator = ScalarIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantTreatedVolumeName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantTreatedVolume), StandardQuantities.Volume,
                 ComputeWasteWaterTreatmentPlantTreatedVolumeAsync);
-            builder01.DefaultAggregationPeriod = onePeriodByHour;
-            indicatorManager.Register(builder01);
+            treatedVolumeIndicator.DefaultAggregationPeriod = onePeriodByHour;
+            indicatorManager.Register(treatedVolumeIndicator);
 
             // Here the bypass indicator name is tied to the compute method spelled with
             // "Bypasses". Keep this pairing consistent if either is renamed.
-            var builder02 = ScalarIndicator.Create<CollectionSewageSystem>(
+            var bypassVolumeIndicator = ScalarIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantBypassVolumeName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantBypassVolume),
                 StandardQuantities.Volume, ComputeWasteWaterTreatmentPlantBypassesVolumeAsync);
-            builder02.DefaultAggregationPeriod = onePeriodByHour;
-            indicatorManager.Register(builder02);
+            bypassVolumeIndicator.DefaultAggregationPeriod = onePeriodByHour;
+            indicatorManager.Register(bypassVolumeIndicator);
 
-            var builder03 = ScalarIndicator.Create<CollectionSewageSystem>(
+            var spilledVolumeIndicator = ScalarIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantSpilledVolumeName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantSpilledVolume),
                 StandardQuantities.Volume, ComputeWasteWaterTreatmentPlantSpilledVolumeAsync);
-            builder03.DefaultAggregationPeriod = onePeriodByHour;
-            indicatorManager.Register(builder03);
+            spilledVolumeIndicator.DefaultAggregationPeriod = onePeriodByHour;
+            indicatorManager.Register(spilledVolumeIndicator);
 
-            var builder04 = ScalarIndicator.Create<CollectionSewageSystem>(
+            var externalIncomeVolumeIndicator = ScalarIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantExternalIncomeVolumeName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantExternalIncomeVolume),
                 StandardQuantities.Volume, ComputeWasteWaterTreatmentPlantExternalIncomeVolumeAsync);
-            builder04.DefaultAggregationPeriod = onePeriodByHour;
-            indicatorManager.Register(builder04);
+            externalIncomeVolumeIndicator.DefaultAggregationPeriod = onePeriodByHour;
+            indicatorManager.Register(externalIncomeVolumeIndicator);
 
             // Instant indicators return one named value per period instead of a series. No default
             // aggregation period is set on these five, since each computes its own total over the
             // requested period.
-            var builder05 = InstantIndicator.Create<CollectionSewageSystem>(
+            var incomingVolumeOverPeriodIndicator = InstantIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantIncomingVolumeOverPeriodName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantIncomingVolume), StandardQuantities.Volume,
                 ComputeWasteWaterTreatmentPlantIncomingVolumeOverPeriodAsync);
-            indicatorManager.Register(builder05);
+            indicatorManager.Register(incomingVolumeOverPeriodIndicator);
 
-            var builder06 = InstantIndicator.Create<CollectionSewageSystem>(
+            var treatedVolumeOverPeriodIndicator = InstantIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantTreatedVolumeOverPeriodName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantTreatedVolume), StandardQuantities.Volume,
                 ComputeWasteWaterTreatmentPlantTreatedVolumeOverPeriodAsync);
-            indicatorManager.Register(builder06);
+            indicatorManager.Register(treatedVolumeOverPeriodIndicator);
 
             // This pairs the period bypass name with the "Bypasses" period compute method,
             // matching the spelling used for the hourly bypass indicator.
-            var builder07 = InstantIndicator.Create<CollectionSewageSystem>(
+            var bypassVolumeOverPeriodIndicator = InstantIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantBypassVolumeOverPeriodName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantBypassVolume),
                 StandardQuantities.Volume, ComputeWasteWaterTreatmentPlantBypassesVolumeOverPeriodAsync);
-            indicatorManager.Register(builder07);
+            indicatorManager.Register(bypassVolumeOverPeriodIndicator);
 
-            var builder08 = InstantIndicator.Create<CollectionSewageSystem>(
+            var spilledVolumeOverPeriodIndicator = InstantIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantSpilledVolumeOverPeriodName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantSpilledVolume),
                 StandardQuantities.Volume, ComputeWasteWaterTreatmentPlantSpilledVolumeOverPeriodAsync);
-            indicatorManager.Register(builder08);
+            indicatorManager.Register(spilledVolumeOverPeriodIndicator);
 
-            var builder09 = InstantIndicator.Create<CollectionSewageSystem>(
+            var externalIncomeVolumeOverPeriodIndicator = InstantIndicator.Create<CollectionSewageSystem>(
                 ComputeWasteWaterTreatmentPlantExternalIncomeVolumeOverPeriodName, LocalizableString.FromResource(() => IndicatorsResources.ComputeWasteWaterTreatmentPlantExternalIncomeVolume),
                 StandardQuantities.Volume, ComputeWasteWaterTreatmentPlantExternalIncomeVolumeOverPeriodAsync);
             // All ten indicators are registered against CollectionSewageSystem, not against the
             // plant. The compute methods bridge from the system to its plant at evaluation time.
-            indicatorManager.Register(builder09);
+            indicatorManager.Register(externalIncomeVolumeOverPeriodIndicator);
         }
 
 
