@@ -60,12 +60,12 @@ namespace FendaVia.Influx.Monitoring.Sandre.Entities
             // sorted by time.
             DataSample<double>[] dataSamplesArray = [.. dataSamples];
 
-            List<DataSample<double>> dse = [];
+            List<DataSample<double>> aggregatedSamples = [];
             DateTime lastEndtime = DateTime.MinValue;
 
             // The cursor is never reset between intervals, which is why the intervals must be
             // ordered and must not overlap.
-            int javafrom = 0;
+            int cursor = 0;
 
             int fromIndex;
 
@@ -85,19 +85,19 @@ namespace FendaVia.Influx.Monitoring.Sandre.Entities
 
                 lastEndtime = endTime;
 
-                for (; javafrom < dataSamplesArray.Length && dataSamplesArray[javafrom].Time < startTime; javafrom++)
+                for (; cursor < dataSamplesArray.Length && dataSamplesArray[cursor].Time < startTime; cursor++)
                 {
                 }
 
                 List<DataSample<double>> datas = [];
 
-                fromIndex = javafrom;
+                fromIndex = cursor;
 
                 // Each interval is half-open, [start, end). A sample exactly at the end time
                 // belongs to the next interval.
-                for (; javafrom < dataSamplesArray.Length && dataSamplesArray[javafrom].Time < endTime; javafrom++)
+                for (; cursor < dataSamplesArray.Length && dataSamplesArray[cursor].Time < endTime; cursor++)
                 {
-                    datas.Add(dataSamplesArray[javafrom]);
+                    datas.Add(dataSamplesArray[cursor]);
                 }
                 // Time-weighted functions also need the samples just before and just after the
                 // interval so the edges can be covered. The after sample is only added when a
@@ -107,9 +107,9 @@ namespace FendaVia.Influx.Monitoring.Sandre.Entities
                     if (fromIndex > 0)
                     {
                         datas.Insert(0, dataSamplesArray[fromIndex - 1]);
-                        if (javafrom < dataSamplesArray.Length)
+                        if (cursor < dataSamplesArray.Length)
                         {
-                            datas.Add(dataSamplesArray[javafrom]);
+                            datas.Add(dataSamplesArray[cursor]);
                         }
                     }
                 }
@@ -159,13 +159,13 @@ namespace FendaVia.Influx.Monitoring.Sandre.Entities
                 {
                     // The result is valid only if every sample used, including the neighbour
                     // samples, is valid.
-                    dse.Add(InfluxDataSampleHelper.CreateRaw(startTime, (double)value, datas.All(x => x.IsValid)));
+                    aggregatedSamples.Add(InfluxDataSampleHelper.CreateRaw(startTime, (double)value, datas.All(x => x.IsValid)));
                 }
                 else
                 {
                     // An interval with no usable sample gives a missing point, so the output
                     // always has one entry per interval.
-                    dse.Add(InfluxDataSampleHelper.CreateMissing<double>(startTime));
+                    aggregatedSamples.Add(InfluxDataSampleHelper.CreateMissing<double>(startTime));
                 }
             }
 
@@ -173,10 +173,10 @@ namespace FendaVia.Influx.Monitoring.Sandre.Entities
             // above.
             if (replaceValueMissing != null)
             {
-                InfluxDataSampleHelper.ReplaceMissing(dse, (double)replaceValueMissing);
+                InfluxDataSampleHelper.ReplaceMissing(aggregatedSamples, (double)replaceValueMissing);
             }
 
-            return [.. dse];
+            return [.. aggregatedSamples];
         }
     }
 }
