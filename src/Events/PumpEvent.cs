@@ -266,9 +266,9 @@ namespace FendaVia.Influx.Monitoring.Events
 				// event's start time.
 				group.AddRangeAnnotation(min, max, "", Consts.GreenHexCode);
 			}
-			if (pumpEventSettings.ExpectedDailyStart is PumpEventDynamicConditionBetween potentialSetting)
+			if (pumpEventSettings.ExpectedDailyStart is PumpEventDynamicConditionBetween settingBetweenDynamic)
 			{
-				potentialSetting.AddMinAndMaxTimeSeriesThresholdToChartGroup(group);
+				settingBetweenDynamic.AddMinAndMaxTimeSeriesThresholdToChartGroup(group);
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace FendaVia.Influx.Monitoring.Events {
     public void InitializeEventDependencies(Execution.IExecutionEntityStore store, IEntityEventDependencies dependencies) {
 
       dependencies.RegisterEventDetailsContent<IPumpingStation>(
-        UnavailablePumpingStation, (entity, flowReductionEvent, content) => {
+        UnavailablePumpingStation, (entity, unavailabilityEvent, content) => {
           // Each pump gets a chart group with its run and availability series, so the event
           // details show which pumps were down.
           foreach (var pump in from p in entity.Pumps select p as Pump) {
