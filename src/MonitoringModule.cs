@@ -41,8 +41,7 @@ public class MonitoringModule : InfluxModule
 
         // Both pumping station types share one composer class, though each registration receives
         // its own instance.
-        var clientservice = context.GetService<IClientService>();
-        _ = clientservice
+        _ = context.GetService<IClientService>()
             .RegisterComposer<PumpingStation>(new PumpingStationExtensions())
             .RegisterComposer<PumpingStationOld>(new PumpingStationExtensions())
             .RegisterComposer<PlantEntity>(new RainfallPlantEntityExtensions())
