@@ -234,8 +234,8 @@ namespace FendaVia.Influx.Monitoring.Events
 
 			// The dotted green line marks full capacity, so the nominal band can be read against
 			// it.
-			var nominalFlow = entity.MaxFlowCapacity;
-			group.AddLineAnnotation(nominalFlow, string.Empty, "green", dashStyle: DashStyle.Dot);
+			var maxFlow = entity.MaxFlowCapacity;
+			group.AddLineAnnotation(maxFlow, string.Empty, "green", dashStyle: DashStyle.Dot);
 		}
 
 		private static void AddDryWeatherAbnormalPumpFunctioningTimeChartAnnotation(Pump entity, Chart chart, PumpEventSettings pumpEventSettings)
