@@ -69,7 +69,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			foreach (var station in store.Entities.OfType<IPumpingStation>())
 			{
 				// Stations with no pumps, or a null pump list, are skipped below.
-				var pumps = station.Pumps?.Select(p => p as Pump)as IEnumerable<Pump>;
+				var pumps = station.Pumps?.Select(p => p as Pump);
 				if (pumps?.Any() == true)
 				{
 					IntializeEntityEventDependencies(pumps, station, pumpingModels, dependencies);
@@ -234,8 +234,8 @@ namespace FendaVia.Influx.Monitoring.Events
 
 			// The dotted green line marks full capacity, so the nominal band can be read against
 			// it.
-			var nominalFlow = entity.MaxFlowCapacity;
-			group.AddLineAnnotation(nominalFlow, string.Empty, "green", dashStyle: DashStyle.Dot);
+			var maxFlow = entity.MaxFlowCapacity;
+			group.AddLineAnnotation(maxFlow, string.Empty, "green", dashStyle: DashStyle.Dot);
 		}
 
 		private static void AddDryWeatherAbnormalPumpFunctioningTimeChartAnnotation(Pump entity, Chart chart, PumpEventSettings pumpEventSettings)
@@ -264,11 +264,11 @@ namespace FendaVia.Influx.Monitoring.Events
 			{
 				// This is a translucent green band between the bounds already resolved for the
 				// event's start time.
-				group.AddRangeAnnotation(min, max, "", "#00800040");
+				group.AddRangeAnnotation(min, max, "", Consts.GreenHexCode);
 			}
-			if (pumpEventSettings.ExpectedDailyStart is PumpEventDynamicConditionBetween potentialSetting)
+			if (pumpEventSettings.ExpectedDailyStart is PumpEventDynamicConditionBetween settingBetweenDynamic)
 			{
-				potentialSetting.AddMinAndMaxTimeSeriesThresholdToChartGroup(group);
+				settingBetweenDynamic.AddMinAndMaxTimeSeriesThresholdToChartGroup(group);
 			}
 		}
 	}

@@ -60,14 +60,12 @@ namespace FendaVia.Influx.Monitoring.Pumping
             var pumps = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance).SelectMany(p => p.Pumps);
 
             // Step 2 get the sum of the attached time series for the current time interval
-            var toret = await context.GetAggregatedData(pumps.Select(p => p as Pump),
+            // Per-pump hourly functioning times are summed across pumps and then per one-day
+            // bucket.
+            return await context.GetAggregatedData(pumps.Select(p => p as Pump),
                 "FunctioningTime1h",
                 AggregationFunction.Sum,
                 AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
-
-            // Per-pump hourly functioning times are summed across pumps and then per one-day
-            // bucket.
-            return toret;
         }
 
         /// <summary>
@@ -86,12 +84,10 @@ namespace FendaVia.Influx.Monitoring.Pumping
             var pumps = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance).SelectMany(p => p.Pumps);
 
             // Step 2 get the sum of the attached time series for the current time interval
-            var toret = await context.GetAggregatedData(pumps.Select(p => p as Pump),
+            return await context.GetAggregatedData(pumps.Select(p => p as Pump),
                 "NumberOfStart1h",
                 AggregationFunction.Sum,
                 AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
-
-            return toret;
         }
 
         /// <summary>
@@ -106,12 +102,10 @@ namespace FendaVia.Influx.Monitoring.Pumping
             var pumpingStations = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance);
 
             // Step 2 get the sum of the attached time series for the current time interval
-            var toto = pumpingStations.Select(ps => ps.ReferenceFlow?.DailyVolumeTimeSeries);
+            var dailyVolumeTimeSeries = pumpingStations.Select(ps => ps.ReferenceFlow?.DailyVolumeTimeSeries);
 
             // Series are summed across stations first, then within each one-day bucket.
-            var toret = await context.GetAggregatedData(toto, AggregationFunction.Sum, AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
-
-            return toret;
+            return await context.GetAggregatedData(dailyVolumeTimeSeries, AggregationFunction.Sum, AggregationFunction.Sum, TimeSpan.FromDays(1), 0);
         }
 
         /// <summary>
@@ -155,10 +149,10 @@ namespace FendaVia.Influx.Monitoring.Pumping
             // time, whatever period the context asks for.
             var startTime = context.EndTime.RoundToBegenningOfYear();
 
-            var toto = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance);
+            var pumpingStations = context.GetDescendantsUsingDefaultHierarchy<IPumpingStation>(instance);
             var rowsResult = new List<TableRow>();
 
-            foreach (var pumpingStation in toto)
+            foreach (var pumpingStation in pumpingStations)
             {
                 // The null-conditional chain leaves the task null when the station has no
                 // reference flow or hourly volume series, so nothing is awaited.

@@ -357,7 +357,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
     /// </summary>
     private void ExtractInputOuputsFromConfiguration(IReadOnlyCollection<IEntityBase> entities)
     {
-        var upstreams1 = new List<RegulatoryOverflow>();
+        var upstreamRegulatoryOverflows = new List<RegulatoryOverflow>();
         
         // During configuration validation the plant may not have been resolved from a mapping yet,
         // so the parent entity is used instead. Once set, the field is kept, and later calls reuse
@@ -376,17 +376,17 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
             // upstream totals.
             var upstreamMapping = entities
                 .OfType<AttachedEntityMapping<RegulatoryOverflow>>()
-                .SingleOrDefault(e => e.Tag == "RegulatoryReports" && e.OwnerEntity == overflow);
+                .SingleOrDefault(e => e.Tag == RegulatorEntityExtension.RegulatoryTag && e.OwnerEntity == overflow);
 
             if (upstreamMapping != null)
             {
-                upstreams1.Add(upstreamMapping.Entity);
+                upstreamRegulatoryOverflows.Add(upstreamMapping.Entity);
             }
         }
 
         // The list is built locally and then assigned, so the field is replaced in one step rather
         // than filled in place.
-        upstreams = upstreams1;
+        upstreams = upstreamRegulatoryOverflows;
 
         inflows = InitializeFlowmetersDependencies(entities, wasteWaterTreatmentPlant.Inflows).ToList();
 
@@ -412,7 +412,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
         {
             var flowMetermapping = allEntities
                 .OfType<AttachedEntityMapping<RegulatoryFlowmeter>>()
-                .SingleOrDefault(e => e.Tag == "RegulatoryReports" && e.OwnerEntity == flowmeter);
+                .SingleOrDefault(e => e.Tag == RegulatorEntityExtension.RegulatoryTag && e.OwnerEntity == flowmeter);
             if (flowMetermapping != null)
             {
                 regulatoryFlowmeters.Add(flowMetermapping.Entity);
@@ -544,7 +544,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
     {
         var mapping = entities
             .OfType<AttachedEntityMapping<RegulatoryFlowmeter>>()
-            .SingleOrDefault(mapping => mapping.AttachedEntityId == Id && mapping.Tag == "RegulatoryReports");
+            .SingleOrDefault(mapping => mapping.AttachedEntityId == Id && mapping.Tag == RegulatorEntityExtension.RegulatoryTag);
         if (mapping == null)
         {
             throw new NotImplementedException("The entity associated with " + Name + " is not an overflow");
@@ -562,7 +562,7 @@ public class RegulatoryWasteWaterTreatmentPlant : InfluxEntity
         return entities
             .OfType<AttachedEntityMapping<RegulatoryWasteWaterTreatmentPlant>>()
             .SingleOrDefault(mapping =>
-                mapping.Tag == "RegulatoryReports"
+                mapping.Tag == RegulatorEntityExtension.RegulatoryTag
                 && mapping.AttachedEntityId == Id);
     }
     
