@@ -399,7 +399,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
             // The tag literal must match the one quoted in the exception message raised in
             // OnInitializeDependencies.
             return entities.OfType<AttachedEntityMapping<RegulatoryFlowmeter>>()
-                           .SingleOrDefault(mapping => mapping.Tag == "RegulatoryReports"
+                           .SingleOrDefault(mapping => mapping.Tag == RegulatorEntityExtension.RegulatoryTag
                                                     && mapping.AttachedEntityId == this.Id);
         }
 

@@ -320,7 +320,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
             {
                 // A missing mapping is a configuration error here, while validation only reports
                 // it.
-                throw new NotSupportedException($"No overflow was found for entity \"{Name}\" and tag \"{"RegulatoryReports"}\"");
+                throw new NotSupportedException($"No overflow was found for entity \"{Name}\" and tag \"{RegulatorEntityExtension.RegulatoryTag}\"");
             }
 
             this.overflow = mapping.OwnerEntity as SewerOverflowBase;
@@ -836,7 +836,7 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
         /// </summary>
         private AttachedEntityMapping<RegulatoryOverflow> GetMapping(IEnumerable<IEntityBase> entities)
         {
-            return entities.OfType<AttachedEntityMapping<RegulatoryOverflow>>().SingleOrDefault(mapping => mapping.Tag == "RegulatoryReports" && mapping.AttachedEntityId == this.Id);
+            return entities.OfType<AttachedEntityMapping<RegulatoryOverflow>>().SingleOrDefault(mapping => mapping.Tag == RegulatorEntityExtension.RegulatoryTag && mapping.AttachedEntityId == this.Id);
         }
     }
 }
