@@ -56,7 +56,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			dependencies.RegisterEventDetailsContent<SewerOverflowBase>(DryWeatherOverflowValue,
 				(entity, _, content) =>
 				{
-					var node = ((InfluxEntity)entity).GetService<IHierarchyService>()
+					var node = entity.GetService<IHierarchyService>()
 						.GetFirstAncestorUsingDefaultHierarchy<RainArea>(entity);
 					content.MainChart.AddTimeSeries(entity.OverflowTimeSeries).AddTimeSeries(entity.FlowTimeSeries)
 						.AddRainInSecondaryAxis(node)
@@ -66,7 +66,7 @@ namespace FendaVia.Influx.Monitoring.Events
 			dependencies.RegisterEventDetailsContent<SewerOverflowBase>(WetWeatherOverflowValue,
 				(entity, _, content) =>
 				{
-					var node = ((InfluxEntity)entity).GetService<IHierarchyService>()
+					var node = entity.GetService<IHierarchyService>()
 						.GetFirstAncestorUsingDefaultHierarchy<RainArea>(entity);
 					content.MainChart.AddTimeSeries(entity.OverflowTimeSeries).AddTimeSeries(entity.FlowTimeSeries)
 						.AddRainInSecondaryAxis(node)
@@ -87,7 +87,7 @@ namespace FendaVia.Influx.Monitoring.Events
 
 				// The rain area's "WetWeather" series is read as a flag, with 1 for wet and 0 for
 				// dry. Without it, neither overflow event is registered for this overflow.
-				var weatherSerie = ((InfluxEntity)rainArea).GetAttachedScalarTimeSeries("WetWeather");
+				var weatherSerie = rainArea.GetAttachedScalarTimeSeries("WetWeather");
                 var setting = dependencies.SettingsService.GetSettingUsingDefaultHierarchy<SewerOverflowEventsSettings>(sewerOverflow);
 
 				if (weatherSerie != null && setting?.EnableEventComputation == true)
