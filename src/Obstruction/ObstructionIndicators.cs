@@ -143,15 +143,15 @@ namespace FendaVia.Influx.Monitoring.Obstruction
     {
 			// A missing model or series gives an empty result rather than an error.
 			var model = context.EntityStore.Entities.OfType<ObstructionModel>().FirstOrDefault(m => m.LevelMeter == instance);
-			var td = ofObstruction
+			var stateTimeSeries = ofObstruction
 				? model?.GetHourlyObstructionStateTimeSeries()
 				: model?.GetHourlyOverloadStateTimeSeries();
-			if (td == null)
+			if (stateTimeSeries == null)
 			{
 				return new List<DataSample<double>>();
 			}
 			var result = new List<DataSample<double>>();
-    	var states = (await td.GetValidDataSamplesAsync( context.ComputePeriod.StartTime, context.ComputePeriod.EndTime, false, Influx.TimeSeries.TimeSeriesExtensionQueryFlags.Default, context.SnapshotTime )).ToArray();
+    	var states = (await stateTimeSeries.GetValidDataSamplesAsync( context.ComputePeriod.StartTime, context.ComputePeriod.EndTime, false, Influx.TimeSeries.TimeSeriesExtensionQueryFlags.Default, context.SnapshotTime )).ToArray();
 
 			var intervals = context.ComputePeriod.Intervals;
 			foreach (var interval in intervals)
@@ -163,11 +163,11 @@ namespace FendaVia.Influx.Monitoring.Obstruction
 					// For example, samples 1, 0.5 and 0 give 1 + 0.5 = 1.5 hours.
 					// Overload instead measures the time the signal equals 1.0 across the
 					// interval.
-					var psd = ofObstruction
+					var hours = ofObstruction
 						? daySamples.Sum(d => d.Value)
 						: GetOverloadDuration(interval.StartTime, interval.EndTime, daySamples);
 					// The value is in hours, the quantity the indicator declares.
-					result.Add(DataSampleHelper.CreateRaw(interval.StartTime, psd));
+					result.Add(DataSampleHelper.CreateRaw(interval.StartTime, hours));
 				}
 			}
 			return result;

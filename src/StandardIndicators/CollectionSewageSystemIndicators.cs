@@ -99,10 +99,10 @@ namespace FendaVia.Influx.Monitoring.StandardIndicators
                 double drainVolume = await AggregateVolumes(instance.AsEnumerable(), nameof(Catchment.DrainVolume1h), startTime, endTime, context.SnapshotTime);
                 result.Add(DoubleNamedValue.Create(IndicatorsResources.DrainVolume, drainVolume, StandardQuantities.Volume));
 
-                ScalarTimeSeries? stvolume = instance.GetAttachedScalarTimeSeries(nameof(Catchment.SteadyVolumeTimeSeries));
+                ScalarTimeSeries? steadyVolumeTimeSeries = instance.GetAttachedScalarTimeSeries(nameof(Catchment.SteadyVolumeTimeSeries));
                 // The steady volume is reported only when that series is attached and enabled;
                 // otherwise the indicator is omitted instead of reported as zero.
-                if (stvolume is not null && !stvolume.IsDisabled)
+                if (steadyVolumeTimeSeries is not null && !steadyVolumeTimeSeries.IsDisabled)
                 {
                     double overFlowVolume = await AggregateVolumes(instance.AsEnumerable(), nameof(Catchment.SteadyVolumeTimeSeries), startTime, endTime, context.SnapshotTime);
                     result.Add(DoubleNamedValue.Create(IndicatorsResources.ECPVolume, overFlowVolume, StandardQuantities.Volume));
