@@ -78,8 +78,7 @@ namespace FendaVia.Influx.Monitoring.Coyote
 
             if (dataSamples.Count > 0)
             {
-                var resultSeries = SumSeriesDataSamples(dataSamples);
-                return resultSeries;
+                return SumSeriesDataSamples(dataSamples);
             }
 
             return null;

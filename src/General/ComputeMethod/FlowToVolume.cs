@@ -115,9 +115,8 @@ public class FlowToVolume : PeriodicComputeMethodBase<double>
     {
         // A negative span would subtract volume, so the input samples are expected in time order.
         var time            = datasample.Time - previous.Time;
-        var applyta         = this.ApplyTimeUnit(time);
-        var constantFlowVol = previous.Value * applyta;
-        return constantFlowVol;
+        var timeInUnit      = this.ApplyTimeUnit(time);
+        return previous.Value * timeInUnit;
     }
 
     private double ApplyTimeUnit(TimeSpan time)
