@@ -10,11 +10,11 @@ namespace FendaVia.Influx.Monitoring.General
     /// </summary>
     internal static class RetentionTankExtensions
     {
+        public const string PumpedVolume24hTag = "PumpedVolume24h";
         /// <summary>
         /// This tag has the same text as the pump's hourly tag, so lookups by tag cannot tell the
         /// two kinds of entity apart.
         /// </summary>
-        public const string PumpedVolume24hTag = "PumpedVolume24h";
         public const string PumpedVolume1hTag = "PumpedVolume1h";
 
         public const string RetentionTankExtensionsCreator = "MonitoringRetentionTank";
