@@ -48,7 +48,7 @@ namespace FendaVia.Influx.Monitoring.Operations
 
         /// <summary>
         /// The area's polygons are added to the criteria twice: once inside CreateElementCriteria
-        /// and again at line 365.
+        /// and again here.
         /// </summary>
         internal static decimal ComputeLengthOfTheNetwork(IArea instance, IIndicatorComputeContext context)
         {
