@@ -189,15 +189,20 @@ public class RegulatoryReportTests
         // Spilling from 22:00 on the first day to 02:00 on the second, from 10:00 to 11:30 on the second and from
         // 12:00 on the third on.
         var spills = At((0, 0), (22, 1), (26, 0), (34, 1), (35.5, 0), (60, 1));
-        var host = Start(Network(), Configuration[1], Weir("Weir A", spills, _ => 0), Weir("Weir B", At((0, 0)), _ => 0), Configuration[4], Configuration[5], Configuration[6], Configuration[7]);
+        // Weir B stops at midnight and spills again from 10:00 to 11:00 on the second day, then from 22:00 to the
+        // third day's midnight.
+        var stops = At((0, 0), (22, 1), (24, 0), (34, 1), (35, 0), (46, 1), (48, 0));
+        var host = Start(Network(), Configuration[1], Weir("Weir A", spills, _ => 0), Weir("Weir B", stops, _ => 0), Configuration[4], Configuration[5], Configuration[6], Configuration[7]);
         var overflow = Record<RegulatoryOverflow>(host, "Weir A");
 
         Assert.Equal(new[] { 7200d, 7200 + 5400, 43200 }, Days(overflow.OverflowDurationTimeSeries));
-        // The second day starts in a spill of less than a day, which counts on the day it began: that day's reset
-        // decides, the later spill is not looked at.
-        Assert.Equal(new[] { 1d, 0, 1 }, Days(overflow.IsOverflowDayTimeSeries));
+        // The second day starts in a spill that goes on until 02:00, so it is an overflow day too.
+        Assert.Equal(new[] { 1d, 1, 1 }, Days(overflow.IsOverflowDayTimeSeries));
         Assert.Equal(new[] { 1d, 0, 1 }, Days(overflow.IsDryWeatherOverflowDayTimeSeries));
+        Assert.Equal(new[] { 0d, 1, 0 }, Days(overflow.IsWetWeatherOverflowDayTimeSeries));
         Assert.Equal(new[] { 0d, 12600, 0 }, Days(overflow.WetWeatherOverflowDurationTimeSeries));
+        // A stop at midnight leaves the day without overflow unless it spills again in the day.
+        Assert.Equal(new[] { 1d, 1, 0 }, Days(Record<RegulatoryOverflow>(host, "Weir B").IsOverflowDayTimeSeries));
     }
 
     [Fact]

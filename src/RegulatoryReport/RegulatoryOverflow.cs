@@ -522,8 +522,8 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
             var quality = initialSample.Quality;
             if (initialSample.Value == 1)
             {
-                // With the state already at 1, the first later reset to 0 decides the flag.
-                var nextSampleReset = overflowSamples.FirstOrDefault(e => e.Time > time && e.Value == 0);
+                // With the state already at 1, the first reset to 0 from the day start on decides the flag.
+                var nextSampleReset = overflowSamples.FirstOrDefault(e => e.Time >= time && e.Value == 0);
                 // No reset after the day start means the overflow continues through the day, so
                 // the flag is 1 with the initial sample's validity and quality.
                 if (nextSampleReset == null)
@@ -536,10 +536,10 @@ namespace FendaVia.Influx.Monitoring.RegulatoryReport
                 quality = ComputeMethodHelper.ComputeDefaultDataSampleQualityMethod(
                     new[] { initialSample, nextSampleReset });
 
-                // The flag is set only when the overflow lasted more than one day from the initial
-                // sample to the reset. For example, 1 at 22:00 and a reset at 03:00 the next day
-                // spans 5 hours and gives 0.
-                if (nextSampleReset.Time - initialSample.Time > TimeSpan.FromDays(1))
+                // The flag is set when the overflow ran into the day, the reset coming after the day
+                // start, or started again later in the day. For example, 1 at 22:00 and a reset at
+                // 03:00 the next day gives 1 for that next day.
+                if (nextSampleReset.Time > time || overflowSamples.Any(e => e.Time > nextSampleReset.Time && e.Time < time.AddDays(1) && e.Value == 1))
                 {
                     state = true;
                 }
