@@ -206,7 +206,7 @@ IEnumerable<EntityBase> entities)
     /// This reads the plant-level flow-type tag, which differs from the plain pollutant tag used by
     /// the FlowMeter overload above.
     /// </summary>
-    public static RegulatoryPollutantWasteWaterTreatmentPlant? GetRegulatoryPollutantEntity(this FlowMeter entity,
+    public static RegulatoryPollutantWasteWaterTreatmentPlant? GetRegulatoryPollutantEntity(this WasteWaterTreatmentPlant entity,
             FlowType flowType,
             RegulatoryPollutant pollutant,
             IEnumerable<EntityBase> entities)
