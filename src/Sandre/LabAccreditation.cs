@@ -33,7 +33,11 @@ public class LabAccreditation
     /// Gets or sets the lab.
     /// </summary>
     /// <value>The lab.</value>
-    public Lab? Lab { get; set; }
+    public Lab? Lab
+    {
+        get => LabReference.Instance;
+        set => LabReference.Instance = value;
+    }
 
     /// <summary>
     /// Gets the parameters.
