@@ -82,7 +82,7 @@ public class StandardIndicatorsTests
         // The probe takes the raw rain of its catchment, integrated (trapezoids of the hourly rain).
         Assert.Equal(new[] { 4d }, await Values(host, "Probe", "RainAccumulation"));
         Assert.Equal(new[] { 4d }, await Values(host, "Gauge", "RainGaugeAccumulation"));
-        Assert.Equal(new[] { 0d }, await Values(host, "Gauge", "RainIncrementalAccumulation"));
+        Assert.Equal(new[] { 4d }, await Values(host, "Gauge", "RainIncrementalAccumulation"));
         Assert.Equal(new[] { 1.5, 2, 0.5 }, (await Values(host, "Gauge", "RainGaugeAccumulation", period: TimeSpan.FromHours(1))).Skip(2).Take(3));
         Assert.Equal(4d / 24, (await Values(host, "Gauge", "RainIntensity")).Single(), 6);
     }

@@ -73,9 +73,8 @@ public class RainGaugeIndicators : IIndicatorFactory
     }
 
     /// <summary>
-    /// This takes the last sample of each bucket instead of summing, so the series is treated as
-    /// already holding a running value. For example, samples 1, 3 and 4 in one bucket give 4, not
-    /// 8.
+    /// Rain per aggregation bucket: the per-interval precipitation samples in each bucket are
+    /// summed. For example, samples 1, 3 and 4 in one bucket give 8.
     /// </summary>
     internal static async Task<IEnumerable<DataSample<double>>> ComputeIncrementalRainAccumulation(RainGauge instance, IIndicatorComputeContext context)
     {
@@ -85,7 +84,7 @@ public class RainGaugeIndicators : IIndicatorFactory
 
         var precipitationSamples = await instance.PrecipitationTimeSeries.GetDataSamplesAsync(context.ComputePeriod.StartTime, context.ComputePeriod.EndTime, snapshot: context.SnapshotTime);
 
-        return precipitationSamples.AggregateDataSamples(context.ComputePeriod.StartTime, context.ComputePeriod.EndTime, context.AggregationPeriod, AggregationFunction.Last);
+        return precipitationSamples.AggregateDataSamples(context.ComputePeriod.StartTime, context.ComputePeriod.EndTime, context.AggregationPeriod, AggregationFunction.Sum);
 
     }
 
