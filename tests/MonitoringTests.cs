@@ -309,12 +309,15 @@ public class GeneralComposerTests
     {
         var host = Start(
             "{\"type\":\"RainArea\",\"name\":\"Area\",\"series\":{\"RawRainTimeSeries\":[[\"2024-01-01T03:00:00Z\",2]]}}",
-            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"series\":{\"ReferenceFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]],\"MeasuredOutcomingFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]]}}",
-            "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"series\":{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1]]},\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,\"ExpectedDailyFunctioningTimeInHours.Minimum\":1,\"ExpectedDailyFunctioningTimeInHours.Maximum\":2}}}");
+            "{\"type\":\"PumpingStation\",\"name\":\"PS\",\"parent\":\"Area\",\"series\":{\"MeasuredOutcomingFlow.FlowTimeSeries\":[[\"2024-01-01T00:00:00Z\",10]],\"ReferenceFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]],\"MeasuredOutcomingFlow.DailyVolumeTimeSeries\":[[\"2024-01-01T00:00:00Z\",240]]}}",
+            "{\"type\":\"Pump\",\"name\":\"P1\",\"parent\":\"PS\",\"series\":{\"RunTimeSeries\":[[\"2024-01-01T00:00:00Z\",1]]},\"attached\":{\"Estimated Flow\":[[\"2024-01-01T00:00:00Z\",30]]},\"attachedProperties\":{\"PumpEventSettings\":{\"EnableEventComputation\":true,\"ExpectedDailyStart.Minimum\":2,\"ExpectedDailyStart.Maximum\":6,\"ExpectedDailyFunctioningTimeInHours.Minimum\":1,\"ExpectedDailyFunctioningTimeInHours.Maximum\":2}}}",
+            "{\"type\":\"PumpingFlowEstimationModel\",\"name\":\"Estimation\",\"properties\":{\"Pumps\":[\"P1\"]}}");
 
         string client = (await Run(host, "client", "PS", "2024-01-01T12:00:00Z")).Replace("\r", string.Empty);
 
         Assert.Contains("tooltip Pumped Volume: 240", client);
+        // The flows chart draws each estimated pump's own estimated flow.
+        Assert.Contains("group P1 min 0\n        series Estimated Flow [Solid8, StepLeft]: 30 at 2024-01-01T00:00:00Z", client);
         Assert.Contains("range 2..6 with lines P1", client);
         // Expected hours are drawn in seconds.
         Assert.Contains("range 3600..7200 with lines P1", client);
@@ -441,7 +444,8 @@ public class MonitoringModuleTests
         Assert.Contains("C1: DrainVolume1h \"Drain Volume (1h)\" Volume computed by PeriodicAggregation", saved);
         Assert.Contains("CC: DrainFlow \"Drain Flow\" MassFlowRate (disabled)", saved);
         Assert.Contains("CC: DrainVolume1h \"Drain Volume (1h)\" Volume computed by PeriodicAggregation", saved);
-        Assert.Equal("3 0", await Series(host, "C1", "DrainVolume1h", "2024-01-01T02:00:00Z"));
+        // The flow integrated over the hour: (5 + 8) / 2.
+        Assert.Equal("6.5 0", await Series(host, "C1", "DrainVolume1h", "2024-01-01T02:00:00Z"));
     }
 
     [Fact]

@@ -47,11 +47,11 @@ namespace FendaVia.Influx.Monitoring.General
 		            })
 		            .AssignComputeMethodIfNotConfigured(() =>
 		            {
-			            // Diff over one hour gives the change of the flow series across each hour,
-			            // stored as a volume.
+			            // The integral of the flow series over each hour gives the volume drained
+			            // in that hour.
 			            return new PeriodicAggregation
 			            {
-				            AggregationFunction = PeriodicAggregationFunction.Diff,
+				            AggregationFunction = PeriodicAggregationFunction.Integration,
 				            ComputePeriod = TimeSpan.FromHours(1),
 				            InputTimeSeries = drainFlowSerie
 			            };
@@ -82,7 +82,7 @@ namespace FendaVia.Influx.Monitoring.General
 			        {
 				        return new PeriodicAggregation
 				        {
-					        AggregationFunction = PeriodicAggregationFunction.Diff,
+					        AggregationFunction = PeriodicAggregationFunction.Integration,
 					        ComputePeriod = TimeSpan.FromHours(1),
 					        InputTimeSeries = drainFlowSerie
 				        };

@@ -282,7 +282,7 @@ internal class PumpingStationExtensions : IClientEntityDetailsContent, IClientEn
             else if (allPumpsUsesEstimatedFlowTimeSeries && model?.Pumps?.Any() == true &&
                      model.Pumps.SingleOrDefault(p => p.Id == pump.Id) != null)
             {
-                pumpChartGroup.AddTimeSeries(entity.EstimatedFlow?.FlowTimeSeries,
+                pumpChartGroup.AddTimeSeries(pump.GetAttachedScalarTimeSeries("Estimated Flow"),
                     chartDataStyleType: ChartDataStyleType.Solid8,
                     chartSerieType: ChartSerieType.StepLeft);
             }
